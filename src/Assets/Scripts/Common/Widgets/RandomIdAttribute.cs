@@ -1,0 +1,6 @@
+public class RandomIdAttribute : UnityEngine.PropertyAttribute
+{
+	public RandomIdAttribute()
+	{
+	}
+}

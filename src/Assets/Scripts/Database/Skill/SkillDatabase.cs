@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "SkillDatabase", menuName = "College Football/Database/Skill Database")]
+public class SkillDatabase : Database<AthleteSkill>
+{
+}

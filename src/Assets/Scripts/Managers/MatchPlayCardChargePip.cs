@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MatchPlayCardChargePip : MonoBehaviour
+{
+    public GameObject InactiveImage;
+
+    public void ShowCharge(bool doShow)
+    {
+        InactiveImage.SetActive(!doShow);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ShareButtonDisabler : MonoBehaviour
+{
+	void Start ()
+    {
+    }
+}

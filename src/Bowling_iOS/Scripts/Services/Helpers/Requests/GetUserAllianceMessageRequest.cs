@@ -1,0 +1,23 @@
+using MelriLor.Core;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CF.Online
+{
+    public class GetUserAllianceMessageRequest : ServiceRequest
+    {
+
+        public GetUserAllianceMessageRequest()
+        {
+        }
+
+        protected override IEnumerator ProcessRequest(params object[] parameters)
+        {
+            AllianceService allianceService = AppManager.OnlineServiceManager.GetCFService<AllianceService>();
+            m_request = allianceService.GetUserMessage();
+            yield return m_request.Wait();
+            IsSuccessful = m_request.IsSuccessful;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using MelriLor.Core;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CF.Online
+{
+    public class JoinAllianceRequest : ServiceRequest
+    {
+
+        public JoinAllianceRequest()
+        {
+        }
+
+        protected override IEnumerator ProcessRequest(params object[] parameters)
+        {
+            AllianceService allianceService = AppManager.OnlineServiceManager.GetCFService<AllianceService>();
+            m_request = allianceService.JoinAlliance();
+            yield return m_request.Wait();
+            IsSuccessful = m_request.IsSuccessful;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using MelriLor.Core;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CF.Online
+{
+    public class PushContextualNufAndResetSlotsRequest : ServiceRequest
+    {
+
+        public PushContextualNufAndResetSlotsRequest()
+        {
+        }
+
+        protected override IEnumerator ProcessRequest(params object[] parameters)
+        {
+            NUFService service = AppManager.OnlineServiceManager.GetCFService<NUFService>();
+            m_request = service.UpdateNUFAndResetTournamentSlots();
+            yield return m_request.Wait();
+            IsSuccessful = true;            
+            yield break;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using MelriLor.Core;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CF.Online
+{
+    public class RefreshAllianceTreasuryRequest : ServiceRequest
+    {
+        public RefreshAllianceTreasuryRequest()
+        {
+        }
+
+        protected override IEnumerator ProcessRequest(params object[] parameters)
+        {
+            AllianceService allianceService = AppManager.OnlineServiceManager.GetCFService<AllianceService>();
+            m_request = allianceService.RefreshAllianceTreasury();
+            yield return m_request.Wait();
+            IsSuccessful = m_request.IsSuccessful;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using MelriLor.Core;
+
+public class MatchTeamPlayCollection
+{
+}

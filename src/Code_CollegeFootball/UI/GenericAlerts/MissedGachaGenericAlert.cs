@@ -1,0 +1,10 @@
+public class MissedGachaGenericAlert : GenericAlert
+{
+  public override GenericAlertType AlertType
+  {
+    get
+    {
+      return GenericAlertType.MissedGacha;
+    }
+  }
+}

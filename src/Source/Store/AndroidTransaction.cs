@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+
+using MelriLor.Core;
+using MelriLor.Core.Storage;
+
+namespace MelriLor.Store
+{
+    public class AndroidTransaction : Transaction
+    {
+        public AndroidTransaction(AndroidBuilder builder) : base(builder)
+        {
+            Signature = builder.Signature;
+            PurchaseData = builder.PurchaseData;
+            PurchaseToken = builder.PurchaseToken;
+        }
+
+        #region Properties
+        public string Signature { get; private set; }
+        public string PurchaseData { get; private set; }
+        public string PurchaseToken { get; private set; }
+        #endregion // Properties
+
+        #region Overrides
+        public override Dictionary<string, object> ToDictionary()
+        {
+            Dictionary<string, object> dict = base.ToDictionary();
+            dict.Add("Signature", Signature);
+            dict.Add("PurchaseData", PurchaseData);
+            dict.Add("PurchaseToken", PurchaseToken);
+            return dict;
+        }
+        #endregion // Overrides
+
+        public class AndroidBuilder : Transaction.Builder
+        {
+            public string Signature;
+            public string PurchaseData;
+            public string PurchaseToken;
+
+            public AndroidTransaction.AndroidBuilder SetSignature(string signature)
+            {
+                Signature = signature;
+                return this;
+            }
+
+            public AndroidTransaction.AndroidBuilder SetPurchaseData(string purchaseData)
+            {
+                PurchaseData = purchaseData;
+                return this;
+            }
+
+            public AndroidTransaction.AndroidBuilder SetPurchaseToken(string purchaseToken)
+            {
+                PurchaseToken = purchaseToken;
+                return this;
+            }
+
+            public override Transaction Build()
+            {
+                return new AndroidTransaction(this);
+            }
+        }
+    }
+}

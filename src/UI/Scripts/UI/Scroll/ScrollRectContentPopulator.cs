@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class ScrollRectContentPopulator : MonoBehaviour
+{
+
+	public abstract void PopulateChild(GameObject child, int index);
+}

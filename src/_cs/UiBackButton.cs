@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UiBackButton: Button
+{
+	public void ButtonPressed()
+	{
+		AppManager.TransitionManager.BackPressed();
+	}
+}
