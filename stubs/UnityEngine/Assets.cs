@@ -26,7 +26,7 @@ namespace UnityEngine
         Clamp
     }
 
-    public class Texture : Object
+    public partial class Texture : Object
     {
         public virtual int width { get; set; } = 256;
         public virtual int height { get; set; } = 256;
@@ -34,7 +34,7 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    public class Texture2D : Texture
+    public partial class Texture2D : Texture
     {
         private Color[] m_pixels;
 
@@ -84,7 +84,7 @@ namespace UnityEngine
         public bool Resize(int w, int h) { width = w; height = h; m_pixels = null; return true; }
     }
 
-    public class RenderTexture : Texture
+    public partial class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth)
         {
@@ -98,7 +98,7 @@ namespace UnityEngine
         public void Release() { }
     }
 
-    public sealed class Sprite : Object
+    public sealed partial class Sprite : Object
     {
         private Texture2D m_texture;
 
@@ -129,7 +129,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Shader : Object
+    public sealed partial class Shader : Object
     {
         private static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
 
@@ -160,7 +160,7 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps every property set on it, so what a script wrote can be read back.</summary>
-    public class Material : Object
+    public partial class Material : Object
     {
         private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
         private readonly HashSet<string> m_keywords = new HashSet<string>();
@@ -222,7 +222,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class MaterialPropertyBlock
+    public sealed partial class MaterialPropertyBlock
     {
         private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
 
@@ -240,7 +240,7 @@ namespace UnityEngine
         public void Clear() { m_properties.Clear(); }
     }
 
-    public sealed class Mesh : Object
+    public sealed partial class Mesh : Object
     {
         private readonly List<Vector3> m_vertices = new List<Vector3>();
         private readonly List<Color32> m_colors = new List<Color32>();
@@ -286,7 +286,7 @@ namespace UnityEngine
         BoldAndItalic
     }
 
-    public sealed class Font : Object
+    public sealed partial class Font : Object
     {
         public int fontSize { get; set; } = 14;
         public bool dynamic { get { return true; } }
@@ -305,7 +305,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Keyframe
+    public partial struct Keyframe
     {
         public float time;
         public float value;
@@ -324,7 +324,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public class AnimationCurve
+    public partial class AnimationCurve
     {
         [SerializeField] private List<Keyframe> m_keys = new List<Keyframe>();
 
@@ -397,7 +397,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct GradientColorKey
+    public partial struct GradientColorKey
     {
         public Color color;
         public float time;
@@ -406,7 +406,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct GradientAlphaKey
+    public partial struct GradientAlphaKey
     {
         public float alpha;
         public float time;
@@ -415,7 +415,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public class Gradient
+    public partial class Gradient
     {
         [SerializeField] private GradientColorKey[] m_colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField] private GradientAlphaKey[] m_alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };

@@ -20,7 +20,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public class RectOffset
+    public partial class RectOffset
     {
         [SerializeField] private int m_Left;
         [SerializeField] private int m_Right;
@@ -40,7 +40,7 @@ namespace UnityEngine
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public sealed class Canvas : Behaviour
+    public sealed partial class Canvas : Behaviour
     {
         public delegate void WillRenderCanvases();
 
@@ -87,7 +87,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class CanvasGroup : Behaviour
+    public sealed partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
@@ -95,7 +95,7 @@ namespace UnityEngine
         public bool ignoreParentGroups { get; set; }
     }
 
-    public sealed class CanvasRenderer : Component
+    public sealed partial class CanvasRenderer : Component
     {
         private readonly Mesh m_mesh = new Mesh();
         private Color m_color = Color.white;
@@ -132,7 +132,7 @@ namespace UnityEngine
         public void DisableRectClipping() { }
     }
 
-    public static class RectTransformUtility
+    public static partial class RectTransformUtility
     {
         private static Vector3 ToWorld(RectTransform rect, Vector2 screenPoint, Camera cam)
         {

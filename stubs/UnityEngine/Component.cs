@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Component : Object
+    public partial class Component : Object
     {
         [NonSerialized] internal GameObject m_gameObject;
 
@@ -37,6 +37,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
         public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
+        public Component GetComponentInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
         public void GetComponentsInChildren<T>(List<T> results) { m_gameObject.GetComponentsInChildren(results); }
@@ -73,7 +74,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         private bool m_enabled = true;
 
@@ -94,7 +95,7 @@ namespace UnityEngine
         }
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         public bool useGUILayout { get; set; }
 
@@ -145,69 +146,69 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
+    public sealed partial class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public abstract class PropertyAttribute : Attribute
+    public abstract partial class PropertyAttribute : Attribute
     {
         public int order { get; set; }
     }
 
-    public sealed class HeaderAttribute : PropertyAttribute
+    public sealed partial class HeaderAttribute : PropertyAttribute
     {
         public readonly string header;
         public HeaderAttribute(string header) { this.header = header; }
     }
 
-    public sealed class TooltipAttribute : PropertyAttribute
+    public sealed partial class TooltipAttribute : PropertyAttribute
     {
         public readonly string tooltip;
         public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
     }
 
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed partial class RangeAttribute : PropertyAttribute
     {
         public readonly float min;
         public readonly float max;
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    public sealed class MinAttribute : PropertyAttribute
+    public sealed partial class MinAttribute : PropertyAttribute
     {
         public readonly float min;
         public MinAttribute(float min) { this.min = min; }
     }
 
-    public sealed class SpaceAttribute : PropertyAttribute
+    public sealed partial class SpaceAttribute : PropertyAttribute
     {
         public readonly float height;
         public SpaceAttribute() { height = 8f; }
         public SpaceAttribute(float height) { this.height = height; }
     }
 
-    public sealed class TextAreaAttribute : PropertyAttribute
+    public sealed partial class TextAreaAttribute : PropertyAttribute
     {
         public TextAreaAttribute() { }
         public TextAreaAttribute(int minLines, int maxLines) { }
     }
 
-    public sealed class MultilineAttribute : PropertyAttribute
+    public sealed partial class MultilineAttribute : PropertyAttribute
     {
         public MultilineAttribute() { }
         public MultilineAttribute(int lines) { }
     }
 
-    public sealed class ColorUsageAttribute : PropertyAttribute
+    public sealed partial class ColorUsageAttribute : PropertyAttribute
     {
         public ColorUsageAttribute(bool showAlpha) { }
         public ColorUsageAttribute(bool showAlpha, bool hdr) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
+    public sealed partial class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
+    public sealed partial class RequireComponent : Attribute
     {
         public Type m_Type0;
         public Type m_Type1;
@@ -221,14 +222,14 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
+    public sealed partial class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) { }
         public AddComponentMenu(string menuName, int order) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
+    public sealed partial class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
@@ -236,31 +237,31 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
+    public sealed partial class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteAlways : Attribute { }
+    public sealed partial class ExecuteAlways : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
+    public sealed partial class DisallowMultipleComponent : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class SelectionBaseAttribute : Attribute { }
+    public sealed partial class SelectionBaseAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute
+    public sealed partial class ContextMenu : Attribute
     {
         public ContextMenu(string itemName) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class ContextMenuItemAttribute : PropertyAttribute
+    public sealed partial class ContextMenuItemAttribute : PropertyAttribute
     {
         public ContextMenuItemAttribute(string name, string function) { }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+    public sealed partial class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeOnLoadMethodAttribute() { }
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
@@ -276,7 +277,7 @@ namespace UnityEngine
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
+    public sealed partial class FormerlySerializedAsAttribute : Attribute
     {
         public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
         public string oldName { get; private set; }

@@ -16,7 +16,7 @@ namespace UnityEngine
         Nothing = 4
     }
 
-    public class Camera : Behaviour
+    public partial class Camera : Behaviour
     {
         public static Camera main
         {
@@ -40,12 +40,22 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
+        private float m_aspect = -1f;
+
+        public float aspect
+        {
+            get { return m_aspect > 0f ? m_aspect : pixelRect.width / Mathf.Max(1f, pixelRect.height); }
+            set { m_aspect = value; }
+        }
         public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
+        public Rect pixelRect
+        {
+            get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
+            set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
+        }
         public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
         public RenderTexture targetTexture { get; set; }
@@ -89,7 +99,7 @@ namespace UnityEngine
         public void Render() { }
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         private Material[] m_materials = new Material[0];
         private MaterialPropertyBlock m_block;
@@ -149,9 +159,9 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
+    public partial class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
+    public partial class SkinnedMeshRenderer : Renderer
     {
         private readonly Dictionary<int, float> m_weights = new Dictionary<int, float>();
 
@@ -162,7 +172,7 @@ namespace UnityEngine
         public float GetBlendShapeWeight(int index) { float v; return m_weights.TryGetValue(index, out v) ? v : 0f; }
     }
 
-    public class SpriteRenderer : Renderer
+    public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
@@ -170,13 +180,13 @@ namespace UnityEngine
         public bool flipY { get; set; }
     }
 
-    public class MeshFilter : Component
+    public partial class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
         public Mesh sharedMesh { get; set; }
     }
 
-    public class TrailRenderer : Renderer
+    public partial class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
         public float startWidth { get; set; } = 1f;
@@ -188,7 +198,7 @@ namespace UnityEngine
         public void Clear() { }
     }
 
-    public class LineRenderer : Renderer
+    public partial class LineRenderer : Renderer
     {
         private Vector3[] m_positions = new Vector3[0];
 
@@ -209,15 +219,15 @@ namespace UnityEngine
         public void SetPositions(Vector3[] positions) { m_positions = (Vector3[])positions.Clone(); }
     }
 
-    public class Light : Behaviour
+    public partial class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
     }
 
-    public sealed class ParticleSystem : Component
+    public sealed partial class ParticleSystem : Component
     {
-        public struct MainModule
+        public partial struct MainModule
         {
             internal ParticleSystem m_system;
 
@@ -233,7 +243,7 @@ namespace UnityEngine
             public float simulationSpeed { get { return m_system.m_speed; } set { m_system.m_speed = value; } }
         }
 
-        public struct EmissionModule
+        public partial struct EmissionModule
         {
             internal ParticleSystem m_system;
 
@@ -242,7 +252,7 @@ namespace UnityEngine
         }
 
         [Serializable]
-        public struct MinMaxGradient
+        public partial struct MinMaxGradient
         {
             public Color color;
             public Color colorMin;
@@ -255,7 +265,7 @@ namespace UnityEngine
         }
 
         [Serializable]
-        public struct MinMaxCurve
+        public partial struct MinMaxCurve
         {
             public float constant;
             public float constantMin;
@@ -294,14 +304,14 @@ namespace UnityEngine
         public bool IsAlive() { return isPlaying; }
     }
 
-    public sealed class AnimationClip : Object
+    public sealed partial class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
     }
 
-    public sealed class AnimationState
+    public sealed partial class AnimationState
     {
         public string name { get; internal set; }
         public AnimationClip clip { get; internal set; }
@@ -321,7 +331,7 @@ namespace UnityEngine
     }
 
     /// <summary>Legacy animation: records what was played; a clip is "playing" for its length in real time.</summary>
-    public sealed class Animation : Behaviour, IEnumerable
+    public sealed partial class Animation : Behaviour, IEnumerable
     {
         private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
         private float m_playStarted = -1f;
@@ -389,7 +399,7 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return m_states.Values.GetEnumerator(); }
     }
 
-    public struct AnimatorStateInfo
+    public partial struct AnimatorStateInfo
     {
         internal string m_name;
         internal float m_normalizedTime;
@@ -411,10 +421,10 @@ namespace UnityEngine
         CullCompletely
     }
 
-    public class RuntimeAnimatorController : Object { }
+    public partial class RuntimeAnimatorController : Object { }
 
     /// <summary>Records its parameters, triggers and the states played.</summary>
-    public class Animator : Behaviour
+    public partial class Animator : Behaviour
     {
         private readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
         private readonly List<string> m_triggers = new List<string>();
@@ -468,14 +478,14 @@ namespace UnityEngine
         public bool HasState(int layerIndex, int stateID) { return true; }
     }
 
-    public class StateMachineBehaviour : ScriptableObject
+    public partial class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public sealed class AudioClip : Object
+    public sealed partial class AudioClip : Object
     {
         public float length { get; set; } = 1f;
         public int samples { get { return (int)(length * frequency); } }
@@ -483,14 +493,14 @@ namespace UnityEngine
         public int channels { get { return 2; } }
     }
 
-    public sealed class AudioListener : Behaviour
+    public sealed partial class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
     }
 
     /// <summary>No sound output: Play sets isPlaying, which stays true for the clip's length unless it loops.</summary>
-    public sealed class AudioSource : Behaviour
+    public sealed partial class AudioSource : Behaviour
     {
         private float m_startedAt = -1f;
         private bool m_playing;
@@ -522,7 +532,7 @@ namespace UnityEngine
             }
         }
 
-        public void Play() { m_playing = true; m_startedAt = Time.time; }
+        public void Play() { m_playing = clip != null; m_startedAt = Time.time; }
         public void Play(ulong delay) { Play(); }
         public void PlayDelayed(float delay) { Play(); }
         public void Stop() { m_playing = false; }
@@ -534,27 +544,27 @@ namespace UnityEngine
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 
-    public class Collider : Component
+    public partial class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
     }
 
-    public class BoxCollider : Collider
+    public partial class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
     }
 
-    public class Collider2D : Behaviour { }
+    public partial class Collider2D : Behaviour { }
 
-    public class Rigidbody : Component
+    public partial class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
     }
 
-    public struct RaycastHit
+    public partial struct RaycastHit
     {
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
@@ -562,7 +572,7 @@ namespace UnityEngine
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
-    public struct RaycastHit2D
+    public partial struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
@@ -571,7 +581,7 @@ namespace UnityEngine
     }
 
     /// <summary>No physics scene: casts hit nothing.</summary>
-    public static class Physics
+    public static partial class Physics
     {
         public const int DefaultRaycastLayers = -5;
 
@@ -585,7 +595,7 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
     }
 
-    public static class Physics2D
+    public static partial class Physics2D
     {
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return new RaycastHit2D(); }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return new RaycastHit2D(); }
@@ -593,7 +603,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct LayerMask
+    public partial struct LayerMask
     {
         [SerializeField] private int m_Mask;
 
@@ -607,7 +617,7 @@ namespace UnityEngine
         public static int GetMask(params string[] layerNames) { return -1; }
     }
 
-    public static class Gizmos
+    public static partial class Gizmos
     {
         public static Color color { get; set; }
         public static Matrix4x4 matrix { get; set; }
@@ -619,12 +629,12 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
-    public struct Matrix4x4
+    public partial struct Matrix4x4
     {
         public static Matrix4x4 identity { get { return new Matrix4x4(); } }
     }
 
-    public static class QualitySettings
+    public static partial class QualitySettings
     {
         private static readonly string[] s_names = { "Low", "Medium", "High" };
 
@@ -652,7 +662,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixer : Object
+    public partial class AudioMixer : Object
     {
         private readonly Dictionary<string, float> m_values = new Dictionary<string, float>();
 
@@ -662,12 +672,12 @@ namespace UnityEngine.Audio
         public AudioMixerSnapshot FindSnapshot(string name) { return new AudioMixerSnapshot { name = name }; }
     }
 
-    public class AudioMixerGroup : Object
+    public partial class AudioMixerGroup : Object
     {
         public AudioMixer audioMixer { get; set; }
     }
 
-    public class AudioMixerSnapshot : Object
+    public partial class AudioMixerSnapshot : Object
     {
         public void TransitionTo(float timeToReach) { }
     }

@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public static class EngineLoop
+    public static partial class EngineLoop
     {
         private sealed class State
         {
@@ -396,7 +396,7 @@ namespace UnityEngine
         #endregion
     }
 
-    public static class Time
+    public static partial class Time
     {
         private static readonly Stopwatch s_clock = Stopwatch.StartNew();
         private static double s_lastFrame;
@@ -428,11 +428,11 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
+    public partial class YieldInstruction
     {
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed partial class Coroutine : YieldInstruction
     {
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal MonoBehaviour Owner;
@@ -444,22 +444,22 @@ namespace UnityEngine
         internal bool Done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed partial class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_Seconds;
 
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed partial class WaitForEndOfFrame : YieldInstruction
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
+    public sealed partial class WaitForFixedUpdate : YieldInstruction
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract partial class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
 
@@ -470,7 +470,7 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    public sealed partial class WaitForSecondsRealtime : CustomYieldInstruction
     {
         private readonly float m_until;
 
@@ -479,7 +479,7 @@ namespace UnityEngine
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
+    public sealed partial class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> m_predicate;
 
@@ -488,7 +488,7 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
+    public sealed partial class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> m_predicate;
 
@@ -497,7 +497,7 @@ namespace UnityEngine
         public override bool keepWaiting { get { return m_predicate(); } }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public partial class AsyncOperation : YieldInstruction
     {
         private bool m_isDone;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour
+    public abstract partial class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
@@ -26,7 +26,7 @@ namespace UnityEngine.EventSystems
         public bool IsDestroyed() { return this == null; }
     }
 
-    public class BaseEventData
+    public partial class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
 
@@ -38,7 +38,7 @@ namespace UnityEngine.EventSystems
         public void Reset() { used = false; }
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public enum InputButton
         {
@@ -88,7 +88,7 @@ namespace UnityEngine.EventSystems
         public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
     }
 
-    public class AxisEventData : BaseEventData
+    public partial class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -105,7 +105,7 @@ namespace UnityEngine.EventSystems
         None
     }
 
-    public struct RaycastResult
+    public partial struct RaycastResult
     {
         public GameObject gameObject;
         public BaseRaycaster module;
@@ -142,7 +142,7 @@ namespace UnityEngine.EventSystems
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
     public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
-    public static class ExecuteEvents
+    public static partial class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
@@ -205,7 +205,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class BaseRaycaster : UIBehaviour
+    public abstract partial class BaseRaycaster : UIBehaviour
     {
         internal static readonly List<BaseRaycaster> s_raycasters = new List<BaseRaycaster>();
 
@@ -228,17 +228,17 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class BaseInputModule : UIBehaviour
+    public abstract partial class BaseInputModule : UIBehaviour
     {
         public abstract void Process();
     }
 
-    public class StandaloneInputModule : BaseInputModule
+    public partial class StandaloneInputModule : BaseInputModule
     {
         public override void Process() { }
     }
 
-    public class EventSystem : UIBehaviour
+    public partial class EventSystem : UIBehaviour
     {
         private GameObject m_selected;
 

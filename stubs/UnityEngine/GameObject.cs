@@ -13,7 +13,7 @@ namespace UnityEngine
         DontRequireReceiver
     }
 
-    public sealed class GameObject : Object
+    public sealed partial class GameObject : Object
     {
         private readonly List<Component> m_components = new List<Component>();
         private bool m_activeSelf = true;

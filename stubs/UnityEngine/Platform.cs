@@ -17,7 +17,7 @@ namespace UnityEngine
         Exception
     }
 
-    public static class Debug
+    public static partial class Debug
     {
         public static bool isDebugBuild { get { return true; } }
 
@@ -78,7 +78,7 @@ namespace UnityEngine
         Hungarian = Hugarian
     }
 
-    public static class Application
+    public static partial class Application
     {
         private static string s_persistentDataPath;
 
@@ -145,7 +145,7 @@ namespace UnityEngine
         }
     }
 
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         private static Dictionary<string, object> s_values;
 
@@ -236,7 +236,7 @@ namespace UnityEngine
         Landscape = LandscapeLeft
     }
 
-    public struct Resolution
+    public partial struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
@@ -244,7 +244,7 @@ namespace UnityEngine
     }
 
     /// <summary>A phone held in portrait; the Player may set another size (a tall phone, a tablet).</summary>
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
@@ -267,7 +267,7 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout
+    public static partial class SleepTimeout
     {
         public const int NeverSleep = -1;
         public const int SystemSetting = -2;
@@ -282,7 +282,7 @@ namespace UnityEngine
         Canceled
     }
 
-    public struct Touch
+    public partial struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
@@ -313,7 +313,7 @@ namespace UnityEngine
     }
 
     /// <summary>Input as fed by the Player or a test: the touches and mouse of the current frame, and the keys pressed in it.</summary>
-    public static class Input
+    public static partial class Input
     {
         private static Touch[] s_touches = new Touch[0];
         private static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
@@ -357,7 +357,7 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { return 0f; }
     }
 
-    public static class SystemInfo
+    public static partial class SystemInfo
     {
         public static string deviceUniqueIdentifier { get; set; } = "player-device-0001";
         public static string deviceModel { get { return "Player"; } }

@@ -13,7 +13,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public static class Resources
+    public static partial class Resources
     {
         private static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
         private static string s_root;
@@ -143,12 +143,12 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 
-    public class ResourceRequest : AsyncOperation
+    public partial class ResourceRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
     }
 
-    public class TextAsset : Object
+    public partial class TextAsset : Object
     {
         private readonly byte[] m_bytes;
 
@@ -166,7 +166,7 @@ namespace UnityEngine
     }
 
     /// <summary>JsonUtility's rules: public and [SerializeField] fields, [Serializable] nested types, arrays and lists.</summary>
-    public static class JsonUtility
+    public static partial class JsonUtility
     {
         public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
 

@@ -19,7 +19,7 @@ namespace UnityEngine.SceneManagement
         public bool IsLoaded;
     }
 
-    public struct Scene
+    public partial struct Scene
     {
         internal SceneData m_data;
 
@@ -51,7 +51,7 @@ namespace UnityEngine.SceneManagement
         public override string ToString() { return name; }
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         private static readonly List<SceneData> s_scenes = new List<SceneData>();
         private static SceneData s_active;

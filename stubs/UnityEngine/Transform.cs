@@ -13,7 +13,7 @@ namespace UnityEngine
         Self
     }
 
-    public class Transform : Component, IEnumerable
+    public partial class Transform : Component, IEnumerable
     {
         [NonSerialized] private Transform m_parent;
         [NonSerialized] private List<Transform> m_children = new List<Transform>();
@@ -264,7 +264,7 @@ namespace UnityEngine
         #endregion
     }
 
-    public sealed class RectTransform : Transform
+    public sealed partial class RectTransform : Transform
     {
         public enum Axis
         {
@@ -437,7 +437,7 @@ namespace UnityEngine
     }
 
     /// <summary>Marks which RectTransform values a layout drives; only the editor reads it.</summary>
-    public struct DrivenRectTransformTracker
+    public partial struct DrivenRectTransformTracker
     {
         public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties) { }
 

@@ -1235,7 +1235,7 @@ public class MatchFlowManager : MonoBehaviour
 
 	public bool IsUserAllowedToOpenAthleteDetailsPopup()
 	{
-		if( !CF.PlaySelectionSubManager.Instance.IsAtRest() )
+		if( !PlaySelectionSubManager.Instance.IsAtRest() )
 			return false;
 
 		if( CurrentMatchState==MatchState.ChoosePlay || CurrentMatchState == MatchState.ChooseConversionPlay )
@@ -1401,15 +1401,15 @@ public class MatchFlowManager : MonoBehaviour
 		switch( layoutIndex )
 		{
 			case 0:
-			return hasPossession ? AthletePosition.LEFT_RUNNING_BACK : AthletePosition.QUARTERBACK;
+			return hasPossession ? AthletePosition.QB : AthletePosition.MLB;
 			case 1:
-			return hasPossession ? AthletePosition.FULLBACK : AthletePosition.BALL_BOY;
+			return hasPossession ? AthletePosition.RB : AthletePosition.OLB;
 			case 2:
-			return hasPossession ? AthletePosition.PUNTER : AthletePosition.HOLDER;
+			return hasPossession ? AthletePosition.WR : AthletePosition.CB;
 			case 3:
-			return hasPossession ? AthletePosition.KICKER : AthletePosition.TIGHT_END;
+			return hasPossession ? AthletePosition.TE : AthletePosition.S;
 			default:
-			return hasPossession ? AthletePosition.RIGHT_RUNNING_BACK : AthletePosition.WIDE_RECEIVER;
+			return hasPossession ? AthletePosition.C : AthletePosition.DT;
 		}
 	}
 	
@@ -1746,7 +1746,7 @@ public class MatchFlowManager : MonoBehaviour
 
 		if( !CFUtilities.IsSpecialTeamsPlay( SelectionManager.MostRecentPlayResolution.PlayStyle ) )
 		{
-			MatchSkillManager.Instance.CheckAndActivatePostPlaySkills( AthleteSkillConditionCheck.DiceRolled );
+			MatchSkillManager.Instance.CheckAndActivatePostPlaySkills( AthleteSkillConditionCheck.DiceRolled, 0 );
 			MatchSkillManager.Instance.CheckAndActivatePostPlaySkills( AthleteSkillConditionCheck.PlayResolved, SelectionManager.MostRecentPlayResolution.NumPointsScored );
 		}
 		
@@ -1928,8 +1928,8 @@ public class MatchFlowManager : MonoBehaviour
 	public void DrumLineAuto( bool isPositive, bool allowHorns )
 	{
 		if( isPositive )
-			MatchSoundManager.Instance.QueueDrumLine( allowHorns ? MatchSoundManager.DrumLine.PositiveHorns : MatchSoundManager.DrumLine.PositiveStandard );
+			MatchSoundManager.Instance.QueueDrumLine( allowHorns ? MatchSoundManager.DrumLine.PositiveHorns : MatchSoundManager.DrumLine.PositiveDrums );
 		else
-			MatchSoundManager.Instance.QueueDrumLine( allowHorns ? MatchSoundManager.DrumLine.NegativeHorns : MatchSoundManager.DrumLine.NegativeStandard );
+			MatchSoundManager.Instance.QueueDrumLine( allowHorns ? MatchSoundManager.DrumLine.NegativeHorns : MatchSoundManager.DrumLine.NegativeDrums );
 	}
 }

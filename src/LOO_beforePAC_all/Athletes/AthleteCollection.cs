@@ -253,14 +253,14 @@ public class AthleteCollection
         }
     }
     
-    public int CountAthletesOfPosition(AthletePosition position, bool newOnly = false)
+    public int CountAthletesOfPosition(AthletePosition position, bool fitnessFilter = false)
     {
         int count = 0;
         for (int i = 0; i < m_athletes.Count; i++)
         {
             if(m_athletes[i].Definition.Position == position)
             {
-                if(newOnly && m_athletes[i].SeenOnAthleteSelection)
+                if(fitnessFilter && m_athletes[i].SeenOnAthleteSelection)
                 {
                     continue;
                 }

@@ -266,12 +266,12 @@ public class UiPlaySelectionManager : ScrollRectContentPopulator {
 		AthleteStyle bStyle = b.Definition.Category;
 		
 		AthleteTeam team = AppManager.User.Team;
-		aRating += team.GetAthlete (a.Definition.OffensiveAthlete1).GetStatForLevel (aStyle);
-		aRating += team.GetAthlete (a.Definition.OffensiveAthlete2).GetStatForLevel (aStyle);
-		aRating += team.GetAthlete (a.Definition.OffensiveAthlete3).GetStatForLevel (aStyle);
-		bRating += team.GetAthlete (b.Definition.OffensiveAthlete1).GetStatForLevel (bStyle);
-		bRating += team.GetAthlete (b.Definition.OffensiveAthlete2).GetStatForLevel (bStyle);
-		bRating += team.GetAthlete (b.Definition.OffensiveAthlete3).GetStatForLevel (bStyle);
+		aRating += team.GetAthlete (a.Definition.OffensiveAthlete1).GetStat (aStyle);
+		aRating += team.GetAthlete (a.Definition.OffensiveAthlete2).GetStat (aStyle);
+		aRating += team.GetAthlete (a.Definition.OffensiveAthlete3).GetStat (aStyle);
+		bRating += team.GetAthlete (b.Definition.OffensiveAthlete1).GetStat (bStyle);
+		bRating += team.GetAthlete (b.Definition.OffensiveAthlete2).GetStat (bStyle);
+		bRating += team.GetAthlete (b.Definition.OffensiveAthlete3).GetStat (bStyle);
 		
 		int diff = (bRating - aRating);
 		if(diff == 0) {

@@ -48,6 +48,12 @@ namespace MelriLor.Store
 			}
 		}
 		public List<StoreProduct> Products = new List<StoreProduct>();
+
+		/// <summary>
+		/// The sales that the latest catalogue runs: each sells its products' purchasing of the sale's name
+		/// until it expires.
+		/// </summary>
+		public List<SaleInformation> Sales = new List<SaleInformation>();
 		public bool VerifyPurchases = true;
 
 		public event System.Action CatalogueUpdated;
@@ -67,7 +73,7 @@ namespace MelriLor.Store
 
 		public void Start()
 		{
-			MelriLor.Core.Application.ApplicationPaused += OnApplicationPaused;
+			Application.ApplicationPaused += OnApplicationPaused;
 			MelriLor.Core.NetworkState.NetworkStateChanged += OnNetworkStateChanged;
 
 			this.LoadCatalogue();
@@ -358,6 +364,19 @@ namespace MelriLor.Store
                 }
             }
             
+            List<SaleInformation> sales = new List<SaleInformation>();
+            object salesObj;
+            if (catalogueDefinition.TryGetValue("sales", out salesObj) && salesObj is List<object>)
+            {
+                foreach (object saleObj in (List<object>)salesObj)
+                {
+                    SaleInformation sale = LoadSale(saleObj as IDictionary<string, object>);
+                    if (sale != null)
+                        sales.Add(sale);
+                }
+            }
+            this.Sales = sales;
+
             KeyValueStorage.Flush();
             
             this.State = CatalogueState.Latest;
@@ -369,6 +388,43 @@ namespace MelriLor.Store
 				this.CatalogueUpdated();
 				
 			return true;
+		}
+
+		/// <summary>
+		/// Reads a sale: {"name", "priority", "expires" (seconds since 1970), "products": [identifiers],
+		/// "payload": {"name", "data"}, "data"}. Null when it has no name.
+		/// </summary>
+		private static SaleInformation LoadSale(IDictionary<string, object> saleDef)
+		{
+			SaleInformation sale = new SaleInformation();
+			if (!MelriLor.FenbeLio.Helpers.TryGetTypedValue(saleDef, "name", out sale.Name) || string.IsNullOrEmpty(sale.Name))
+				return null;
+
+			long expires;
+			MelriLor.FenbeLio.Helpers.TryGetNumericValue(saleDef, "priority", 0L, out sale.Priority);
+			MelriLor.FenbeLio.Helpers.TryGetNumericValue(saleDef, "expires", 0L, out expires);
+			sale.Expires = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc).AddSeconds(expires);
+
+			List<object> products;
+			if (MelriLor.FenbeLio.Helpers.TryGetTypedValue(saleDef, "products", out products))
+			{
+				foreach (object product in products)
+				{
+					if (product is string)
+						sale.ProductsIdentifiers.Add((string)product);
+				}
+			}
+
+			IDictionary<string, object> payload;
+			if (MelriLor.FenbeLio.Helpers.TryGetTypedValue(saleDef, "payload", out payload))
+			{
+				sale.Payload = new PayloadDescription();
+				MelriLor.FenbeLio.Helpers.TryGetTypedValue(payload, "name", out sale.Payload.Name);
+				MelriLor.FenbeLio.Helpers.TryGetTypedValue(payload, "data", out sale.Payload.Data);
+			}
+
+			MelriLor.FenbeLio.Helpers.TryGetTypedValue(saleDef, "data", out sale.Data);
+			return sale;
 		}
 
 		private void LoadCatalogue()

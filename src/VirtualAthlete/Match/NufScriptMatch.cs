@@ -16,7 +16,7 @@ public class NufScriptMatch : MonoBehaviour
         AtLeastOneSkillAffectingUserOffense = 6,
     }
 
-    public NUFSteps MyNufStep;
+    public NufStep MyNufStep;
     private NufStepMatch[] m_myNufSteps;
 
     private int m_currentNufStepIndex;

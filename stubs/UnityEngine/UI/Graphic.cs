@@ -26,7 +26,7 @@ namespace UnityEngine.UI
         bool IsDestroyed();
     }
 
-    public static class CanvasUpdateRegistry
+    public static partial class CanvasUpdateRegistry
     {
         private static readonly List<ICanvasElement> s_graphics = new List<ICanvasElement>();
         private static readonly List<ICanvasElement> s_layouts = new List<ICanvasElement>();
@@ -73,7 +73,7 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public struct UIVertex
+    public partial struct UIVertex
     {
         public Vector3 position;
         public Vector3 normal;
@@ -95,7 +95,7 @@ namespace UnityEngine.UI
         };
     }
 
-    public class VertexHelper : IDisposable
+    public partial class VertexHelper : IDisposable
     {
         private readonly List<UIVertex> m_verts = new List<UIVertex>();
         private readonly List<int> m_indices = new List<int>();
@@ -213,7 +213,7 @@ namespace UnityEngine.UI
     }
 
     [ExecuteInEditMode]
-    public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
+    public abstract partial class BaseMeshEffect : UIBehaviour, IMeshModifier
     {
         [NonSerialized] private Graphic m_Graphic;
 
@@ -258,7 +258,7 @@ namespace UnityEngine.UI
 
     [RequireComponent(typeof(RectTransform))]
     [RequireComponent(typeof(CanvasRenderer))]
-    public abstract class Graphic : UIBehaviour, ICanvasElement
+    public abstract partial class Graphic : UIBehaviour, ICanvasElement
     {
         private static Material s_defaultUI;
         private static readonly VertexHelper s_VertexHelper = new VertexHelper();
@@ -528,13 +528,13 @@ namespace UnityEngine.UI
         Transform ICanvasElement.transform { get { return transform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic, IMaterialModifier
+    public abstract partial class MaskableGraphic : Graphic, IMaterialModifier
     {
         [NonSerialized] protected int m_StencilValue;
         [SerializeField] private bool m_Maskable = true;
 
         [Serializable]
-        public class CullStateChangedEvent : Events.UnityEvent<bool> { }
+        public partial class CullStateChangedEvent : Events.UnityEvent<bool> { }
 
         public CullStateChangedEvent onCullStateChanged = new CullStateChangedEvent();
 

@@ -35,7 +35,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
+    public partial class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
     {
         [SerializeField] private bool m_IgnoreLayout;
         [SerializeField] private float m_MinWidth = -1f;
@@ -64,7 +64,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public static class LayoutUtility
+    public static partial class LayoutUtility
     {
         public static float GetMinWidth(RectTransform rect) { return GetLayoutProperty(rect, e => e.minWidth, 0f); }
         public static float GetPreferredWidth(RectTransform rect)
@@ -104,7 +104,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class LayoutRebuilder : ICanvasElement
+    public partial class LayoutRebuilder : ICanvasElement
     {
         private readonly RectTransform m_ToRebuild;
 

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Image : MaskableGraphic, ILayoutElement
+    public partial class Image : MaskableGraphic, ILayoutElement
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
@@ -106,7 +106,7 @@ namespace UnityEngine.UI
         public virtual int layoutPriority { get { return 0; } }
     }
 
-    public class RawImage : MaskableGraphic
+    public partial class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
         [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
@@ -153,7 +153,7 @@ namespace UnityEngine.UI
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
 
-    public class Text : MaskableGraphic, ILayoutElement
+    public partial class Text : MaskableGraphic, ILayoutElement
     {
         [SerializeField] private Font m_Font;
         [TextArea(3, 10)] [SerializeField] protected string m_Text = string.Empty;
@@ -225,7 +225,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Mask : UIBehaviour, IMaterialModifier
+    public partial class Mask : UIBehaviour, IMaterialModifier
     {
         [SerializeField] private bool m_ShowMaskGraphic = true;
 
@@ -237,12 +237,12 @@ namespace UnityEngine.UI
         public virtual bool MaskEnabled() { return IsActive() && graphic != null; }
     }
 
-    public class RectMask2D : UIBehaviour
+    public partial class RectMask2D : UIBehaviour
     {
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
-    public class Shadow : BaseMeshEffect
+    public partial class Shadow : BaseMeshEffect
     {
         [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
         [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
@@ -253,10 +253,10 @@ namespace UnityEngine.UI
         public override void ModifyMesh(VertexHelper vh) { }
     }
 
-    public class Outline : Shadow { }
+    public partial class Outline : Shadow { }
 
     [Serializable]
-    public struct ColorBlock
+    public partial struct ColorBlock
     {
         public Color normalColor;
         public Color highlightedColor;
@@ -285,7 +285,7 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public struct SpriteState
+    public partial struct SpriteState
     {
         public Sprite highlightedSprite;
         public Sprite pressedSprite;
@@ -294,7 +294,7 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public struct Navigation
+    public partial struct Navigation
     {
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
@@ -304,7 +304,7 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public class AnimationTriggers
+    public partial class AnimationTriggers
     {
         public string normalTrigger = "Normal";
         public string highlightedTrigger = "Highlighted";
@@ -313,7 +313,7 @@ namespace UnityEngine.UI
         public string disabledTrigger = "Disabled";
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
@@ -412,10 +412,10 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable]
-        public class ButtonClickedEvent : UnityEvent { }
+        public partial class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
@@ -436,12 +436,12 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public enum ToggleTransition { None, Fade }
 
         [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
+        public partial class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private ToggleGroup m_Group;
         [SerializeField] private bool m_IsOn;
@@ -520,7 +520,7 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
     }
 
-    public class ToggleGroup : UIBehaviour
+    public partial class ToggleGroup : UIBehaviour
     {
         [SerializeField] private bool m_AllowSwitchOff;
 
@@ -566,12 +566,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public partial class Slider : Selectable
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 
         [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
+        public partial class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] private RectTransform m_FillRect;
         [SerializeField] private RectTransform m_HandleRect;
@@ -620,10 +620,10 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
+    public partial class Scrollbar : Selectable
     {
         [Serializable]
-        public class ScrollEvent : UnityEvent<float> { }
+        public partial class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] private float m_Value;
         [SerializeField] private float m_Size = 0.2f;
@@ -645,7 +645,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable, ISubmitHandler
+    public partial class InputField : Selectable, ISubmitHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public enum InputType { Standard, AutoCorrect, Password }
@@ -655,10 +655,10 @@ namespace UnityEngine.UI
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
         [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
+        public partial class SubmitEvent : UnityEvent<string> { }
 
         [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
+        public partial class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
@@ -745,10 +745,10 @@ namespace UnityEngine.UI
         EmailAddress
     }
 
-    public class Dropdown : Selectable, IPointerClickHandler
+    public partial class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
-        public class OptionData
+        public partial class OptionData
         {
             [SerializeField] private string m_Text;
             [SerializeField] private Sprite m_Image;
@@ -763,7 +763,7 @@ namespace UnityEngine.UI
         }
 
         [Serializable]
-        public class OptionDataList
+        public partial class OptionDataList
         {
             [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
 
@@ -771,7 +771,7 @@ namespace UnityEngine.UI
         }
 
         [Serializable]
-        public class DropdownEvent : UnityEvent<int> { }
+        public partial class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] private RectTransform m_Template;
         [SerializeField] private Text m_CaptionText;
@@ -842,13 +842,13 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
         public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
 
         [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public partial class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private bool m_Horizontal = true;
@@ -949,7 +949,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(Canvas))]
-    public class CanvasScaler : UIBehaviour
+    public partial class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
@@ -970,7 +970,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(Canvas))]
-    public class GraphicRaycaster : BaseRaycaster
+    public partial class GraphicRaycaster : BaseRaycaster
     {
         public enum BlockingObjects { None, TwoD, ThreeD, All }
 

@@ -33,7 +33,7 @@ public class AudioManager : MonoBehaviour
 		return t * MaxDB;
 	}
 
-	public void PlayMusic(string name, bool fade)
+	public void PlayMusic(string name, bool fade = false)
 	{
 		// Valid music track, use the main music source
 		if (MusicSource.clip != null && MusicSource.clip.name == name)

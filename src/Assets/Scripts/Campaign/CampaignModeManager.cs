@@ -340,7 +340,7 @@ public class CampaignModeManager
         }
         else
         {
-            opponent = AppManager.DatabaseManager.DailyBracketTeamDatabase.GenerateOpponent();
+            opponent = AppManager.DatabaseManager.DailyBracketTeamDatabase.GenerateOpponent(Random.Range(0, AppManager.DatabaseManager.DailyBracketTeamDatabase.Count), levelIdx);
         }
         
         m_oponentsPerLevel.Add(levelIdx, opponent);

@@ -153,11 +153,11 @@ public class UiDreamCompletePopupManager : MonoBehaviour, IAndroidBackButtonList
 
         if (AppManager.CurrentMatchMeta.IsFriendlyOpponent)
         {
-            AppManager.TransitionManager.ChangeToScreen("AllianceOverview", resetNavBar: false, saveState: false);
+            AppManager.TransitionManager.ChangeToScreen("AllianceOverview", false, false);
         }
         else
         {
-            AppManager.TransitionManager.ChangeToScreen("PlayHUB", resetNavBar: false, saveState: false);
+            AppManager.TransitionManager.ChangeToScreen("PlayHUB", false, false);
         }
         
     }

@@ -26,4 +26,9 @@ public class DailyBracketConferenceDefinition : DatabaseDefinition
             return m_teamIds;
         }
     }
+
+    public override void DeserialiseFromDictionary(System.Collections.Generic.IDictionary<string, object> dict)
+    {
+        throw new System.NotSupportedException();
+    }
 }

@@ -44,4 +44,9 @@ public class DailyBracketSchoolDefinition : DatabaseDefinition
             return m_logo;
         }
     }
+
+    public override void DeserialiseFromDictionary(System.Collections.Generic.IDictionary<string, object> dict)
+    {
+        throw new System.NotSupportedException();
+    }
 }

@@ -47,7 +47,7 @@ public class UiCampaignMatchPopulator : UiCampaignBaseMatchPopulator
                         m_matchInProgressPopulator = (pools.GetPool(CampaignPoolProvider.PoolType.MatchFinished) as MatchFinishedPool).GetUIPrefabInstance(this.transform);
                     }
 
-                    m_matchInProgressPopulator.Populate(m_trophies);
+                    m_matchInProgressPopulator.PopulateTrophies(CampaignSeasonDefinition.GetTrophiesForCount(m_trophies));
                     m_matchInProgressPopulator.gameObject.SetActive(true);
 
                 }

@@ -249,7 +249,7 @@ public class UiInboxMessagePopulator : UiPopulator
         }
         
         // Button visibility
-        ClaimButton.SetActive(message.Message != null && (message.Message.RecipientType != CFMessageRecipientType.Auto || message.Message.Type == CatalogType.RewardGacha || message.Message.Type == CatalogType.ProductEventGacha));
+        ClaimButton.SetActive(message.Message != null && (message.Message.RecipientType != Message.MessageRecipientType.App || message.Message.Type == (int)CFInboxMessageType.RewardGacha || message.Message.Type == (int)CFInboxMessageType.ProductEventGacha));
     }
 
 }

@@ -66,7 +66,7 @@ public class FacebookManager : MonoBehaviour
 			m_darkenator = CFUtilities.GetServerRequestDarkenator();
 			if (m_darkenator != null)
 			{
-				m_darkenator.Initialise(darkenBackground: true, showSpinner: true, disableInput: true);
+				m_darkenator.Initialise(darkinate: true, showSpinner: true, blockInput: true);
 				m_darkenator.Show();
 			}
 
@@ -81,7 +81,7 @@ public class FacebookManager : MonoBehaviour
 			m_darkenator = CFUtilities.GetServerRequestDarkenator();
 			if (m_darkenator != null)
 			{
-				m_darkenator.Initialise(darkenBackground: true, showSpinner: true, disableInput: true);
+				m_darkenator.Initialise(darkinate: true, showSpinner: true, blockInput: true);
 				m_darkenator.Show();
 			}
 

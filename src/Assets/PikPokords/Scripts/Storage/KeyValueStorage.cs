@@ -601,7 +601,7 @@ namespace MelriLor.Core.Storage
 		{
 			if (m_storage != null && m_journal != null)
 			{
-				m_journal.AddCommand(Command.List.Add, Key);
+				m_journal.AddCommand(Command.List.Clear, Key);
 			}
 			m_collection.Clear();
 		}

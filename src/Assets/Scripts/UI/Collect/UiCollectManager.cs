@@ -85,7 +85,7 @@ public class UiCollectManager : MonoBehaviour
 
     public void CloseOnClick()
     {
-        AppManager.TransitionManager.ChangeToScreen(NextScene, shouldUseLoadScreen: false, shouldUseDarkLoadScreen: false);
+        AppManager.TransitionManager.ChangeToScreen(NextScene, false, false);
     }
 
     #endregion

@@ -97,7 +97,7 @@ public class UiConflictPopup : MonoBehaviour
     {
         if (reset)
         {
-            AppManager.TransitionManager.ChangeToScreen("AppReload", shouldUseLoadScreen: false, shouldUseDarkLoadScreen: false);
+            AppManager.TransitionManager.ChangeToScreen("AppReload");
         }
         else
         {

@@ -22,7 +22,7 @@ public class UiInboxManager : MonoBehaviour
     {
         if (m_initialised)
         {
-            CFInboxManager.OnMessageClaimed -= OnMessageClaimed;
+            InboxManager.OnMessageClaimed -= OnMessageClaimed;
         }
     }
 
@@ -35,7 +35,7 @@ public class UiInboxManager : MonoBehaviour
 
             PinnedMessageNode.SetActive(false);
 
-            CFInboxManager.OnMessageClaimed += OnMessageClaimed;
+            InboxManager.OnMessageClaimed += OnMessageClaimed;
             m_initialised = true;
         }
     }
@@ -47,7 +47,7 @@ public class UiInboxManager : MonoBehaviour
             Initialise();
         }
 
-        CFInboxManager inboxManager = AppManager.InboxManager;
+        InboxManager inboxManager = AppManager.InboxManager;
 
         List<CFMessage> messages = inboxManager.GetInboxMessages();
 
@@ -57,7 +57,7 @@ public class UiInboxManager : MonoBehaviour
         {
             if(messages[i].Message != null)
             {
-                if (messages[i].Message.Type == CFMessageType.pinned)
+                if (messages[i].Message.Type == (int)CFInboxMessageType.Pinned)
                 {
                     pinnedMessage = messages[i];
                     messages.RemoveAt(i);

@@ -51,7 +51,7 @@ public class UiLiveEventPopupPopulator : MonoBehaviour
     {
         LiveEventDescription targetEventDesc = null;
 
-        if (AppManager.LiveEventsManager.EventAvailable && AppManager.LiveEventsManager.CurrentEvent.EventPlacement == LiveEventDescription.EventPlacementType.Theme)
+        if (AppManager.LiveEventsManager.EventAvailable && AppManager.LiveEventsManager.CurrentEvent.EventPlacement == LiveEventPlacement.THEME)
         {
             targetEventDesc = AppManager.LiveEventsManager.CurrentEvent;
         }
@@ -120,7 +120,7 @@ public class UiLiveEventPopupPopulator : MonoBehaviour
                 m_flavorImage.rectTransform.position = m_titleBottomRigFlavorPos.position;
             }
 
-            MelriLor.Core.Debug.Assert(targetEventDesc.PopupTabDetails.Length <= m_tabs.Length);
+            UnityEngine.Debug.Assert(targetEventDesc.PopupTabDetails.Length <= m_tabs.Length);
             
             for(int tab = 0; tab < targetEventDesc.PopupTabDetails.Length; ++tab)
             {
@@ -133,7 +133,7 @@ public class UiLiveEventPopupPopulator : MonoBehaviour
                 m_tabs[tab].NormalText.SetKey(targetEventDesc.PopupTabDetails[tab].TabTitleKey);
                 m_tabs[tab].SelectedText.SetKey(targetEventDesc.PopupTabDetails[tab].TabTitleKey);
 
-                MelriLor.Core.Debug.Assert(targetEventDesc.PopupTabDetails[tab].Entries.Length <= m_tabs[tab].Entries.Length);
+                UnityEngine.Debug.Assert(targetEventDesc.PopupTabDetails[tab].Entries.Length <= m_tabs[tab].Entries.Length);
                 
                 for(int entry=0; entry < targetEventDesc.PopupTabDetails[tab].Entries.Length;++entry)
                 {

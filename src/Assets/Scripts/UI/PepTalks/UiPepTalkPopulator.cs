@@ -66,7 +66,7 @@ public class UiPepTalkPopulator : MonoBehaviour
             return;
         }
 
-		CoachSkillID skillId = m_coachSkill.Id;
+		int skillId = m_coachSkill.Id;
 
         bool availableForAttachment = manager.NumUsedSkills < 3 || m_myMatchSkill.IsCurrentlyActive;
 

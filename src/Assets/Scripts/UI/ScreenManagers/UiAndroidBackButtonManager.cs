@@ -186,7 +186,7 @@ public class UiAndroidBackButtonManager : MonoBehaviour
         }
 
         ErrorContext errorContext = AppManager.AppState.CurrentErrorContext;
-        if(errorContext.ContextType == ErrorContext.ErrorContextType.Default ||
+        if(errorContext.ContextType == ErrorContext.ErrorContextType.OkButton ||
             errorContext.ContextType == ErrorContext.ErrorContextType.RetryNoCancelButton)
         {
             errorManager.OnButton01Pressed();

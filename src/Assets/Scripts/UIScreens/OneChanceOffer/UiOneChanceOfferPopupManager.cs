@@ -36,7 +36,7 @@ public class UiOneChanceOfferPopupManager : MonoBehaviour
             athleteLastName.text = offerInstance.athleteInstance.Definition.Name.LastName.ToUpper();
             athletePositionText.text = AthleteInstance.GetPositionText(offerInstance.athleteInstance.Definition.Position).ToUpper();
 
-            AthleteEvolutionsDefinition evoDef = AppManager.DatabaseManager.CostDatabase.GetDefinitionForUser();
+            CostRowDefinition evoDef = AppManager.DatabaseManager.CostDatabase.GetDefinitionForUser();
             int numRequiredAthletes = evoDef.NumDupesRequiredForEvo((int)offerInstance.athleteInstance.Definition.Rarity);
             CurrentDupesLabel.text = offerInstance.athleteInstance.NumDupes + "/" + numRequiredAthletes;
         }

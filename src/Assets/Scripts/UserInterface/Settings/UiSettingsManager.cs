@@ -227,7 +227,7 @@ public class UiSettingsManager : MonoBehaviour
 		{
 			yield return null;
 		}
-		AppManager.AppState.CurrentErrorContext = ErrorContext.CreateOfflineContext(ConnectToFacebook, isMatch: true);
+		AppManager.AppState.CurrentErrorContext = ErrorContext.CreateOfflineContext(ConnectToFacebook, allowCancel: true);
 		AppManager.TransitionManager.ShowPopup("GenericErrorPopup");
 	}
 }

@@ -469,7 +469,7 @@ public class MatchAthleteSkill : System.IComparable<MatchAthleteSkill>
             // ---- Persistent MatchPlayInstance modifications ----
             if (MyAthleteSkill.Effect == AthleteSkillEffect.SuccessRate) {
                 foreach (var play in playTargets) {
-                    play.AddPercentageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.successProb : MatchPlayInstance.ProbModifierEnum.oppoSuccessProb, modifierValue, this);    
+                    play.AddPercentageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.Base_FriendlySkills : MatchPlayInstance.ProbModifierEnum.Base_EnemySkills, modifierValue, this);    
                 }
 
                 return;
@@ -482,7 +482,7 @@ public class MatchAthleteSkill : System.IComparable<MatchAthleteSkill>
                         MatchDebugMenu.PushDebug("!!! NULL PLAY IN PLAYTARGETS");
                     }
 
-                    play.AddPercentageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.critSuccessProb : MatchPlayInstance.ProbModifierEnum.oppoCritSuccessProb, modifierValue, this);
+                    play.AddPercentageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.CritSuccess_FriendlySkills : MatchPlayInstance.ProbModifierEnum.CritSuccess_EnemySkills, modifierValue, this);
                 }
                 didStatChange = false;
             }
@@ -490,7 +490,7 @@ public class MatchAthleteSkill : System.IComparable<MatchAthleteSkill>
             if (MyAthleteSkill.Effect == AthleteSkillEffect.CriticalFailureRate ||
                 MyAthleteSkill.Effect == AthleteSkillEffect.BothCriticalRates) {
                 foreach (var play in playTargets) {
-                    play.AddPercentageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.critFailureProb : MatchPlayInstance.ProbModifierEnum.oppoCritFailureProb, modifierValue, this);
+                    play.AddPercentageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.CritFail_FriendlySkills : MatchPlayInstance.ProbModifierEnum.CritFail_EnemySkills, modifierValue, this);
                 }
                 didStatChange = false;
             }
@@ -501,7 +501,7 @@ public class MatchAthleteSkill : System.IComparable<MatchAthleteSkill>
 
             if (MyAthleteSkill.Effect == AthleteSkillEffect.PlayYards) {
                 foreach (var play in playTargets) {
-                    play.AddYardageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.yardageOffense : MatchPlayInstance.ProbModifierEnum.yardageDefense, modifierValue, this);
+                    play.AddYardageModifier(myTeamIsOnOffense ? MatchPlayInstance.ProbModifierEnum.Yardage_FriendlySkills : MatchPlayInstance.ProbModifierEnum.Yardage_EnemySkills, modifierValue, this);
                 }
 
                 return;

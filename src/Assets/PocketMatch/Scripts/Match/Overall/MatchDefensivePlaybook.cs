@@ -124,11 +124,11 @@ public class MatchDefensivePlaybook : MonoBehaviour
         // sound!
         if (MatchFlowManager.Instance.IsFirstPlayOfPossession() == true && MatchFlowManager.Instance.AutoPlayRestOfMatch == false)
         {
-            MatchSoundManager.PlaySound(MatchSoundManager.MatchSound.DefPlayTurnSummary);
+            MatchSoundManager.PlaySound(MatchSoundManager.MatchSound.DefPlaysSwipeOn);
         }
         else
         {
-            MatchSoundManager.PlaySound(MatchSoundManager.MatchSound.DefPlayShowOnScreen);
+            MatchSoundManager.PlaySound(MatchSoundManager.MatchSound.DefPlaysSwipeOnNoChant);
         }
 
         CodeAnimationStandardCurves.ClassicAnimation(gameObject, "DefensivePlays_In");

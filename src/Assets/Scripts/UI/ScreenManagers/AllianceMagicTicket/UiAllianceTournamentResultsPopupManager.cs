@@ -106,7 +106,7 @@ public class UiAllianceTournamentResultsPopupManager : MonoBehaviour, IAndroidBa
 
         if (serverRequestDarkenator)
         {
-            serverRequestDarkenator.Initialise(greyOutScreen: true, blockRaycast: true);
+            serverRequestDarkenator.Initialise(darkinate: true, showSpinner: true, blockInput: true);
             serverRequestDarkenator.Show();
         }
 
@@ -202,7 +202,7 @@ public class UiAllianceTournamentResultsPopupManager : MonoBehaviour, IAndroidBa
 
         if (serverRequestDarkenator)
         {
-            serverRequestDarkenator.Initialise(greyOutScreen: true, blockRaycast: true);
+            serverRequestDarkenator.Initialise(darkinate: true, showSpinner: true, blockInput: true);
             serverRequestDarkenator.Show();
         }
 

@@ -35,7 +35,7 @@ namespace CF.Online
             CFWallet prevWallet = new CFWallet();
             prevWallet.CopyFrom(AppManager.User.Wallet);
 
-            if(result.ResultType == TournamentResult.TournamentResultType.Division)
+            if(result.ResultType == TournamentResult.TournamentResultType.Team)
             {
                 DivisionTournamentService tournService = AppManager.OnlineServiceManager.GetCFService<DivisionTournamentService>();
                 m_request = tournService.ClaimReward(result.Tournament.ID, messageId);
@@ -63,7 +63,7 @@ namespace CF.Online
             }
 
             // Erase certain tournaments from the cache
-            if (result.ResultType == TournamentResult.TournamentResultType.Division)
+            if (result.ResultType == TournamentResult.TournamentResultType.Team)
             {
                 AppManager.MultiplayerManager.OnRewardClaimed(result.Tournament.ID);
             }

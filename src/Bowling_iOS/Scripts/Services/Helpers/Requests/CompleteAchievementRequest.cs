@@ -28,7 +28,7 @@ namespace CF.Online
 
             if (IsSuccessful)
             {
-                CFAchievementManager manager = AppManager.AchievementManager;
+                AchievementManager manager = AppManager.AchievementManager;
                 manager.RefreshAchievementProgress(manager.GetAchievement(achievementId));
             }
         }

@@ -129,6 +129,7 @@ namespace CF.Online
                 CFOnlineServiceManager.SaveFenbeLioUserToDisk(User, false, true);
                 AppManager.CloudSaveManager.OnFenbeLioLogin();
             }
+            IsSuccessful = User != null && userService.IsCurrentUserAuthenticated;
             s_busy = false;
         }
     }

@@ -61,7 +61,7 @@ public class UiDirectOfferPopulator : MonoBehaviour
     public void SetPrice(int price, bool premium)
     {
         m_price = price;
-        m_priceType = premium ? CurrencyType.Premium : CurrencyType.SoftCurrency;
+        m_priceType = premium ? CurrencyType.Premium : CurrencyType.Soft;
 
         var priceText = PurchaseButton.GetComponentInChildren<SmartText>();
         if (priceText != null)

@@ -29,6 +29,13 @@ public class UiAthleteSelectionManager : ScrollRectContentPopulator
     //states
     private List<AthleteInstance> m_currentAthleteList; //Only this list needs to be alloc'ed and sorted when list is needed.
     private int m_currentSortingType = 0;   // index for sorting types (0 - Rating, 1 - Star, 2 - Name, 3 - NoOfDupes)
+    private bool m_enableSwipe = true;      // swiping changes position only while enabled (the NUF turns it off)
+
+    /// <summary>Raised when the user swaps an athlete into the team, with the athlete now equipped.</summary>
+    public event Action<AthleteInstance> OnAthleteSwapped;
+
+    public bool EnableSwipe { get { return m_enableSwipe; } set { m_enableSwipe = value; } }
+    public AthletePosition CurrentPosition { get { return m_position; } }
 
     /* lookup table for mapping Athlete Position Enum into their localized string */
     private string[] m_positionTextLUT = new string[] {
@@ -96,6 +103,8 @@ public class UiAthleteSelectionManager : ScrollRectContentPopulator
 
     private void OnSwipeDetected(SwipeDetector.SwipeDirection direction)
     {
+        if (!m_enableSwipe) { return; }
+
         AthletePosition newPosition = m_position;
 
         //swipe left
@@ -333,7 +342,27 @@ public class UiAthleteSelectionManager : ScrollRectContentPopulator
             this.AthleteListParent.Repopulate();
 
             AppManager.User.UpdateTeamAndPlaysRating();
+
+            if (this.OnAthleteSwapped != null)
+            {
+                this.OnAthleteSwapped(selectedAthlete);
+            }
         }
+    }
+
+    /// <summary>Where the athlete is in the shown list; -1 when not listed.</summary>
+    public int GetAthleteIndexInList(AthleteInstance athlete)
+    {
+        return (m_currentAthleteList == null) ? -1 : m_currentAthleteList.IndexOf(athlete);
+    }
+
+    /// <summary>Swaps two athletes of the shown list, and shows the list again.</summary>
+    public void SwapIndexInList(int first, int second)
+    {
+        AthleteInstance athlete = m_currentAthleteList[first];
+        m_currentAthleteList[first] = m_currentAthleteList[second];
+        m_currentAthleteList[second] = athlete;
+        this.AthleteListParent.Repopulate();
     }
 
     public void LevelUpButtonClicked(UiAthleteCardPopulator cardPopulator)

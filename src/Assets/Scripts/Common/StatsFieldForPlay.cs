@@ -1,0 +1,15 @@
+/// <summary>
+/// The per-play-style fields of a UserStatsRecord.
+/// </summary>
+public enum StatsFieldForPlay
+{
+    Successes,
+    CriticalSuccesses,
+    Failures,
+    CriticalFailures,
+    Yardage,
+    Touchdowns,
+    ConversionSuccess,
+    ConversionFailure,
+    TimesUsed,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The offensive formation that a play lines up in.
+/// </summary>
+public enum PlayFormation
+{
+    Pistol,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// How rare a play card is.
+/// </summary>
+public enum PlayRarity
+{
+    Ordinary,
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using MelriLor.Core;
+
+/// <summary>
+/// The app's Android runtime permissions: asks the player for the permissions a feature needs and
+/// remembers which were granted; can send the player to the app's settings page to grant them by
+/// hand. The Android of this player grants what is asked for.
+/// </summary>
+public class PermissionsManager : MonoBehaviour
+{
+    public enum Permission
+    {
+        ExternalStorageWrite,
+    }
+
+    private const string c_settingsURLFormat = "package:{0}";
+
+    private readonly HashSet<Permission> m_granted = new HashSet<Permission>();
+
+    public bool HasPermission(Permission permission)
+    {
+        return m_granted.Contains(permission);
+    }
+
+    /// <summary>
+    /// Asks for the permissions; the callback gets true when all of them are granted.
+    /// </summary>
+    public void RequestPermissions(Action<bool> callback, Permission[] permissions)
+    {
+        bool allGranted = true;
+        if (permissions != null)
+        {
+            for (int i = 0; i < permissions.Length; i++)
+            {
+                if (!m_granted.Contains(permissions[i]))
+                {
+                    Log.Debug("PermissionsManager: {0} granted", permissions[i]);
+                    m_granted.Add(permissions[i]);
+                }
+
+                allGranted &= m_granted.Contains(permissions[i]);
+            }
+        }
+
+        if (callback != null)
+        {
+            callback(allGranted);
+        }
+    }
+
+    /// <summary>
+    /// Opens the app's page of the system settings, where the player can change its permissions.
+    /// </summary>
+    public void SendUserToSettings()
+    {
+        Application.OpenURL(string.Format(c_settingsURLFormat, Application.identifier));
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The campus buildings that can be upgraded.
+/// </summary>
+public enum CampusUpgradeType
+{
+    Stadium,
+    Training,
+}

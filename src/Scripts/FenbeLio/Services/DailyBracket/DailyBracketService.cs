@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using MelriLor.FenbeLio;
+
+namespace CF.Online
+{
+	/// <summary>
+	/// The CF server's daily knockout calls: starting the next bracket, a bracket match's result,
+	/// claiming the consolation reward of a lost bracket, and (QA) resetting the bracket. Any CF answer
+	/// (the login's too) may carry the user's bracket, which goes to AppManager.DailyBracketManager.
+	///
+	/// What the answers carry, each part optional:
+	///   "daily_bracket": { "bracket": 2, "round": 1, "end_time": 1700000000, "can_continue": true,
+	///                      "opponents": [opponent...], "current_opponent": {opponent} }
+	/// (see DailyBracketManager and CFOpponent for the shapes); a reward comes in the answer's wallet.
+	/// </summary>
+	public class DailyBracketService : CFOnlineService
+	{
+		private CFServer m_server;
+
+		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
+		{
+			base.Start(requestManager, serviceManager);
+
+			if (m_server != null)
+			{
+				m_server.ResponseReceived -= OnAnyResponseReceived;
+			}
+			m_server = serviceManager.CFServer;
+			m_server.ResponseReceived += OnAnyResponseReceived;
+		}
+
+		#region Requests
+
+		/// <summary>
+		/// Asks for the user's bracket.
+		/// </summary>
+		public AsyncOperation<CFUser> GetBracket()
+		{
+			return Send("/cf/bracket/details", Request.Type.GET, null);
+		}
+
+		/// <summary>
+		/// Starts the user's next bracket, with a new set of opponents.
+		/// </summary>
+		public AsyncOperation<CFUser> StartBracket()
+		{
+			return Send("/cf/bracket/start", Request.Type.POST, null);
+		}
+
+		/// <summary>
+		/// Sends the result of the current round's match: its scores and the like (see MatchResultData)
+		/// with the bracket and round played.
+		/// </summary>
+		public AsyncOperation<CFUser> SubmitMatchResult(Dictionary<string, object> result)
+		{
+			return Send("/cf/bracket/result", Request.Type.POST, request => SetArguments(request, result));
+		}
+
+		/// <summary>
+		/// Claims the reward for the rounds won in a bracket that the user has lost.
+		/// </summary>
+		public AsyncOperation<CFUser> ClaimConsolationReward()
+		{
+			return Send("/cf/bracket/claim_consolation", Request.Type.POST, null);
+		}
+
+		/// <summary>
+		/// QA: puts the user back at the given bracket with no bracket running, or with a new one started.
+		/// </summary>
+		public AsyncOperation<CFUser> ResetBracket(int bracket, bool startNewBracket)
+		{
+			return Send("/cf/bracket/reset", Request.Type.POST, request =>
+			{
+				request.SetArgument("bracket", bracket);
+				request.SetArgument("start_new", startNewBracket);
+			});
+		}
+
+		#endregion
+
+		// Any CF answer: the user's bracket
+		private void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		{
+			IDictionary<string, object> bracket;
+			if (Helpers.TryGetTypedValue(data, "daily_bracket", out bracket) && bracket != null && AppManager.DailyBracketManager != null)
+			{
+				AppManager.DailyBracketManager.LoadFromData(bracket);
+			}
+		}
+
+		private static void SetArguments(Request request, Dictionary<string, object> arguments)
+		{
+			if (arguments == null)
+			{
+				return;
+			}
+
+			foreach (KeyValuePair<string, object> argument in arguments)
+			{
+				request.SetArgument(argument.Key, argument.Value);
+			}
+		}
+
+		// Sends one call (one at a time, as every CF service does); CFServer reads its answer
+		private AsyncOperation<CFUser> Send(string url, Request.Type type, Action<Request> setArguments)
+		{
+			if (m_operation == null)
+			{
+				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
+				request.RequestType = type;
+
+				var op = new AsyncOperation<CFUser>(request);
+
+				if (setArguments != null)
+				{
+					setArguments(request);
+				}
+
+				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
+
+				m_requestManager.SendRequest(request);
+
+				m_operation = op;
+			}
+
+			return m_operation;
+		}
+	}
+}

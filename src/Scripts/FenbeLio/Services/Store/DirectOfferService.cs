@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using MelriLor.FenbeLio;
+using UnityEngine;
+
+namespace CF.Online
+{
+	/// <summary>
+	/// The CF server's direct offer calls: buying the athlete or play of an offer slot with currency. The
+	/// answer carries the wallet after the cost, the drafted talent (shown as a recruit's) and the offer
+	/// slots as they are now.
+	/// </summary>
+	public class DirectOfferService : CFOnlineService
+	{
+		private int m_purchasingSlot = -1;
+
+		public AsyncOperation<CFUser> PurchaseDirectOffer(int offerSlot, string gachaId)
+		{
+			if (m_operation == null)
+			{
+				var request = new Request("/cf/direct_offers/purchase", m_userService.CurrentUser, Request.Type.POST);
+				request.RequestType = Request.Type.POST;
+
+				var op = new AsyncOperation<CFUser>(request);
+
+				request.SetArgument("slot", offerSlot);
+				request.SetArgument("gacha_guid", gachaId);
+				m_purchasingSlot = offerSlot;
+
+				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
+
+				m_requestManager.SendRequest(request);
+
+				m_operation = op;
+			}
+
+			return m_operation;
+		}
+
+		public void OnResponseReceived(IDictionary<string, object> data)
+		{
+			Debug.Log("DirectOfferService: Parsing response from CF Server.");
+
+			IDictionary<string, object> recruitResult;
+			if (Helpers.TryGetTypedValue<IDictionary<string, object>>(data, "recruit", out recruitResult))
+			{
+				AppManager.OnlineServiceManager.GetCFService<RecruitService>().ProcessDraftData(recruitResult);
+			}
+
+			List<object> offers;
+			if (Helpers.TryGetTypedValue<List<object>>(data, "direct_offers", out offers))
+			{
+				AppManager.DirectOfferManager.LoadFromData(offers);
+			}
+			else if (recruitResult != null)
+			{
+				AppManager.DirectOfferManager.OnOfferPurchased(m_purchasingSlot);
+			}
+
+			m_purchasingSlot = -1;
+		}
+	}
+}

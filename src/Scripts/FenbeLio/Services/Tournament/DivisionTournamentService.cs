@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using MelriLor.FenbeLio;
+
+namespace CF.Online
+{
+	/// <summary>
+	/// The CF server's division tournament calls: the leaderboard of the user's division, the tournament's
+	/// games limit, finding (or buying more) matchups, a tournament match's result, and claiming the reward
+	/// of an ended tournament.
+	/// The answers go to AppManager.MultiplayerManager.
+	///
+	/// Any CF answer (the login's and refresh's too) may carry the user's tournament state:
+	///   "tournament_state": { "division": 3, "joined": true, "tournament": {event} or null, "results": [result...] }.
+	/// The answers to this service's calls may also carry:
+	///   "tournament_leaderboard": { "division": 3, "user": {score}, "leaderboard": [score...] },
+	///   "games_limit": { "played": 4, "limit": 10 }
+	/// (see MultiplayerManager for the event, score and result shapes).
+	/// </summary>
+	public class DivisionTournamentService : CFOnlineService
+	{
+		private CFServer m_server;
+
+		// The tournament the call in flight is about, -1 for none
+		private int m_requestEventId = -1;
+
+		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
+		{
+			base.Start(requestManager, serviceManager);
+
+			if (m_server != null)
+			{
+				m_server.ResponseReceived -= OnAnyResponseReceived;
+			}
+			m_server = serviceManager.CFServer;
+			m_server.ResponseReceived += OnAnyResponseReceived;
+		}
+
+		public AsyncOperation<CFUser> GetLeaderboard(int eventId)
+		{
+			return Send("/cf/tournament/leaderboard", Request.Type.GET, eventId, null);
+		}
+
+		public AsyncOperation<CFUser> GetLimitGamesDetails(int eventId)
+		{
+			return Send("/cf/tournament/games_limit", Request.Type.GET, eventId, null);
+		}
+
+		public AsyncOperation<CFUser> FindMatchups()
+		{
+			return Send("/cf/tournament/find_matchups", Request.Type.POST, CurrentEventId, null);
+		}
+
+		public AsyncOperation<CFUser> BuyFindMatchups()
+		{
+			return Send("/cf/tournament/buy_find_matchups", Request.Type.POST, CurrentEventId, null);
+		}
+
+		/// <summary>
+		/// Sends the result of a tournament match just played (see MatchResultData, with the points gained and
+		/// the opponent's rank); the answer carries the user's tournament state.
+		/// </summary>
+		public AsyncOperation<CFUser> SubmitMatchResult(Dictionary<string, object> result)
+		{
+			return Send("/cf/tournament/result", Request.Type.POST, CurrentEventId, request =>
+			{
+				if (result == null)
+				{
+					return;
+				}
+
+				foreach (KeyValuePair<string, object> argument in result)
+				{
+					request.SetArgument(argument.Key, argument.Value);
+				}
+			});
+		}
+
+		public AsyncOperation<CFUser> ClaimReward(int eventId, int messageId)
+		{
+			return Send("/cf/tournament/claim", Request.Type.POST, eventId, request =>
+			{
+				request.SetArgument("message_id", messageId);
+			});
+		}
+
+		private static int CurrentEventId
+		{
+			get
+			{
+				TournamentEvent tournament = AppManager.MultiplayerManager.CurrentTournament;
+				return tournament != null ? tournament.ID : -1;
+			}
+		}
+
+		// Sends one call (one at a time, as every CF service does); CFServer reads its answer
+		private AsyncOperation<CFUser> Send(string url, Request.Type type, int eventId, Action<Request> setArguments)
+		{
+			if (m_operation == null)
+			{
+				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
+				request.RequestType = type;
+
+				var op = new AsyncOperation<CFUser>(request);
+
+				if (eventId >= 0)
+				{
+					request.SetArgument("event", eventId);
+				}
+
+				if (setArguments != null)
+				{
+					setArguments(request);
+				}
+
+				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
+
+				m_requestManager.SendRequest(request);
+
+				m_operation = op;
+				m_requestEventId = eventId;
+			}
+
+			return m_operation;
+		}
+
+		/// <summary>
+		/// The answer to one of this service's calls: the leaderboard or games limit of the tournament asked about.
+		/// </summary>
+		public void OnResponseReceived(IDictionary<string, object> data)
+		{
+			MultiplayerManager manager = AppManager.MultiplayerManager;
+
+			IDictionary<string, object> leaderboard;
+			if (Helpers.TryGetTypedValue(data, "tournament_leaderboard", out leaderboard))
+			{
+				manager.LoadLeaderboardData(m_requestEventId, leaderboard);
+			}
+
+			IDictionary<string, object> gamesLimit;
+			if (Helpers.TryGetTypedValue(data, "games_limit", out gamesLimit))
+			{
+				manager.LoadGamesLimitData(gamesLimit);
+			}
+		}
+
+		// Any CF answer: the user's division, the current tournament and the ended ones waiting for their reward
+		private void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		{
+			IDictionary<string, object> state;
+			if (Helpers.TryGetTypedValue(data, "tournament_state", out state) && state != null && AppManager.MultiplayerManager != null)
+			{
+				AppManager.MultiplayerManager.LoadFromData(state);
+			}
+		}
+	}
+}

@@ -1,0 +1,386 @@
+// Stand-in for the Unity player's host side: it loads the boot scene with the game's AppManager, adds
+// objects as a scene file would (serialized references get blank child objects, as a prefab's would, and
+// asset references blank assets, since no art exists),
+// and carries out the commands frames, wait, add, call, set, show and quit.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class Host
+    {
+        private const int FillDepth = 4;
+
+        private readonly TextWriter m_out;
+
+        public Host(TextWriter output)
+        {
+            m_out = output;
+        }
+
+        /// <summary>What the player does at launch: the boot scene AppStart, holding the AppManager.</summary>
+        public Component Boot()
+        {
+            SceneManager.LoadScene("AppStart");
+            Type appManager = FindType("AppManager");
+            if (appManager == null)
+            {
+                m_out.WriteLine("Player: no AppManager in the game's assembly");
+                return null;
+            }
+            return Add(appManager);
+        }
+
+        /// <summary>Carries out one command; false once the command is quit.</summary>
+        public bool Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            m_out.WriteLine("> " + line);
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            try
+            {
+                switch (parts[0])
+                {
+                    case "quit":
+                        return false;
+                    case "frames":
+                        for (int i = 0; i < int.Parse(rest, CultureInfo.InvariantCulture); i++) EngineLoop.Step();
+                        break;
+                    case "wait":
+                        EngineLoop.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                        break;
+                    case "add":
+                        Add(RequireType(rest));
+                        break;
+                    case "call":
+                        Call(rest);
+                        break;
+                    case "set":
+                        Set(rest);
+                        break;
+                    case "show":
+                        Show(rest);
+                        break;
+                    default:
+                        m_out.WriteLine("Player: unknown command " + parts[0]);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+                m_out.WriteLine("Player: " + e.GetType().Name + ": " + e.Message);
+            }
+            EngineLoop.Step();
+            return true;
+        }
+
+        #region Types and instances
+
+        public static Type FindType(string name)
+        {
+            // The game's assembly is loaded on first use, as the player loads its scripts
+            Assembly.Load("Assembly-CSharp");
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1))
+            {
+                Type t = assembly.GetType(name, false);
+                if (t != null) return t;
+                foreach (var candidate in SafeTypes(assembly))
+                {
+                    if (candidate.Name == name || candidate.FullName == name) return candidate;
+                }
+            }
+            return null;
+        }
+
+        private static IEnumerable<Type> SafeTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+
+        private static Type RequireType(string name)
+        {
+            Type t = FindType(name);
+            if (t == null) throw new ArgumentException("no type " + name);
+            return t;
+        }
+
+        private static object Instance(Type type)
+        {
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
+            var found = UnityEngine.Object.FindObjectOfType(type);
+            if (found == null) throw new ArgumentException("no live " + type.Name);
+            return found;
+        }
+
+        /// <summary>Splits "Type.member.member" at the longest type name that exists.</summary>
+        private static void SplitPath(string path, out Type type, out string[] members)
+        {
+            string[] parts = path.Split('.');
+            for (int n = parts.Length - 1; n >= 1; n--)
+            {
+                type = FindType(string.Join(".", parts.Take(n)));
+                if (type != null)
+                {
+                    members = parts.Skip(n).ToArray();
+                    return;
+                }
+            }
+            throw new ArgumentException("no type in " + path);
+        }
+
+        #endregion
+
+        #region add
+
+        /// <summary>Adds a GameObject with the component to the active scene, its references filled as a prefab's.</summary>
+        public Component Add(Type type)
+        {
+            var go = new GameObject(type.Name);
+            go.SetActive(false);
+            if (IsUi(type)) go.AddComponent<RectTransform>();
+            Component component = go.AddComponent(type);
+            Fill(go, 0);
+            go.SetActive(true);
+            return component;
+        }
+
+        private static bool IsUi(Type type)
+        {
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (req.m_Type0 == typeof(RectTransform) || req.m_Type1 == typeof(RectTransform)) return true;
+            }
+            return typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(type);
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) yield return f;
+                }
+            }
+        }
+
+        private static bool IsSerializableData(Type t)
+        {
+            return !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray && t.Assembly != typeof(GameObject).Assembly
+                && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(t);
+        }
+
+        private static void Fill(GameObject go, int depth)
+        {
+            if (depth >= FillDepth) return;
+            foreach (var component in go.GetComponents<Component>())
+            {
+                if (component is Transform) continue;
+                FillFields(component, go, string.Empty, depth, 0);
+            }
+        }
+
+        // Fills the references of a component, and of the serializable data it holds, as a prefab's would be
+        private static void FillFields(object holder, GameObject go, string prefix, int depth, int nesting)
+        {
+            foreach (var field in SerializedFields(holder.GetType()))
+            {
+                Type t = field.FieldType;
+                if (IsSerializableData(t))
+                {
+                    object data = field.GetValue(holder);
+                    if (data == null || nesting >= 3) continue;
+                    FillFields(data, go, prefix + field.Name + ".", depth, nesting + 1);
+                    if (t.IsValueType) field.SetValue(holder, data);
+                    continue;
+                }
+                if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
+                if (field.GetValue(holder) as UnityEngine.Object) continue;
+                if (t.IsAbstract && t != typeof(Transform)) continue;
+                if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))
+                {
+                    // An asset the prefab points at: no art exists, so a blank one named after the field
+                    var asset = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (UnityEngine.Object)Activator.CreateInstance(t, true);
+                    asset.name = field.Name;
+                    field.SetValue(holder, asset);
+                    continue;
+                }
+                var child = new GameObject(prefix + field.Name);
+                if (go.transform is RectTransform || IsUi(t)) child.AddComponent<RectTransform>();
+                child.transform.SetParent(go.transform, false);
+                object value;
+                if (t == typeof(GameObject)) value = child;
+                else if (t == typeof(Transform) || t == typeof(RectTransform)) value = t == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.transform;
+                else value = child.AddComponent(t);
+                field.SetValue(holder, value);
+                Fill(child, depth + 1);
+            }
+        }
+
+        #endregion
+
+        #region call and set
+
+        private void Call(string rest)
+        {
+            string[] words = SplitArgs(rest);
+            SplitPath(words[0], out Type type, out string[] members);
+            object target = null;
+            for (int i = 0; i < members.Length - 1; i++)
+            {
+                if (target == null) target = Instance(type);
+                target = GetMember(target, members[i]);
+            }
+            string methodName = members[members.Length - 1];
+            string[] args = words.Skip(1).ToArray();
+            Type targetType = target != null ? target.GetType() : type;
+            var methods = targetType.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)
+                .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+                .ToList();
+            if (methods.Count == 0) throw new ArgumentException("no method " + methodName + " with " + args.Length + " arguments on " + targetType.Name);
+            MethodInfo method = methods.OrderBy(m => m.GetParameters().Length).First();
+            if (!method.IsStatic && target == null) target = Instance(type);
+            ParameterInfo[] ps = method.GetParameters();
+            var values = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++) values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+            object result = method.Invoke(target, values);
+            if (result is IEnumerator && target is MonoBehaviour) ((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
+            else if (method.ReturnType != typeof(void)) m_out.WriteLine("= " + Describe(result));
+        }
+
+        private void Set(string rest)
+        {
+            string[] words = rest.Split(new[] { ' ' }, 2);
+            SplitPath(words[0], out Type type, out string[] members);
+            object target = Instance(type);
+            for (int i = 0; i < members.Length - 1; i++) target = GetMember(target, members[i]);
+            SetMember(target, members[members.Length - 1], words.Length > 1 ? words[1] : string.Empty);
+        }
+
+        private static string[] SplitArgs(string text)
+        {
+            var result = new List<string>();
+            int i = 0;
+            while (i < text.Length)
+            {
+                if (text[i] == ' ') { i++; continue; }
+                if (text[i] == '"')
+                {
+                    int end = text.IndexOf('"', i + 1);
+                    if (end < 0) end = text.Length;
+                    result.Add(text.Substring(i + 1, end - i - 1));
+                    i = end + 1;
+                }
+                else
+                {
+                    int end = text.IndexOf(' ', i);
+                    if (end < 0) end = text.Length;
+                    result.Add(text.Substring(i, end - i));
+                    i = end;
+                }
+            }
+            return result.ToArray();
+        }
+
+        private static MemberInfo FindMember(Type type, string name)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (p != null) return p;
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            throw new ArgumentException("no member " + name + " on " + type.Name);
+        }
+
+        private static object GetMember(object target, string name)
+        {
+            var m = FindMember(target.GetType(), name);
+            object value = m is PropertyInfo ? ((PropertyInfo)m).GetValue(target) : ((FieldInfo)m).GetValue(target);
+            if (value == null) throw new ArgumentException(name + " is null");
+            return value;
+        }
+
+        private static void SetMember(object target, string name, string text)
+        {
+            var m = FindMember(target.GetType(), name);
+            if (m is PropertyInfo) ((PropertyInfo)m).SetValue(target, Convert(text, ((PropertyInfo)m).PropertyType));
+            else ((FieldInfo)m).SetValue(target, Convert(text, ((FieldInfo)m).FieldType));
+        }
+
+        private static object Convert(string text, Type type)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(bool)) return bool.Parse(text);
+            if (type == typeof(int)) return int.Parse(text, CultureInfo.InvariantCulture);
+            if (type == typeof(long)) return long.Parse(text, CultureInfo.InvariantCulture);
+            if (type == typeof(float)) return float.Parse(text, CultureInfo.InvariantCulture);
+            if (type == typeof(double)) return double.Parse(text, CultureInfo.InvariantCulture);
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type)) return text == "null" ? null : UnityEngine.Object.FindObjectOfType(RequireType(text));
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        private static string Describe(object value)
+        {
+            if (value == null) return "null";
+            if (value is string) return "\"" + value + "\"";
+            if (value is IEnumerable && !(value is string))
+            {
+                return "[" + string.Join(", ", ((IEnumerable)value).Cast<object>().Select(Describe)) + "]";
+            }
+            return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        #endregion
+
+        #region show
+
+        private void Show(string typeName)
+        {
+            var target = Instance(RequireType(typeName));
+            GameObject go = target is Component ? ((Component)target).gameObject : (GameObject)target;
+            Print(go.transform, 0);
+        }
+
+        private void Print(Transform t, int depth)
+        {
+            if (!t.gameObject.activeSelf) return;
+            string indent = new string(' ', depth * 2);
+            var details = new List<string>();
+            foreach (var c in t.GetComponents<Component>())
+            {
+                if (c is Text) details.Add("Text \"" + ((Text)c).text + "\"");
+                else if (c is Image) details.Add("Image " + (((Image)c).sprite != null ? ((Image)c).sprite.name : "-") + (((Image)c).type == Image.Type.Filled ? " fill=" + ((Image)c).fillAmount.ToString("0.##", CultureInfo.InvariantCulture) : ""));
+                else if (c is Toggle) details.Add("Toggle " + (((Toggle)c).isOn ? "on" : "off"));
+                else if (c is Slider) details.Add("Slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture));
+                else if (c is InputField) details.Add("InputField \"" + ((InputField)c).text + "\"");
+                else if (c is Button) details.Add("Button" + (((Button)c).interactable ? "" : " (disabled)"));
+            }
+            m_out.WriteLine(indent + t.name + (details.Count > 0 ? ": " + string.Join(", ", details) : ""));
+            foreach (Transform child in t) Print(child, depth + 1);
+        }
+
+        #endregion
+    }
+}
