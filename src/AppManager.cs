@@ -253,7 +253,7 @@ public class AppManager : MonoBehaviour
     private void Start()
     {
         m_appState.LastAppLoadTime = System.DateTime.UtcNow;
-        m_audioManager.UpdateVolume();
+        m_settingsManager.Load();
         m_initialisation = StartCoroutine(Initialise());
     }
 

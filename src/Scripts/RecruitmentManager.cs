@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using CF.Online;
 using MelriLor.FenbeLio;
-using MelriLor.FenbeLio.Services;
 
 /// <summary>
 /// Recruiting (the gacha): the talent that the last recruit drafted, which the talent takeover shows;
@@ -85,24 +84,8 @@ public class RecruitmentManager
     /// <summary>Seconds until the next free scout; 0 when one is available.</summary>
     public int ScoutTimeRemaining()
     {
-        long remaining = m_nextFreeScoutTime - CurrentServerTime();
+        long remaining = m_nextFreeScoutTime - CFUtilities.GetCurrentServerTime();
         return remaining > 0 ? (int)Math.Min(remaining, int.MaxValue) : 0;
-    }
-    #endregion
-
-    #region Private methods
-    private static long CurrentServerTime()
-    {
-        if (AppManager.Exists && AppManager.OnlineServiceManager != null)
-        {
-            TimeService timeService = AppManager.OnlineServiceManager.GetFenbeLioService<TimeService>();
-            if (timeService != null)
-            {
-                return timeService.ComputedCurrentServerTimeRaw;
-            }
-        }
-
-        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
     #endregion
 }

@@ -108,6 +108,11 @@ namespace UnityEngine.SceneManagement
             return new Scene();
         }
 
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go.transform.parent == null && scene.isLoaded) go.MoveToScene(scene);
+        }
+
         public static Scene CreateScene(string sceneName)
         {
             var data = new SceneData { Name = sceneName, Handle = s_nextHandle++, IsLoaded = true };

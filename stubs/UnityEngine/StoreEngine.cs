@@ -113,17 +113,7 @@ namespace UnityEngine
             s_discoveredAssemblies = assemblies.Length;
             foreach (var assembly in assemblies)
             {
-                Type[] types;
-                try
-                {
-                    types = assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = e.Types;
-                }
-
-                foreach (var type in types)
+                foreach (var type in LoadableTypes(assembly))
                 {
                     if (type == null)
                     {
@@ -135,6 +125,19 @@ namespace UnityEngine
                         s_discovered[attribute.ClassName] = type;
                     }
                 }
+            }
+        }
+
+        /// <summary>The types of an assembly that could be loaded; a type that could not is a null entry.</summary>
+        internal static Type[] LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types;
             }
         }
 
@@ -601,17 +604,7 @@ namespace UnityEngine
             {
                 foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    Type[] types;
-                    try
-                    {
-                        types = assembly.GetTypes();
-                    }
-                    catch (ReflectionTypeLoadException e)
-                    {
-                        types = e.Types;
-                    }
-
-                    foreach (var type in types)
+                    foreach (var type in AndroidJavaRegistry.LoadableTypes(assembly))
                     {
                         if (type != null && !type.IsAbstract && (type.Name == className || type.FullName == className) && typeof(ScriptableObject).IsAssignableFrom(type))
                         {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CF.Online;
 using MelriLor.FenbeLio;
-using MelriLor.FenbeLio.Services;
 using UnityEngine;
 
 /// <summary>
@@ -11,18 +10,14 @@ using UnityEngine;
 /// top three), and the results of ended alliance tournaments whose rewards wait to be claimed.
 /// The alliance tournament service fills it from the server's answers; the screens listen to its events.
 /// </summary>
-public class AllianceMultiplayerManager
+public class AllianceMultiplayerManager : TournamentManager<AllianceTournamentResult>
 {
 	private const int c_topAllianceCount = 3;
-
-	private TournamentEvent m_currentTournament;
 
 	private List<CFAllianceLeaderboardScore> m_leaderboardScores = new List<CFAllianceLeaderboardScore>();
 	private List<CFAllianceLeaderboardScore> m_topAllianceScores;
 	private CFAllianceLeaderboardScore m_userAllianceScore;
 	private bool m_refreshingLeaderboard;
-
-	private List<AllianceTournamentResult> m_pendingResults = new List<AllianceTournamentResult>();
 
 	// Raised when the leaderboard has been loaded again
 	public event Action OnLeaderboardRefreshed;
@@ -35,31 +30,6 @@ public class AllianceMultiplayerManager
 	public TournamentEvent CurrentAllianceTournament
 	{
 		get { return m_currentTournament; }
-	}
-
-	public bool TournamentAvailable
-	{
-		get { return m_currentTournament != null && m_currentTournament.ID >= 0 && GetTimeRemaining() > 0; }
-	}
-
-	public string LeaderboardName
-	{
-		get { return m_currentTournament != null ? m_currentTournament.LeaderboardName : string.Empty; }
-	}
-
-	/// <summary>
-	/// Seconds until the current alliance tournament ends, -1 when there is none.
-	/// </summary>
-	public int GetTimeRemaining()
-	{
-		if (m_currentTournament == null)
-		{
-			return -1;
-		}
-
-		TimeService timeService = AppManager.OnlineServiceManager != null ? AppManager.OnlineServiceManager.GetFenbeLioService<TimeService>() : null;
-		long now = timeService != null ? timeService.ComputedCurrentServerTimeRaw : DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		return (int)Math.Max(-1L, m_currentTournament.EndTimestamp - now);
 	}
 
 	#endregion
@@ -165,7 +135,7 @@ public class AllianceMultiplayerManager
 		}
 	}
 
-	private void ClearLeaderboard()
+	protected override void ClearLeaderboard()
 	{
 		m_leaderboardScores.Clear();
 		m_topAllianceScores = null;
@@ -181,21 +151,8 @@ public class AllianceMultiplayerManager
 		get { return m_pendingResults; }
 	}
 
-	public bool HasResult
+	protected override void OnResultsChanged()
 	{
-		get { return m_pendingResults.Count > 0; }
-	}
-
-	// The first pending result has its leaderboard and reward
-	public bool ResultReady
-	{
-		get { return HasResult && m_pendingResults[0].IsReady; }
-	}
-
-	public void OnRewardClaimed(int tournamentId)
-	{
-		m_pendingResults.RemoveAll(r => r.Tournament == null || r.Tournament.ID == tournamentId);
-
 		if (OnResultsRefreshed != null)
 		{
 			OnResultsRefreshed();
@@ -217,17 +174,7 @@ public class AllianceMultiplayerManager
 			return;
 		}
 
-		if (data.ContainsKey("tournament"))
-		{
-			IDictionary<string, object> tournament = data["tournament"] as IDictionary<string, object>;
-			int previousId = m_currentTournament != null ? m_currentTournament.ID : -1;
-			m_currentTournament = tournament != null ? new TournamentEvent(tournament) : null;
-
-			if (m_currentTournament == null || m_currentTournament.ID != previousId)
-			{
-				ClearLeaderboard();
-			}
-		}
+		LoadTournamentData(data);
 
 		IList<object> results;
 		if (Helpers.TryGetTypedValue(data, "results", out results))
@@ -322,51 +269,24 @@ public class AllianceMultiplayerManager
 	}
 
 	/// <summary>
-	/// Ended alliance tournaments with a reward to claim:
-	/// [ { "tournament": {event}, "message_id": 12, "alliance": {score}, "leaderboard": [score...] } ].
+	/// An ended alliance tournament's result: { "tournament": {event}, "message_id": 12, "alliance": {score}, "leaderboard": [score...] }.
 	/// </summary>
-	public void LoadResultsData(IList<object> results)
+	protected override AllianceTournamentResult LoadResult(IDictionary<string, object> resultData, TournamentEvent tournament, int messageId)
 	{
-		if (results == null)
-		{
-			return;
-		}
+		AllianceTournamentResult result = new AllianceTournamentResult(tournament, messageId);
 
-		List<AllianceTournamentResult> loaded = new List<AllianceTournamentResult>();
-		for (int i = 0; i < results.Count; i++)
+		IDictionary<string, object> alliance;
+		IList<object> leaderboard;
+		if (Helpers.TryGetTypedValue(resultData, "alliance", out alliance))
 		{
-			IDictionary<string, object> resultData = results[i] as IDictionary<string, object>;
-			IDictionary<string, object> tournament;
-			if (resultData == null || !Helpers.TryGetTypedValue(resultData, "tournament", out tournament))
+			if (!Helpers.TryGetTypedValue(resultData, "leaderboard", out leaderboard))
 			{
-				continue;
+				leaderboard = new List<object>();
 			}
-
-			int messageId;
-			Helpers.TryGetNumericValue<int>(resultData, "message_id", -1, out messageId);
-
-			AllianceTournamentResult result = new AllianceTournamentResult(new TournamentEvent(tournament), messageId);
-
-			IDictionary<string, object> alliance;
-			IList<object> leaderboard;
-			if (Helpers.TryGetTypedValue(resultData, "alliance", out alliance))
-			{
-				if (!Helpers.TryGetTypedValue(resultData, "leaderboard", out leaderboard))
-				{
-					leaderboard = new List<object>();
-				}
-				result.LoadLeaderboardData(alliance, leaderboard);
-			}
-
-			loaded.Add(result);
+			result.LoadLeaderboardData(alliance, leaderboard);
 		}
 
-		m_pendingResults = loaded;
-
-		if (OnResultsRefreshed != null)
-		{
-			OnResultsRefreshed();
-		}
+		return result;
 	}
 
 	#endregion

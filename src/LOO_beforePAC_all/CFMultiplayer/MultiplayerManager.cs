@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CF.Online;
 using MelriLor.FenbeLio;
-using MelriLor.FenbeLio.Services;
 using UnityEngine;
 
 /// <summary>
@@ -10,7 +9,7 @@ using UnityEngine;
 /// the current tournament and its leaderboard for the user's division, and the results of ended tournaments
 /// whose rewards wait to be claimed. The division tournament service fills it from the server's answers.
 /// </summary>
-public class MultiplayerManager
+public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 {
 	private const int c_topDivision = 1;
 	private const int c_lowestDivision = 4;
@@ -21,7 +20,6 @@ public class MultiplayerManager
 	private const string c_previousDivisionKey = "mp_previous_division";
 	private const int c_topScoreCount = 3;
 
-	private TournamentEvent m_currentTournament;
 	private int m_currentDivision = c_lowestDivision;
 	private bool m_divisionKnown;
 	private bool m_joinedTournament;
@@ -31,8 +29,6 @@ public class MultiplayerManager
 	private CFLeaderboardScore m_userScore;
 	private bool m_hasLeaderboards;
 	private bool m_refreshingLeaderboard;
-
-	private List<TeamTournamentResult> m_pendingResults = new List<TeamTournamentResult>();
 
 	private int m_gamesPlayed;
 	private int m_gamesLimit = -1;
@@ -69,35 +65,10 @@ public class MultiplayerManager
 		get { return m_currentTournament; }
 	}
 
-	public bool TournamentAvailable
-	{
-		get { return m_currentTournament != null && m_currentTournament.ID >= 0 && GetTimeRemaining() > 0; }
-	}
-
 	// Whether the user has played in the current tournament
 	public bool IsInTournament
 	{
 		get { return TournamentAvailable && (m_joinedTournament || (m_userScore != null && m_userScore.Rank > 0)); }
-	}
-
-	public string LeaderboardName
-	{
-		get { return m_currentTournament != null ? m_currentTournament.LeaderboardName : string.Empty; }
-	}
-
-	/// <summary>
-	/// Seconds until the current tournament ends, -1 when there is none.
-	/// </summary>
-	public int GetTimeRemaining()
-	{
-		if (m_currentTournament == null)
-		{
-			return -1;
-		}
-
-		TimeService timeService = AppManager.OnlineServiceManager != null ? AppManager.OnlineServiceManager.GetFenbeLioService<TimeService>() : null;
-		long now = timeService != null ? timeService.ComputedCurrentServerTimeRaw : System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		return (int)System.Math.Max(-1L, m_currentTournament.EndTimestamp - now);
 	}
 
 	#endregion
@@ -204,22 +175,6 @@ public class MultiplayerManager
 		get { return m_pendingResults; }
 	}
 
-	public bool HasResult
-	{
-		get { return m_pendingResults.Count > 0; }
-	}
-
-	// The first pending result has its leaderboard and reward
-	public bool ResultReady
-	{
-		get { return HasResult && m_pendingResults[0].IsReady; }
-	}
-
-	public void OnRewardClaimed(int tournamentId)
-	{
-		m_pendingResults.RemoveAll(r => r.Tournament == null || r.Tournament.ID == tournamentId);
-	}
-
 	#endregion
 
 	#region Loading
@@ -242,17 +197,7 @@ public class MultiplayerManager
 			m_divisionKnown = true;
 		}
 
-		if (data.ContainsKey("tournament"))
-		{
-			IDictionary<string, object> tournament = data["tournament"] as IDictionary<string, object>;
-			int previousId = m_currentTournament != null ? m_currentTournament.ID : -1;
-			m_currentTournament = tournament != null ? new TournamentEvent(tournament) : null;
-
-			if (m_currentTournament == null || m_currentTournament.ID != previousId)
-			{
-				ClearLeaderboard();
-			}
-		}
+		LoadTournamentData(data);
 
 		Helpers.TryGetTypedValue(data, "joined", m_joinedTournament, out m_joinedTournament);
 
@@ -332,44 +277,24 @@ public class MultiplayerManager
 	}
 
 	/// <summary>
-	/// Ended tournaments with a reward to claim:
-	/// [ { "tournament": {event}, "message_id": 12, "division": 3, "user": {score}, "leaderboard": [score...] } ].
+	/// An ended tournament's result: { "tournament": {event}, "message_id": 12, "division": 3, "user": {score}, "leaderboard": [score...] }.
 	/// </summary>
-	public void LoadResultsData(IList<object> results)
+	protected override TeamTournamentResult LoadResult(IDictionary<string, object> resultData, TournamentEvent tournament, int messageId)
 	{
-		if (results == null)
+		int division;
+		Helpers.TryGetNumericValue<int>(resultData, "division", m_currentDivision, out division);
+
+		TeamTournamentResult result = new TeamTournamentResult(tournament, messageId, division);
+
+		IDictionary<string, object> user;
+		IList<object> leaderboard;
+		if (Helpers.TryGetTypedValue(resultData, "user", out user))
 		{
-			return;
+			Helpers.TryGetTypedValue(resultData, "leaderboard", out leaderboard);
+			result.LoadLeaderboardData(user, leaderboard);
 		}
 
-		List<TeamTournamentResult> loaded = new List<TeamTournamentResult>();
-		for (int i = 0; i < results.Count; i++)
-		{
-			IDictionary<string, object> resultData = results[i] as IDictionary<string, object>;
-			IDictionary<string, object> tournament;
-			if (resultData == null || !Helpers.TryGetTypedValue(resultData, "tournament", out tournament))
-			{
-				continue;
-			}
-
-			int messageId, division;
-			Helpers.TryGetNumericValue<int>(resultData, "message_id", -1, out messageId);
-			Helpers.TryGetNumericValue<int>(resultData, "division", m_currentDivision, out division);
-
-			TeamTournamentResult result = new TeamTournamentResult(new TournamentEvent(tournament), messageId, division);
-
-			IDictionary<string, object> user;
-			IList<object> leaderboard;
-			if (Helpers.TryGetTypedValue(resultData, "user", out user))
-			{
-				Helpers.TryGetTypedValue(resultData, "leaderboard", out leaderboard);
-				result.LoadLeaderboardData(user, leaderboard);
-			}
-
-			loaded.Add(result);
-		}
-
-		m_pendingResults = loaded;
+		return result;
 	}
 
 	/// <summary>
@@ -386,7 +311,7 @@ public class MultiplayerManager
 		Helpers.TryGetNumericValue<int>(data, "limit", m_gamesLimit, out m_gamesLimit);
 	}
 
-	private void ClearLeaderboard()
+	protected override void ClearLeaderboard()
 	{
 		m_leaderboardScores.Clear();
 		m_topScores.Clear();

@@ -12,22 +12,31 @@ namespace MelriLor.Core
 
         public static T Instance
         {
-            get
+            get { return GetOrCreateInstance(true); }
+        }
+
+        /// <summary>
+        /// The one in the scene, or a new one on its own object, which lives across scene loads when
+        /// keepAcrossScenes is set.
+        /// </summary>
+        protected static T GetOrCreateInstance(bool keepAcrossScenes)
+        {
+            if (s_instance == null)
             {
-                if (s_instance == null)
-                {
-                    s_instance = FindObjectOfType<T>();
-                }
-
-                if (s_instance == null)
-                {
-                    GameObject holder = new GameObject(typeof(T).Name);
-                    DontDestroyOnLoad(holder);
-                    s_instance = holder.AddComponent<T>();
-                }
-
-                return s_instance;
+                s_instance = FindObjectOfType<T>();
             }
+
+            if (s_instance == null)
+            {
+                GameObject holder = new GameObject(typeof(T).Name);
+                if (keepAcrossScenes)
+                {
+                    DontDestroyOnLoad(holder);
+                }
+                s_instance = holder.AddComponent<T>();
+            }
+
+            return s_instance;
         }
 
         protected virtual void Awake()

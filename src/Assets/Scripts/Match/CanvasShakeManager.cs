@@ -2,12 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// Shakes the match's canvases on big moments: for a while, each shaken RectTransform is pushed off its rest
-/// position by a random offset that dies down, then it is put back where it was.
+/// position by a random offset that dies down, then it is put back where it was. Instance is the scene's one;
+/// one that shakes nothing is made if the scene has none.
 /// </summary>
-public class CanvasShakeManager : MonoBehaviour
+public class CanvasShakeManager : SingletonInstance<CanvasShakeManager>
 {
-    private static CanvasShakeManager s_instance;
-
     public RectTransform[] ShakenTransforms;
 
     private Vector2[] m_restPositions;
@@ -15,40 +14,7 @@ public class CanvasShakeManager : MonoBehaviour
     private float m_timeLeft;
     private float m_magnitude;
 
-    /// <summary>The shake manager of the scene; one that shakes nothing is made if the scene has none.</summary>
-    public static CanvasShakeManager Instance
-    {
-        get
-        {
-            if (s_instance == null)
-            {
-                s_instance = FindObjectOfType<CanvasShakeManager>();
-            }
-            if (s_instance == null)
-            {
-                s_instance = new GameObject("CanvasShakeManager").AddComponent<CanvasShakeManager>();
-            }
-            return s_instance;
-        }
-    }
-
     public bool IsShaking { get { return m_timeLeft > 0f; } }
-
-    private void Awake()
-    {
-        if (s_instance == null)
-        {
-            s_instance = this;
-        }
-    }
-
-    private void OnDestroy()
-    {
-        if (s_instance == this)
-        {
-            s_instance = null;
-        }
-    }
 
     /// <summary>Shakes for duration seconds, moving at most magnitude units from rest at the start.</summary>
     public void DoShake(float duration, float magnitude)

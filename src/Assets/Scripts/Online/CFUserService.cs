@@ -126,32 +126,5 @@ namespace CF.Online
         }
 
         #endregion
-
-        #region Private functions
-
-        private AsyncOperation<CFUser> Send(string url, IDictionary<string, object> arguments)
-        {
-            if (m_operation == null)
-            {
-                var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-                var op = new AsyncOperation<CFUser>(request);
-
-                if (arguments != null)
-                {
-                    foreach (KeyValuePair<string, object> argument in arguments)
-                    {
-                        request.SetArgument(argument.Key, argument.Value);
-                    }
-                }
-
-                request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-                m_requestManager.SendRequest(request);
-                m_operation = op;
-            }
-
-            return m_operation;
-        }
-
-        #endregion
     }
 }

@@ -103,6 +103,24 @@ public static class CFUtilities
     #region Time
 
     /// <summary>
+    /// The server's time now, in seconds since 1 January 1970 (the time service's estimate), or the
+    /// device's clock when the app has no time service.
+    /// </summary>
+    public static long GetCurrentServerTime()
+    {
+        if (AppManager.Exists && AppManager.OnlineServiceManager != null)
+        {
+            MelriLor.FenbeLio.Services.TimeService timeService = AppManager.OnlineServiceManager.GetFenbeLioService<MelriLor.FenbeLio.Services.TimeService>();
+            if (timeService != null)
+            {
+                return timeService.ComputedCurrentServerTimeRaw;
+            }
+        }
+
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
+    /// <summary>
     /// Seconds since 1 January 1970 (UTC) of the given time.
     /// </summary>
     public static long ConvertDateTimeToEpoch(DateTime dateTime)

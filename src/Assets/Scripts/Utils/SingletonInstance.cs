@@ -1,43 +1,13 @@
-using UnityEngine;
+using MelriLor.Core;
 
 /// <summary>
 /// A component of which one instance serves the whole app: the one in the scene, or a new one when there is none.
+/// Unlike Singleton, a new one belongs to the scene it is made in.
 /// </summary>
-public class SingletonInstance<T> : MonoBehaviour where T : SingletonInstance<T>
+public class SingletonInstance<T> : Singleton<T> where T : SingletonInstance<T>
 {
-    private static T s_instance;
-
-    public static T Instance
+    public static new T Instance
     {
-        get
-        {
-            if (s_instance == null)
-            {
-                s_instance = FindObjectOfType<T>();
-            }
-
-            if (s_instance == null)
-            {
-                s_instance = new GameObject(typeof(T).Name).AddComponent<T>();
-            }
-
-            return s_instance;
-        }
-    }
-
-    protected virtual void Awake()
-    {
-        if (s_instance == null)
-        {
-            s_instance = (T)this;
-        }
-    }
-
-    protected virtual void OnDestroy()
-    {
-        if (s_instance == this)
-        {
-            s_instance = null;
-        }
+        get { return GetOrCreateInstance(false); }
     }
 }

@@ -76,7 +76,7 @@ public class InboxManager
     {
         RefreshIfStale();
 
-        long now = GetServerTime();
+        long now = CFUtilities.GetCurrentServerTime();
         var inbox = new List<CFMessage>();
         for (int i = 0; i < m_messages.Count; i++)
         {
@@ -320,20 +320,6 @@ public class InboxManager
         }
 
         return AppManager.OnlineServiceManager.GetFenbeLioService<MessagingService>();
-    }
-
-    private static long GetServerTime()
-    {
-        if (AppManager.Exists && AppManager.OnlineServiceManager != null)
-        {
-            TimeService timeService = AppManager.OnlineServiceManager.GetFenbeLioService<TimeService>();
-            if (timeService != null)
-            {
-                return timeService.ComputedCurrentServerTimeRaw;
-            }
-        }
-
-        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
     #endregion

@@ -85,7 +85,7 @@ public class LiveEventsManager
             return 0;
         }
 
-        return Math.Max(0, liveEvent.EndTimestamp - GetServerTime());
+        return Math.Max(0, liveEvent.EndTimestamp - CFUtilities.GetCurrentServerTime());
     }
 
     #region Private Methods
@@ -93,7 +93,7 @@ public class LiveEventsManager
     // The live event that ends first among those still running
     private LiveEvent GetCurrentLiveEvent()
     {
-        long now = GetServerTime();
+        long now = CFUtilities.GetCurrentServerTime();
         for (int i = 0; i < m_events.Count; i++)
         {
             if (m_events[i].EndTimestamp > now)
@@ -115,20 +115,6 @@ public class LiveEventsManager
         }
 
         return description;
-    }
-
-    private static long GetServerTime()
-    {
-        if (AppManager.Exists && AppManager.OnlineServiceManager != null)
-        {
-            TimeService timeService = AppManager.OnlineServiceManager.GetFenbeLioService<TimeService>();
-            if (timeService != null)
-            {
-                return timeService.ComputedCurrentServerTimeRaw;
-            }
-        }
-
-        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
     #endregion

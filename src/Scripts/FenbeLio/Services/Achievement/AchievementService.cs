@@ -13,13 +13,8 @@ namespace CF.Online
 	{
 		public AsyncOperation<CFUser> CompleteAchievement(int achievementId)
 		{
-			if (m_operation == null)
+			return Send("/cf/achievement/complete", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/achievement/complete", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("id", achievementId);
 
 				UserAchievement achievement = AppManager.AchievementManager.GetAchievement(achievementId);
@@ -29,15 +24,7 @@ namespace CF.Online
 					request.SetArgument("progress", achievement.CurrentProgress);
 					request.SetArgument("reward", achievement.CurrentReward);
 				}
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 
 		public void OnResponseReceived(IDictionary<string, object> data)

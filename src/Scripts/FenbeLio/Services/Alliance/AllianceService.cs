@@ -23,8 +23,6 @@ namespace CF.Online
 	/// </summary>
 	public class AllianceService : CFOnlineService
 	{
-		private CFServer m_server;
-
 		private List<AllianceData> m_foundAlliances = new List<AllianceData>();
 		private List<int> m_appliedAllianceIds = new List<int>();
 
@@ -41,13 +39,7 @@ namespace CF.Online
 		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
 		{
 			base.Start(requestManager, serviceManager);
-
-			if (m_server != null)
-			{
-				m_server.ResponseReceived -= OnAnyResponseReceived;
-			}
-			m_server = serviceManager.CFServer;
-			m_server.ResponseReceived += OnAnyResponseReceived;
+			ListenToAllResponses(serviceManager);
 		}
 
 		#region Search and membership
@@ -229,31 +221,6 @@ namespace CF.Online
 			request.SetArgument("colour", allianceManager.PendingAllianceColor);
 		}
 
-		// Sends one call (one at a time, as every CF service does); CFServer reads its answer
-		private AsyncOperation<CFUser> Send(string url, Request.Type type, Action<Request> setArguments)
-		{
-			if (m_operation == null)
-			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = type;
-
-				var op = new AsyncOperation<CFUser>(request);
-
-				if (setArguments != null)
-				{
-					setArguments(request);
-				}
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
-		}
-
 		#endregion
 
 		#region Answers
@@ -317,7 +284,7 @@ namespace CF.Online
 		}
 
 		// Any CF answer: the user's alliance, its news for the user, and its treasury
-		private void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		protected override void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
 		{
 			if (AppManager.AllianceManager == null)
 			{

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using MelriLor.FenbeLio;
 
@@ -17,8 +16,6 @@ namespace CF.Online
 	/// </summary>
 	public class CampaignService : CFOnlineService
 	{
-		private CFServer m_server;
-
 		public CampaignService()
 		{
 			DraftedAthletes = new List<AthleteRecruitData>();
@@ -43,13 +40,7 @@ namespace CF.Online
 		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
 		{
 			base.Start(requestManager, serviceManager);
-
-			if (m_server != null)
-			{
-				m_server.ResponseReceived -= OnAnyResponseReceived;
-			}
-			m_server = serviceManager.CFServer;
-			m_server.ResponseReceived += OnAnyResponseReceived;
+			ListenToAllResponses(serviceManager);
 		}
 
 		/// <summary>
@@ -108,7 +99,7 @@ namespace CF.Online
 		}
 
 		// Any CF answer: the user's campaign progress
-		private void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		protected override void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
 		{
 			IDictionary<string, object> campaign;
 			if (Helpers.TryGetTypedValue(data, "campaign", out campaign) && campaign != null && AppManager.CampaignModeManager != null)
@@ -150,43 +141,5 @@ namespace CF.Online
 		}
 
 		#endregion
-
-		private static void SetArguments(Request request, Dictionary<string, object> arguments)
-		{
-			if (arguments == null)
-			{
-				return;
-			}
-
-			foreach (KeyValuePair<string, object> argument in arguments)
-			{
-				request.SetArgument(argument.Key, argument.Value);
-			}
-		}
-
-		// Sends one call (one at a time, as every CF service does); CFServer reads its answer
-		private AsyncOperation<CFUser> Send(string url, Request.Type type, Action<Request> setArguments)
-		{
-			if (m_operation == null)
-			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = type;
-
-				var op = new AsyncOperation<CFUser>(request);
-
-				if (setArguments != null)
-				{
-					setArguments(request);
-				}
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
-		}
 	}
 }

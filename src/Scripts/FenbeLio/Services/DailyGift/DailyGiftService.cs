@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using MelriLor.FenbeLio;
 
@@ -16,18 +15,10 @@ namespace CF.Online
 	/// </summary>
 	public class DailyGiftService : CFOnlineService
 	{
-		private CFServer m_server;
-
 		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
 		{
 			base.Start(requestManager, serviceManager);
-
-			if (m_server != null)
-			{
-				m_server.ResponseReceived -= OnAnyResponseReceived;
-			}
-			m_server = serviceManager.CFServer;
-			m_server.ResponseReceived += OnAnyResponseReceived;
+			ListenToAllResponses(serviceManager);
 		}
 
 		#region Requests
@@ -54,38 +45,13 @@ namespace CF.Online
 		#endregion
 
 		// Any CF answer: the day's gifts
-		private void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		protected override void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
 		{
 			IDictionary<string, object> gifts;
 			if (Helpers.TryGetTypedValue(data, "daily_gifts", out gifts) && gifts != null && AppManager.DailyGiftManager != null)
 			{
 				AppManager.DailyGiftManager.LoadFromData(gifts);
 			}
-		}
-
-		// Sends one call (one at a time, as every CF service does); CFServer reads its answer
-		private AsyncOperation<CFUser> Send(string url, Request.Type type, Action<Request> setArguments)
-		{
-			if (m_operation == null)
-			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = type;
-
-				var op = new AsyncOperation<CFUser>(request);
-
-				if (setArguments != null)
-				{
-					setArguments(request);
-				}
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
 		}
 	}
 }

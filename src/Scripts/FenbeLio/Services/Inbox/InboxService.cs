@@ -33,29 +33,5 @@ namespace CF.Online
 			Debug.Log("InboxService: Parsing response from CF Server.");
 			AppManager.InboxManager.Refresh();
 		}
-
-		private AsyncOperation<CFUser> Send(string url, IDictionary<string, object> arguments)
-		{
-			if (m_operation == null)
-			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
-				foreach (var argument in arguments)
-				{
-					request.SetArgument(argument.Key, argument.Value);
-				}
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
-		}
 	}
 }

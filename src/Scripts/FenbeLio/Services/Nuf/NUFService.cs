@@ -22,27 +22,14 @@ namespace CF.Online
 
 		private AsyncOperation<CFUser> SendNufState(string url)
 		{
-			if (m_operation == null)
+			return Send(url, Request.Type.POST, request =>
 			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				CFUser user = AppManager.User;
 				request.SetArgument("nuf_step", user.NufStep);
 				request.SetArgument("context_nuf", (long)user.ContextNUF);
 
 				Debug.Log("NUFService: sending nuf step " + user.NufStep);
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 	}
 }

@@ -15,7 +15,7 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> GetUser(long fenbelioId, bool copyUser)
 		{
-			return Send("/cf/qa/get_user", new Dictionary<string, object>
+			return SendLogged("/cf/qa/get_user", new Dictionary<string, object>
 			{
 				{ "user_id", fenbelioId },
 				{ "copy", copyUser }
@@ -24,7 +24,7 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> GetUser(string teamName)
 		{
-			return Send("/cf/qa/get_user", new Dictionary<string, object>
+			return SendLogged("/cf/qa/get_user", new Dictionary<string, object>
 			{
 				{ "team_name", teamName }
 			});
@@ -32,7 +32,7 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> UpdateUser(long fenbelioId, Dictionary<string, object> data)
 		{
-			return Send("/cf/qa/update_user", new Dictionary<string, object>
+			return SendLogged("/cf/qa/update_user", new Dictionary<string, object>
 			{
 				{ "user_id", fenbelioId },
 				{ "data", data }
@@ -41,7 +41,7 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> CopyUser(long destUserId, long sourceUserId)
 		{
-			return Send("/cf/qa/copy_user", new Dictionary<string, object>
+			return SendLogged("/cf/qa/copy_user", new Dictionary<string, object>
 			{
 				{ "user_id", destUserId },
 				{ "source_user_id", sourceUserId }
@@ -50,12 +50,12 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> GetRewardRecords(IDictionary<string, object> requestData)
 		{
-			return Send("/cf/qa/reward_records", requestData);
+			return SendLogged("/cf/qa/reward_records", requestData);
 		}
 
 		public AsyncOperation<CFUser> SyncAlliance(int allianceId)
 		{
-			return Send("/cf/qa/sync_alliance", new Dictionary<string, object>
+			return SendLogged("/cf/qa/sync_alliance", new Dictionary<string, object>
 			{
 				{ "alliance_id", allianceId }
 			});
@@ -63,12 +63,12 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> DebugAllianceTreasury(Dictionary<string, object> data)
 		{
-			return Send("/cf/qa/alliance_treasury", data);
+			return SendLogged("/cf/qa/alliance_treasury", data);
 		}
 
 		public AsyncOperation<CFUser> GetAllianceTreasurySettings()
 		{
-			return Send("/cf/qa/alliance_treasury_settings", null);
+			return SendLogged("/cf/qa/alliance_treasury_settings", null);
 		}
 
 		public void OnResponseReceived(IDictionary<string, object> data)
@@ -76,41 +76,15 @@ namespace CF.Online
 			LastResponse = data;
 		}
 
-		private AsyncOperation<CFUser> Send(string url, IDictionary<string, object> arguments)
+		// Sends one POST call with these arguments, logged for the QA menus
+		private AsyncOperation<CFUser> SendLogged(string url, IDictionary<string, object> arguments)
 		{
-			if (m_operation == null)
+			return Send(url, Request.Type.POST, request =>
 			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
-				if (arguments != null)
-				{
-					foreach (var argument in arguments)
-					{
-						request.SetArgument(argument.Key, argument.Value);
-					}
-				}
+				SetArguments(request, arguments);
 
 				Debug.Log("QADebugService: " + url);
-
-				request.SetCompleteCallback(r =>
-				{
-					if (r.IsSuccessful)
-					{
-						LastResponse = r.ResponseData;
-					}
-
-					AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this);
-				});
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 	}
 }

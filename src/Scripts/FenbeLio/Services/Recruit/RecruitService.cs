@@ -30,66 +30,26 @@ namespace CF.Online
 		#region Requests
 		public AsyncOperation<CFUser> Recruit(RecruitmentType type, string gachaId)
 		{
-			if (m_operation == null)
+			return Send("/cf/recruit/recruit", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/recruit/recruit", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("type", (int)type);
 				request.SetArgument("gacha_guid", gachaId);
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 
 		public AsyncOperation<CFUser> RecruitByRarity(AthleteRarity rarity, string gachaId)
 		{
-			if (m_operation == null)
+			return Send("/cf/recruit/recruit_by_rarity", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/recruit/recruit_by_rarity", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("type", (int)RecruitmentType.ByRarity);
 				request.SetArgument("rarity", (int)rarity);
 				request.SetArgument("gacha_guid", gachaId);
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 
 		public AsyncOperation<CFUser> GetGachaChances()
 		{
-			if (m_operation == null)
-			{
-				var request = new Request("/cf/recruit/gacha_chances", m_userService.CurrentUser, Request.Type.GET);
-				request.RequestType = Request.Type.GET;
-
-				var op = new AsyncOperation<CFUser>(request);
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			return Send("/cf/recruit/gacha_chances", Request.Type.GET, null);
 		}
 		#endregion
 

@@ -15,25 +15,12 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> PurchaseDirectOffer(int offerSlot, string gachaId)
 		{
-			if (m_operation == null)
+			return Send("/cf/direct_offers/purchase", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/direct_offers/purchase", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("slot", offerSlot);
 				request.SetArgument("gacha_guid", gachaId);
 				m_purchasingSlot = offerSlot;
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 
 		public void OnResponseReceived(IDictionary<string, object> data)

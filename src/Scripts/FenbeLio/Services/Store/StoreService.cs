@@ -14,13 +14,8 @@ namespace CF.Online
 	{
 		public AsyncOperation<CFUser> ClaimPurchase(Transaction transaction, int athleteId)
 		{
-			if (m_operation == null)
+			return Send("/cf/store/claim_purchase", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/store/claim_purchase", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				string platform = "android";
 				string receipt = transaction.Receipt;
 				string signature = string.Empty;
@@ -40,15 +35,7 @@ namespace CF.Online
 				request.SetArgument("receipt", receipt ?? string.Empty);
 				request.SetArgument("signature", signature ?? string.Empty);
 				request.SetArgument("athlete_id", athleteId);
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 
 		public void OnResponseReceived(IDictionary<string, object> data)

@@ -39,52 +39,26 @@ namespace CF.Online
 		/// <summary>Trains the athlete of that id one level.</summary>
 		public AsyncOperation<CFUser> TrainAthlete(int athleteId)
 		{
-			if (m_operation == null)
+			return Send("/cf/athlete/train", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/athlete/train", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("athlete_id", athleteId);
-
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
 
 				NoteStateBefore(athleteId);
 				PrestigeLevelUpPCReward = 0;
 				PrestigeLevelUpSCReward = 0;
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 
 		/// <summary>Reports the dream progress (0 to 1) of the athlete of that id.</summary>
 		public AsyncOperation<CFUser> UpdateDream(int athleteId, float dreamProgress)
 		{
-			if (m_operation == null)
+			return Send("/cf/athlete/update_dream", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/athlete/update_dream", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("athlete_id", athleteId);
 				request.SetArgument("dream_progress", dreamProgress);
 
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
 				NoteStateBefore(athleteId);
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 		#endregion
 

@@ -14,25 +14,12 @@ namespace CF.Online
 
 		public AsyncOperation<CFUser> UpgradeCampus(CampusUpgradeType type)
 		{
-			if (m_operation == null)
+			return Send("/cf/campus/upgrade", Request.Type.POST, request =>
 			{
-				var request = new Request("/cf/campus/upgrade", m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = Request.Type.POST;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				request.SetArgument("type", (int)type);
 
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
 				LastUpgradeType = type;
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
-			}
-
-			return m_operation;
+			});
 		}
 	}
 }

@@ -18,21 +18,13 @@ namespace CF.Online
 	/// </summary>
 	public class AllianceTournamentService : CFOnlineService
 	{
-		private CFServer m_server;
-
 		// The tournament the call in flight is about, -1 for none
 		private int m_requestEventId = -1;
 
 		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
 		{
 			base.Start(requestManager, serviceManager);
-
-			if (m_server != null)
-			{
-				m_server.ResponseReceived -= OnAnyResponseReceived;
-			}
-			m_server = serviceManager.CFServer;
-			m_server.ResponseReceived += OnAnyResponseReceived;
+			ListenToAllResponses(serviceManager);
 		}
 
 		public AsyncOperation<CFUser> GetLeaderboard(int eventId)
@@ -53,16 +45,11 @@ namespace CF.Online
 			});
 		}
 
-		// Sends one call (one at a time, as every CF service does); CFServer reads its answer
+		// Sends one call about tournament eventId (-1 for none), whose answer is read as that tournament's
 		private AsyncOperation<CFUser> Send(string url, Request.Type type, int eventId, Action<Request> setArguments)
 		{
-			if (m_operation == null)
+			return Send(url, type, request =>
 			{
-				var request = new Request(url, m_userService.CurrentUser, Request.Type.POST);
-				request.RequestType = type;
-
-				var op = new AsyncOperation<CFUser>(request);
-
 				if (eventId >= 0)
 				{
 					request.SetArgument("event", eventId);
@@ -74,15 +61,8 @@ namespace CF.Online
 					setArguments(request);
 				}
 
-				request.SetCompleteCallback(r => AppManager.OnlineServiceManager.CFServer.OnResponseReceived(request, op, this));
-
-				m_requestManager.SendRequest(request);
-
-				m_operation = op;
 				m_requestEventId = eventId;
-			}
-
-			return m_operation;
+			});
 		}
 
 		/// <summary>
@@ -106,7 +86,7 @@ namespace CF.Online
 		}
 
 		// Any CF answer: the current alliance tournament and the ended ones waiting for their reward
-		private void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		protected override void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
 		{
 			IDictionary<string, object> state;
 			if (Helpers.TryGetTypedValue(data, "alliance_tournament", out state) && state != null && AppManager.AllianceMultiplayerManager != null)

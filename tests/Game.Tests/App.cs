@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The program as the Player starts it, on one device (its own data folder) against the server stand-in on
+/// a free loopback port, shared by the tests as one phone and one server are. Launch() quits whatever runs
+/// and starts the app again on the same data, as a user reopening it.
+/// </summary>
+public sealed class App
+{
+    private static App s_app;
+
+    public readonly GameServer Server = new GameServer { Log = null };
+    public readonly StringWriter Output = new StringWriter();
+    public readonly Player.Host Host;
+    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "cf-tests-" + Guid.NewGuid().ToString("N"));
+
+    private App()
+    {
+        Server.Start(0);
+        Application.persistentDataPath = DataPath;
+        Resources.Load<CF.Online.ConnectionConfig>("ConnectionConfig").ServerURL = Server.Url;
+        Resources.Load<MelriLor.FenbeLio.ConnectionConfig>("ConnectionConfig").ServerURL = Server.Url;
+        Host = new Player.Host(Output);
+    }
+
+    /// <summary>Launches the app and runs it until the boot ends on the Title screen.</summary>
+    public static App OnTitle()
+    {
+        App app = Launched();
+        Xunit.Assert.True(RunUntil(() => app.Screen == "Title"), "the boot ends on the Title screen");
+        return app;
+    }
+
+    public static App Launched()
+    {
+        if (s_app == null)
+        {
+            s_app = new App();
+        }
+        if (!s_app.Server.IsRunning)
+        {
+            s_app.Server.Start(s_app.Server.Port);
+        }
+        s_app.Launch();
+        return s_app;
+    }
+
+    public void Launch()
+    {
+        TestScene.Load("Quit");
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            if (t && t.parent == null && t.gameObject.scene.name == "DontDestroyOnLoad")
+            {
+                UnityEngine.Object.DestroyImmediate(t.gameObject);
+            }
+        }
+        Host.Boot();
+    }
+
+    public string Screen { get { return AppManager.Exists ? AppManager.TransitionManager.CurrentScreenName : null; } }
+
+    public static bool RunUntil(Func<bool> condition, float seconds = 10f)
+    {
+        var clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            EngineLoop.Step();
+            if (condition()) return true;
+            System.Threading.Thread.Sleep(5);
+        }
+        return false;
+    }
+
+    /// <summary>Changes screen as a scene button does, and puts in the screen's own component, as its scene would.</summary>
+    public T GoTo<T>(string screen) where T : Component
+    {
+        AppManager.TransitionManager.ChangeToScreen(screen);
+        Xunit.Assert.True(RunUntil(() => Screen == screen && !AppManager.TransitionManager.LoadInProgress), "reached " + screen);
+        return (T)Host.Add(typeof(T));
+    }
+}
