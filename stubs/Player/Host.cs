@@ -26,6 +26,21 @@ namespace Player
             m_out = output;
         }
 
+        /// <summary>Points the setting ServerURL of the game's ConnectionConfig assets at another local server.</summary>
+        public static void PointAtServer(string url)
+        {
+            Assembly.Load("Assembly-CSharp");
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                foreach (var type in SafeTypes(assembly).Where(t => t.Name == "ConnectionConfig" && typeof(ScriptableObject).IsAssignableFrom(t)))
+                {
+                    var config = Resources.Load("ConnectionConfig", type);
+                    var field = type.GetField("ServerURL");
+                    if (config != null && field != null) field.SetValue(config, url);
+                }
+            }
+        }
+
         /// <summary>What the player does at launch: the boot scene AppStart, holding the AppManager.</summary>
         public Component Boot()
         {

@@ -17,6 +17,7 @@ namespace Player
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) Application.persistentDataPath = args[++i];
+                else if (args[i] == "--server" && i + 1 < args.Length) Host.PointAtServer(args[++i]);
                 else script = args[i];
             }
 

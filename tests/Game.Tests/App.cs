@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
@@ -73,6 +74,28 @@ public sealed class App
             System.Threading.Thread.Sleep(5);
         }
         return false;
+    }
+
+    /// <summary>Runs a coroutine (a request) on the app, as a screen does, until it ends.</summary>
+    public static void Complete(IEnumerator routine)
+    {
+        bool done = false;
+        AppManager.Instance.StartCoroutine(Then(routine, () => done = true));
+        Xunit.Assert.True(RunUntil(() => done), "the request finished");
+    }
+
+    private static IEnumerator Then(IEnumerator routine, Action done)
+    {
+        yield return routine;
+        done();
+    }
+
+    /// <summary>Plays the tutorial's last step, so that the whole game is open, and tells the server.</summary>
+    public static void FinishTutorial()
+    {
+        AppManager.User.NufStep = 12;
+        Complete(new CF.Online.AdvanceNufRequest().Run(true));
+        Xunit.Assert.Equal(-1, AppManager.User.NufStep);
     }
 
     /// <summary>Changes screen as a scene button does, and puts in the screen's own component, as its scene would.</summary>

@@ -57,7 +57,7 @@ public class StartTests
         {
             var transitions = AppManager.TransitionManager;
             // The back button is ignored during the tutorial (NUF)
-            AppManager.User.NufStep = -1;
+            App.FinishTutorial();
             app.GoTo<UiAndroidBackButtonManager>("Collect");
             transitions.ShowPopup("StorePopup");
             App.RunUntil(() => !transitions.LoadInProgress);
