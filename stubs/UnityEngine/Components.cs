@@ -636,7 +636,8 @@ namespace UnityEngine
 
     public static partial class QualitySettings
     {
-        private static readonly string[] s_names = { "Low", "Medium", "High" };
+        // The project's quality levels, as its settings name them
+        private static readonly string[] s_names = { "Android Low", "Android Default", "PC" };
 
         public static string[] names { get { return s_names; } }
         public static int vSyncCount { get; set; } = 1;
@@ -645,7 +646,7 @@ namespace UnityEngine
         public static float lodBias { get; set; } = 1f;
         public static int pixelLightCount { get; set; } = 1;
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
-        public static int level { get; private set; } = 2;
+        public static int level { get; private set; } = 1;
 
         public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { level = index; }

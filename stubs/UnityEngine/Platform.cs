@@ -366,6 +366,6 @@ namespace UnityEngine
         public static int systemMemorySize { get { return 4096; } }
         public static int graphicsMemorySize { get { return 1024; } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string graphicsDeviceName { get { return "Player"; } }
+        public static string graphicsDeviceName { get; set; } = "Player";
     }
 }

@@ -134,4 +134,60 @@ public class StartTests
             Assert.False(AppManager.SettingsManager.SoundEffectsEnabled);
         }
     }
+
+    [Fact]
+    public void CamerasAndQualityAreSetAtBootForTheDevice()
+    {
+        var app = App.OnTitle();
+        Assert.False(AppManager.QualityManager.IsLowRes);
+        Assert.Equal("Android Default", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+
+        var canvas = app.Host.Add(typeof(CanvasSetup));
+        TestScene.Frames(1);
+        Assert.Same(AppManager.Cameras.CameraUI, canvas.GetComponent<Canvas>().worldCamera);
+
+        SystemInfo.graphicsDeviceName = "Mali-G72";
+        try
+        {
+            App.OnTitle();
+            Assert.True(AppManager.QualityManager.IsLowRes);
+            Assert.False(AppManager.QualityManager.AllowScreenshots);
+            Assert.Equal("Android Low", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+        }
+        finally
+        {
+            SystemInfo.graphicsDeviceName = "Player";
+        }
+    }
+
+    [Fact]
+    public void TitleContinuesToItsTargetAndPlayHubSwitchesTabs()
+    {
+        var app = App.OnTitle();
+        var title = (UiTitleManager)app.Host.Add(typeof(UiTitleManager));
+        TestScene.Frames(1);
+        Assert.Equal("Tap to continue", title.TapToContinueText.GetComponent<UnityEngine.UI.Text>().text);
+
+        title.ContinueButton.TargetScene = "PlayHub";
+        title.ContinueButtonPressed();
+        Assert.True(App.RunUntil(() => app.Screen == "PlayHub"));
+
+        App.FinishTutorial();
+        var hub = (UiPlayHubManager)app.Host.Add(typeof(UiPlayHubManager));
+        TestScene.Frames(2);
+        hub.ShowDailyKnockoutTab();
+        Assert.Equal(AppState.PlayHubTabs.Knockout, AppManager.AppState.PlayHubTab);
+        Assert.True(hub.DailyBracketUI.TabPopulator.Selected);
+        Assert.False(hub.StadiumUI.TabPopulator.Selected);
+
+        hub.ShowTournamentTab();
+        Assert.Equal(AppState.PlayHubTabs.Tournament, AppManager.AppState.PlayHubTab);
+        Assert.True(hub.StadiumUI.TabPopulator.Selected);
+        Assert.True(hub.Animator.GetBool("TournamentTab"));
+
+        // Back from the tournament tab goes to the knockout tab, not to another screen
+        hub.OnBackButtonPressed();
+        Assert.Equal(AppState.PlayHubTabs.Knockout, AppManager.AppState.PlayHubTab);
+        Assert.Equal("PlayHub", app.Screen);
+    }
 }

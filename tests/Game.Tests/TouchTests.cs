@@ -70,4 +70,41 @@ public class TouchTests
             Input.touchPressureSupported = false;
         }
     }
+
+    [Fact]
+    public void SwipeReportsItsDirectionOnRelease()
+    {
+        App.OnTitle();
+        App.FinishTutorial();
+        new GameObject("Swipe").AddComponent<SwipeDetector>();
+        SwipeDetector.SwipeDirection? seen = null;
+        SwipeDetector.Swipe listener = d => seen = d;
+        SwipeDetector.OnSwipeDetected += listener;
+        try
+        {
+            Input.SetTouches(new Touch { position = new Vector2(100, 500), deltaPosition = new Vector2(1, 0) });
+            TestScene.Frames(1);
+            Input.SetTouches(new Touch { position = new Vector2(300, 510), deltaPosition = new Vector2(200, 10) });
+            TestScene.Frames(1);
+            Assert.Null(seen);
+            Input.SetTouches();
+            TestScene.Frames(1);
+            // The detector names a swipe by where the content goes: a finger moving right is Left
+            Assert.Equal(SwipeDetector.SwipeDirection.Left, seen);
+
+            seen = null;
+            Input.SetTouches(new Touch { position = new Vector2(100, 500), deltaPosition = new Vector2(0, 1) });
+            TestScene.Frames(1);
+            Input.SetTouches(new Touch { position = new Vector2(120, 530), deltaPosition = new Vector2(20, 30) });
+            TestScene.Frames(1);
+            Input.SetTouches();
+            TestScene.Frames(1);
+            Assert.Null(seen);
+        }
+        finally
+        {
+            SwipeDetector.OnSwipeDetected -= listener;
+            Input.SetTouches();
+        }
+    }
 }
