@@ -60,8 +60,9 @@ namespace CF.UI
 
         public void ImmediateRefresh()
         {
+            // Until the login fills the user, the frame waits
             CFUser user = AppManager.User;
-            if (user == null)
+            if (user == null || !AppManager.OnlineServiceManager.GetCFService<CF.Online.CFUserService>().IsloggedIn)
             {
                 return;
             }

@@ -155,12 +155,12 @@ namespace GameServerStub
         }
 
         /// <summary>
-        /// The user's alliance (null when none), its news for the user, and its treasury.
+        /// The user's alliance (null when none), with its members unless left out, its news for the user, and its treasury.
         /// </summary>
-        private void AddAllianceState(Call call, Player player)
+        private void AddAllianceState(Call call, Player player, bool withMembers = true)
         {
             Alliance alliance = AllianceOf(player);
-            call.Answer["alliance"] = alliance != null ? AllianceData(alliance, player, true) : null;
+            call.Answer["alliance"] = alliance != null ? AllianceData(alliance, player, withMembers) : null;
             AddAllianceMessage(call, player);
             if (alliance != null)
             {
@@ -312,7 +312,7 @@ namespace GameServerStub
             AddAppliedIds(call, player);
         }
 
-        // {region} -> {alliance}: the fullest open alliance of the region with room for the user
+        // {region} -> {alliance}: the fullest open alliance of the region with room for the user (null when none has room)
         private void QuickJoinAlliance(Call call)
         {
             Player player = PlayerOf(call);
@@ -325,11 +325,11 @@ namespace GameServerStub
                 .Where(a => a.Type == AllianceTypeOpen && a.Members.Count < a.MemberCap && a.LevelReq <= player.PrestigeLevel
                     && (string.IsNullOrEmpty(region) || string.IsNullOrEmpty(a.Region) || a.Region == region))
                 .OrderByDescending(a => a.Members.Count).ThenBy(a => a.Id).FirstOrDefault();
-            if (alliance == null)
+            // None found is no error: the user stays out of alliances, and the client offers to create one
+            if (alliance != null)
             {
-                throw new ServerError(ServerError.AllianceNotFound, "no open alliance has room");
+                AddMember(alliance, player, Alliance.Member);
             }
-            AddMember(alliance, player, Alliance.Member);
             AddAllianceState(call, player);
         }
 
@@ -441,7 +441,9 @@ namespace GameServerStub
         #endregion Membership
 
         #region Leading
-        // {user_id, reason} -> {alliance}: a leader kicks anyone, an elder only members; the member is told
+        // The answers to a leader's kick, promotion and answer to an applicant carry no alliance: the client
+        // changes its own copy of the members (AllianceManager.MemberKicked, MemberPromotedOrDemoted, RespondedToApplicant)
+        // {user_id, reason} -> {}: a leader kicks anyone, an elder only members; the member is told
         private void KickMember(Call call)
         {
             Player player = PlayerOf(call);
@@ -457,10 +459,9 @@ namespace GameServerStub
             }
             RemoveMember(alliance, target.UserId);
             SetAllianceMessage(target.UserId, "kicked", alliance.Name, Args.GetInt(call.Args, "reason", 0));
-            AddAllianceState(call, player);
         }
 
-        // {user_id, promote} -> {alliance}: the leader makes a member an elder (or back), and an elder the leader
+        // {user_id, promote} -> {}: the leader makes a member an elder (or back), and an elder the leader
         private void PromoteMember(Call call)
         {
             Player player = PlayerOf(call);
@@ -501,10 +502,9 @@ namespace GameServerStub
                     { "AllianceName", alliance.Name }, { "Role", (long)target.Role }
                 }, player.Id, -1);
             }
-            AddAllianceState(call, player);
         }
 
-        // {user_id, accept} -> {alliance}: the applicant joins (and is told) or is turned away
+        // {user_id, accept} -> {}: the applicant joins (and is told) or is turned away
         private void RespondToApplicant(Call call)
         {
             Player player = PlayerOf(call);
@@ -529,7 +529,6 @@ namespace GameServerStub
                 AddMember(alliance, applicant, Alliance.Member);
                 SetAllianceMessage(applicantId, "accepted", alliance.Name, 0);
             }
-            AddAllianceState(call, player);
         }
 
         // {alliance_id} -> {promoting}: the alliance is shown to other teams for a day

@@ -530,7 +530,8 @@ namespace GameServerStub
             {
                 { "division", (long)player.Division },
                 { "joined", player.TournamentScores.ContainsKey(current) },
-                { "tournament", TournamentEventData(current, false) }
+                { "tournament", TournamentEventData(current, false) },
+                { "limited_time_events", RunningLimitedTimeEvents() }
             };
             if (withResults)
             {

@@ -66,6 +66,7 @@ namespace GameServerStub
             RegisterAlliances();
             RegisterCompetitions();
             RegisterMisc();
+            RegisterEvents();
         }
 
         #region Properties

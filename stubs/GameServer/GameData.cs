@@ -121,6 +121,9 @@ namespace GameServerStub
         public int NumTeamLogos { get; private set; }
         public List<Product> Products { get; private set; }
         public bool VerifyPurchases { get; private set; }
+
+        /// <summary>The recruits' odds (Data/GachaChanceData.json): the weight of each rarity by kind of recruit, as GachaChanceData reads them.</summary>
+        public Dictionary<string, object> GachaChances { get; private set; }
         #endregion Properties
 
         public GameData(string resourcesFolder)
@@ -289,6 +292,7 @@ namespace GameServerStub
 
             LoadShippedDatabases();
             LoadProducts();
+            GachaChances = ReadObject(Path.Combine(DataFolder, "GachaChanceData.json")) ?? new Dictionary<string, object>();
         }
 
         private void LoadShippedDatabases()
@@ -453,6 +457,13 @@ namespace GameServerStub
         public AchievementTier GetAchievementTier(int achievementId, int tier)
         {
             return AchievementTiers.Find(t => t.AchievementId == achievementId && t.Tier == tier);
+        }
+
+        /// <summary>The weight of each rarity (one star first) for that kind of recruit (free, premium, pack, new).</summary>
+        public double[] GachaWeights(string kind)
+        {
+            IList<object> weights = Args.GetList(GachaChances, kind);
+            return weights != null ? weights.Select(w => Convert.ToDouble(w, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : new double[0];
         }
 
         public Product FindProduct(params string[] ids)

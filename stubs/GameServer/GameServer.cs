@@ -172,6 +172,75 @@ public class GameServer
     }
 
     /// <summary>
+    /// Puts an app-wide message of the game's type (e.g. 1, pinned, whose content may name a "deeplink")
+    /// in every inbox. Returns the message's GUID.
+    /// </summary>
+    public string AddAppMessage(int type, IDictionary<string, object> content, long expiresInSeconds = -1)
+    {
+        lock (m_lock)
+        {
+            return m_game.AddAppMessage(type, content, expiresInSeconds);
+        }
+    }
+
+    /// <summary>
+    /// Puts a message of the game's type in the inbox of an alliance, which its members share. Returns its GUID.
+    /// </summary>
+    public string SendAllianceMessage(int allianceId, int type, IDictionary<string, object> content)
+    {
+        lock (m_lock)
+        {
+            return m_game.SendAllianceMessage(allianceId, type, content);
+        }
+    }
+
+    /// <summary>
+    /// Runs a poll for that long: its questions, in order, each with its responses. Returns its event's id.
+    /// </summary>
+    public int StartPoll(string name, long seconds, IEnumerable<KeyValuePair<string, IEnumerable<string>>> questions)
+    {
+        lock (m_lock)
+        {
+            return m_game.StartPoll(name, seconds, questions);
+        }
+    }
+
+    /// <summary>
+    /// Runs a limited time event for that long, carrying the game's live event of that GUID (a description
+    /// under Resources/Data/LiveEvents/) and the cost row it uses (-1: the user's own). Returns the event's id.
+    /// </summary>
+    public int StartLiveEvent(string guid, long seconds, int costRow = -1)
+    {
+        lock (m_lock)
+        {
+            return m_game.StartLiveEvent(guid, seconds, costRow);
+        }
+    }
+
+    /// <summary>
+    /// Ends the limited time event of that id now, before its time.
+    /// </summary>
+    public void EndLiveEvent(int id)
+    {
+        lock (m_lock)
+        {
+            m_game.EndLiveEvent(id);
+        }
+    }
+
+    /// <summary>
+    /// Runs a store sale for that long: the catalogue that the clients download next names it, with the
+    /// catalogue identifiers of the products it is on.
+    /// </summary>
+    public void StartSale(string name, IEnumerable<string> productIdentifiers, long expiresInSeconds, long priority = 0)
+    {
+        lock (m_lock)
+        {
+            m_game.StartSale(name, productIdentifiers, expiresInSeconds, priority);
+        }
+    }
+
+    /// <summary>
     /// Answers one request as the HTTP side does: for tests that call the server without a socket.
     /// The body is the POST body (JSON) or null; query holds a GET's arguments.
     /// </summary>

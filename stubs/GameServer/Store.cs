@@ -24,12 +24,6 @@ namespace GameServerStub
         private const long SubscriptionLength = 30 * SecondsPerDay;
         private const int SubscriptionDailyPremium = 20;
 
-        // The chance of each rarity (one star to five stars), by kind of recruit
-        private static readonly double[] s_freeWeights = { 70, 25, 5, 0, 0 };
-        private static readonly double[] s_premiumWeights = { 0, 55, 35, 9, 1 };
-        private static readonly double[] s_packWeights = { 0, 45, 38, 14, 3 };
-        private static readonly double[] s_newTalentWeights = { 0, 0, 55, 38, 7 };
-
         // What each store product credits, by its asset name; recruiter offers give the athlete the client names
         private static readonly Dictionary<string, Dictionary<string, long>> s_productContents = new Dictionary<string, Dictionary<string, long>>
         {
@@ -43,6 +37,7 @@ namespace GameServerStub
 
         #region Fields
         private readonly HashSet<string> m_claimedTransactions = new HashSet<string>();
+        private readonly List<Dictionary<string, object>> m_sales = new List<Dictionary<string, object>>();
         #endregion Fields
 
         private void RegisterStore()
@@ -50,7 +45,7 @@ namespace GameServerStub
             On("/cf/store/claim_purchase", true, ClaimPurchase);
             On("/cf/recruit/recruit", true, call => Recruit(call, Args.GetInt(call.Args, "type", RecruitFree)));
             On("/cf/recruit/recruit_by_rarity", true, call => Recruit(call, RecruitByRarity));
-            On("/cf/recruit/gacha_chances", true, call => call.Answer["gacha_chances"] = GachaChances());
+            On("/cf/recruit/gacha_chances", true, call => call.Answer["gacha_chances"] = m_data.GachaChances);
             On("/cf/direct_offers/purchase", true, PurchaseDirectOffer);
             On("/cf/subs/claim_purchase", true, ClaimSubscription);
             On("/cf/subs/get_details", true, call => call.Answer["details"] = SubscriptionDetails(PlayerOf(call)));
@@ -58,6 +53,27 @@ namespace GameServerStub
         }
 
         #region Store
+        public void StartSale(string name, IEnumerable<string> productIdentifiers, long expiresInSeconds, long priority)
+        {
+            m_sales.Add(new Dictionary<string, object>
+            {
+                { "name", name },
+                { "priority", priority },
+                { "expires", Now + expiresInSeconds },
+                { "products", productIdentifiers.Cast<object>().ToList() }
+            });
+        }
+
+        // The catalogue that the clients download (a remote config resource), with the sales not over yet;
+        // its version grows with each sale, so that a client holding an older one takes it again
+        private Dictionary<string, object> Catalogue(out int version)
+        {
+            Dictionary<string, object> catalogue = m_data.CatalogueDefinition();
+            catalogue["sales"] = m_sales.Where(sale => (long)sale["expires"] > Now).Cast<object>().ToList();
+            version = CatalogueConfigVersion + m_sales.Count;
+            return catalogue;
+        }
+
         // {os, product, bundle, store_product_id, transaction_id, receipt, signature, athlete_id} -> {wallet, athletes?}
         private void ClaimPurchase(Call call)
         {
@@ -125,20 +141,20 @@ namespace GameServerStub
                     {
                         throw BadState("the free scout is due in " + (player.NextFreeScout - Now) + " seconds");
                     }
-                    weights = s_freeWeights;
+                    weights = m_data.GachaWeights("free");
                     player.NextFreeScout = Now + FreeScoutInterval;
                     break;
                 case RecruitFreeSpeedUp:
                     long remaining = Math.Max(0, player.NextFreeScout - Now);
                     player.Wallet.Spend(Wallet.Premium, remaining > 0 ? SpeedUpCostPerHour * ((remaining + 3599) / 3600) : 0);
-                    weights = s_freeWeights;
+                    weights = m_data.GachaWeights("free");
                     player.NextFreeScout = Now + FreeScoutInterval;
                     break;
                 case RecruitPremium:
                     if (player.Wallet.Get(Wallet.NewTalent) > 0)
                     {
                         player.Wallet.Spend(Wallet.NewTalent, 1);
-                        weights = s_newTalentWeights;
+                        weights = m_data.GachaWeights("new");
                     }
                     else
                     {
@@ -150,13 +166,13 @@ namespace GameServerStub
                         {
                             player.Wallet.Spend(Wallet.Premium, PremiumRecruitCost);
                         }
-                        weights = s_premiumWeights;
+                        weights = m_data.GachaWeights("premium");
                     }
                     numPlays = 2;
                     break;
                 case RecruitPack:
                     player.Wallet.Spend(Wallet.Premium, PackRecruitCost);
-                    weights = s_packWeights;
+                    weights = m_data.GachaWeights("pack");
                     numAthletes = 10;
                     numPlays = 5;
                     break;
@@ -196,18 +212,6 @@ namespace GameServerStub
             call.Answer["recruit"] = recruit;
             AddRecruitStatus(call, player);
             AddWallet(call, player);
-        }
-
-        private static Dictionary<string, object> GachaChances()
-        {
-            return new Dictionary<string, object>
-            {
-                { "free", s_freeWeights.Cast<object>().ToList() },
-                { "premium", s_premiumWeights.Cast<object>().ToList() },
-                { "pack", s_packWeights.Cast<object>().ToList() },
-                { "new", s_newTalentWeights.Cast<object>().ToList() },
-                { "is_alt", false }
-            };
         }
 
         private void AddRecruitStatus(Call call, Player player)
@@ -313,7 +317,7 @@ namespace GameServerStub
                 DirectOffer offer = new DirectOffer { Slot = slot };
                 if (slot < NumOfferSlots - 1 || m_data.Plays.Count == 0)
                 {
-                    GameData.AthleteDef athlete = PickAthlete(slot == 0 ? Math.Max(0, PickWeighted(s_premiumWeights)) : 1);
+                    GameData.AthleteDef athlete = PickAthlete(slot == 0 ? Math.Max(0, PickWeighted(m_data.GachaWeights("premium"))) : 1);
                     offer.IsAthlete = true;
                     offer.TalentId = athlete.Id;
                     offer.Cost = 40 * (athlete.Rarity + 1) * (athlete.Rarity + 1);

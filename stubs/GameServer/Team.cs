@@ -159,7 +159,7 @@ namespace GameServerStub
         /// <summary>
         /// The record and the state of every mode, as a login or refresh answers.
         /// </summary>
-        private void AddFullState(Call call, Player player)
+        private void AddFullState(Call call, Player player, bool withAllianceMembers = true)
         {
             call.Answer["user"] = PlayerRecord(player);
             call.Answer["wallet"] = player.Wallet.ToData();
@@ -171,9 +171,10 @@ namespace GameServerStub
             }
             AddTournamentState(call, player, true);
             AddAllianceTournament(call, player);
-            AddAllianceState(call, player);
+            AddAllianceState(call, player, withAllianceMembers);
             AddRecruitStatus(call, player);
             AddDirectOffers(call, player);
+            call.Answer["last_gacha"] = player.LastGacha ?? new Dictionary<string, object>();
         }
 
         // {client_version, platform, language} -> {user: {record}, ...every mode's state}
@@ -181,12 +182,14 @@ namespace GameServerStub
         {
             CheckClientVersion(call);
             AddFullState(call, PlayerOf(call));
+            // The treasury's boosts are game data, which the client loads after the login: its later answers bring it
+            call.Answer.Remove("alliance_boost");
         }
 
-        // {} -> {user: {record}, ...}
+        // {} -> {user: {record}, ...}; the alliance without its members, whom the client keeps while the user manages them
         private void CFRefresh(Call call)
         {
-            AddFullState(call, PlayerOf(call));
+            AddFullState(call, PlayerOf(call), false);
         }
 
         // The team's rating: the mean power of its athletes (their stats grown with their levels)
@@ -211,7 +214,7 @@ namespace GameServerStub
         #endregion The user record
 
         #region Team
-        // {team: [athlete definition ids by position, 0 for none]} -> {user: {team}}
+        // {team: [athlete definition ids by position, 0 for none], playbook?: [play ids]} -> {user: {team, playbook}}
         private void UpdateTeam(Call call)
         {
             Player player = PlayerOf(call);
@@ -242,8 +245,21 @@ namespace GameServerStub
                 team[definition.Position] = id;
             }
 
+            IList<object> playIds = Args.GetList(call.Args, "playbook");
+            List<int> playbook = playIds != null ? playIds.Select(raw => (int)Args.ToLong(raw, 0)).ToList() : player.Playbook;
+            foreach (int id in playbook.Where(id => !player.Plays.ContainsKey(id)))
+            {
+                throw BadState("the user has no play " + id);
+            }
+
             player.Team = team;
-            AddUserFields(call, new Dictionary<string, object> { { "team", TeamData(player) }, { "team_rating", TeamRating(player) } });
+            player.Playbook = playbook;
+            AddUserFields(call, new Dictionary<string, object>
+            {
+                { "team", TeamData(player) },
+                { "playbook", player.Playbook.Select(id => (object)(long)id).ToList() },
+                { "team_rating", TeamRating(player) }
+            });
         }
 
         // {team_name, team_design, team_color, team_logo} -> {user: {name, team_design, team_color, team_logo}}

@@ -13,6 +13,9 @@ namespace GameServerStub
         private readonly List<InboxMessage> m_appMessages = new List<InboxMessage>();
         private readonly Dictionary<int, List<InboxMessage>> m_allianceMessages = new Dictionary<int, List<InboxMessage>>();
         private const int CatalogueConfigVersion = 1;
+
+        // The game's message type of a gift to claim (CFInboxMessageType.RewardGacha)
+        private const int GlobalGiftMessage = 3;
         #endregion Fields
 
         private void RegisterUsers()
@@ -193,12 +196,14 @@ namespace GameServerStub
             IDictionary<string, object> held = Args.GetDictionary(call.Args, "versions") ?? new Dictionary<string, object>();
 
             Dictionary<string, object> resources = new Dictionary<string, object>();
-            if (m_data.Products.Count > 0 && (force || Args.GetInt(held, "ProductCatalogue", -1) < CatalogueConfigVersion))
+            int catalogueVersion;
+            Dictionary<string, object> catalogue = Catalogue(out catalogueVersion);
+            if (m_data.Products.Count > 0 && (force || Args.GetInt(held, "ProductCatalogue", -1) < catalogueVersion))
             {
                 resources["ProductCatalogue"] = new Dictionary<string, object>
                 {
-                    { "version", (long)CatalogueConfigVersion },
-                    { "values", new Dictionary<string, object> { { "catalogue", Json.Write(m_data.CatalogueDefinition()) } } }
+                    { "version", (long)catalogueVersion },
+                    { "values", new Dictionary<string, object> { { "catalogue", Json.Write(catalogue) } } }
                 };
             }
             call.Answer["resources"] = resources;
@@ -265,17 +270,35 @@ namespace GameServerStub
 
         #region Inbox
         /// <summary>
-        /// Puts an app-wide message carrying a gift in every inbox; returns its GUID.
+        /// Puts an app-wide message carrying a gift in every inbox (of the game's reward type, which the
+        /// inbox lets the user claim); returns its GUID.
         /// </summary>
         public string AddGlobalGift(IDictionary<string, object> content, long expiresInSeconds)
         {
-            InboxMessage message = NewMessage(1, content);
+            return AddAppMessage(GlobalGiftMessage, content, expiresInSeconds);
+        }
+
+        /// <summary>
+        /// Puts an app-wide message of the game's type in every inbox; returns its GUID.
+        /// </summary>
+        public string AddAppMessage(int type, IDictionary<string, object> content, long expiresInSeconds)
+        {
+            InboxMessage message = NewMessage(type, content);
             if (expiresInSeconds > 0)
             {
                 message.Expiry = Now + expiresInSeconds;
             }
             m_appMessages.Add(message);
             return "app:" + message.Id;
+        }
+
+        /// <summary>
+        /// Puts a message of the game's type in the alliance's inbox, which its members share; returns its GUID.
+        /// </summary>
+        public string SendAllianceMessage(int allianceId, int type, IDictionary<string, object> content)
+        {
+            SendToAlliance(allianceId, type, content);
+            return "alliance:" + (m_nextMessageId - 1);
         }
 
         private InboxMessage NewMessage(int type, IDictionary<string, object> content)

@@ -150,12 +150,13 @@ namespace UnityEngine
             set { m_materials = value ?? new Material[0]; }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties) { m_block = properties; }
+        /// <summary>As in Unity: the renderer keeps a copy of the block's values.</summary>
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { m_block = properties != null ? properties.Copy() : null; }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest)
         {
-            if (m_block == null) return;
             dest.Clear();
+            if (m_block != null) m_block.CopyTo(dest);
         }
     }
 

@@ -111,7 +111,7 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
+        public static string temporaryCachePath { get { return Directory.CreateDirectory(Path.Combine(persistentDataPath, "cache")).FullName; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }

@@ -90,9 +90,10 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var prefab = new GameObject(name, new SceneManagement.Scene()) { IsPrefabAsset = true };
+                if (file != null) BuildPrefab(prefab, file);
                 if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform) && !type.IsAbstract)
                 {
-                    return prefab.AddComponent(type);
+                    return prefab.GetComponent(type) ?? prefab.AddComponent(type);
                 }
                 return prefab;
             }

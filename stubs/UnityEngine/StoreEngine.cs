@@ -224,7 +224,15 @@ namespace UnityEngine
                     continue;
                 }
 
-                target.SendMessage(m.MethodName, m.Message, SendMessageOptions.DontRequireReceiver);
+                // Each message is its own call from the Java side: one that throws is logged, as Unity does, and the others still go
+                try
+                {
+                    target.SendMessage(m.MethodName, m.Message, SendMessageOptions.DontRequireReceiver);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
         }
 

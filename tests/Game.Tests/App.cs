@@ -30,8 +30,22 @@ public sealed class App
     /// <summary>Launches the app and runs it until the boot ends on the Title screen.</summary>
     public static App OnTitle()
     {
-        App app = Launched();
-        Xunit.Assert.True(RunUntil(() => app.Screen == "Title"), "the boot ends on the Title screen");
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        App app;
+        bool onTitle;
+        try
+        {
+            app = Launched();
+            onTitle = RunUntil(() => app.Screen == "Title");
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        string text = log.ToString();
+        Xunit.Assert.True(onTitle, "the boot ends on the Title screen; it printed:\n" + text.Substring(Math.Max(0, text.Length - 3000)));
         return app;
     }
 

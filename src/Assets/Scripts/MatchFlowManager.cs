@@ -622,10 +622,6 @@ public class MatchFlowManager : MonoBehaviour
 				SnapFieldPosition( m_currentDirectionFloat * nufMatch.StartFieldPositionRelativeToCentre );
 				ChangeToSpecialTeamsPlay( false );
 				QueueState( MatchState.FirstDown );
-
-				AppManager.CurrentMatchMeta.StartMatch();
-				AppManager.TrackingManager.Storage.IncrementInt( "a:ls", 1 );
-				AppManager.TrackingManager.SendLevelStart();
 			}
 			else
 			{
@@ -651,6 +647,10 @@ public class MatchFlowManager : MonoBehaviour
 				QueueState( MatchState.StartOfHalf );
 				ChangeToSpecialTeamsPlay( true );
 			}
+
+			AppManager.CurrentMatchMeta.StartMatch();
+			AppManager.TrackingManager.Storage.IncrementInt( "a:ls", 1 );
+			AppManager.TrackingManager.SendLevelStart();
 			
 			m_userDiceAverage = AppManager.DatabaseManager.MatchParams.UserBaseAverageDiceRollPct;
 			m_opponentDiceAverage = AppManager.DatabaseManager.MatchParams.OpponentBaseAverageDiceRollPct;
@@ -1783,6 +1783,7 @@ public class MatchFlowManager : MonoBehaviour
 		AppManager.CurrentMatchMeta.EndMatch();
 		AppManager.TrackingManager.Storage.IncrementInt( "a:le", 1 );
 		AppManager.TrackingManager.SendLevelEnd();
+		AppManager.InboxTipsManager.OnMatchEnded();
 		AppManager.AchievementManager.RecordEndMatch( m_quarterIndex >= 4, UserEverLosing );
 
 		if( !AppManager.Instance.DebugMode )

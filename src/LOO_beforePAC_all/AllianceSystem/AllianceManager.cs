@@ -58,6 +58,7 @@ public class AllianceManager
     public AllianceManager()
     {
         m_usersAlliance = new AllianceData();
+        ColorMap = Resources.Load<AllianceColorMap>("Data/AllianceColorMap");
     }
 
     private int m_numApplications = 0;

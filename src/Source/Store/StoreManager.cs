@@ -126,6 +126,29 @@ namespace MelriLor.Store
             m_iap.Init();
             StartCoroutine(RequestProductInfoWhenReady());
         }
+
+        /// <summary>
+        /// Stops hearing the platform store and the catalogue, which outlive the store (the plugin's answers
+        /// and the catalogue asset are the app's), so that a store made after it is the only one answered.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (!m_initialised)
+            {
+                return;
+            }
+
+            m_catalogue.CatalogueUpdated -= OnCatalogueUpdated;
+            m_catalogue.CatalogueUpdateFailed -= OnCatalogueUpdateFailed;
+            m_iap.ProductInformationRequestSucceeded -= OnProductInformationRequestSucceeded;
+            m_iap.ProductInformationRequestFailed -= OnProductInformationRequestFailed;
+            m_iap.PurchaseSucceeded -= HandlePurchaseSucceeded;
+            m_iap.PurchaseFailed -= HandlePurchaseFailed;
+            m_iap.PurchaseFinished -= HandlePurchaseFinished;
+            m_iap.RestorePurchasesFinished -= HandleRestorePurchasesFinished;
+            m_iap.RestorePurchasesFailed -= HandleRestorePurchasesFailed;
+        }
         #endregion
 
         #region Public methods

@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): no network and no Facebook app. Init
 // succeeds at once. Nobody is logged in until the game asks to log in: LogInWithReadPermissions then
 // logs in a local test user, grants the permissions asked for and answers with its access token,
-// which lasts 60 days. ActivateApp is counted. OGActionType is the app request action type.
+// which lasts 60 days, until LogOut. ActivateApp is counted. OGActionType is the app request action type.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -93,6 +93,12 @@ namespace Facebook.Unity
             }
 
             ActivateAppCount++;
+        }
+
+        /// <summary>Forgets the logged in user and its access token.</summary>
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)

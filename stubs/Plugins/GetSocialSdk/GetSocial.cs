@@ -1,7 +1,7 @@
 // Stand-in for the GetSocial SDK (GetSocialSdk.Core: friend invites through invite providers):
 // no network. Init succeeds at once. The invite providers are the plugins the game registers
 // (Facebook, Facebook Messenger) that are usable on this device; an invite through one of them is
-// handed to the plugin and recorded, in order.
+// handed to the plugin, recorded, in order, and printed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -134,6 +134,7 @@ namespace GetSocialSdk.Core
                 ReferralData = referralData == null ? new Dictionary<string, string>() : new Dictionary<string, string>(referralData)
             });
 
+            Debug.Log("GetSocial: invite through " + provider + ": \"" + subject + "\" \"" + text + "\" (" + (image == null ? 0 : image.Length) + " bytes of image)");
             plugin.InviteFriends(this, subject, text, image, null, null, null);
         }
     }

@@ -1,8 +1,9 @@
 // Stand-in for MelriLor's advertising SDK (rewarded videos by placement name): a placement's video is
 // ready once cached while the ad network has fill (VideosAvailable), and showing it plays for
 // ShowSeconds of real time and ends as NextOutcome says: watched to the end (closed, user awarded),
-// skipped (closed, no award) or failed (invalid). A test sets these knobs; by default videos are
-// available and watched to the end.
+// skipped (closed, no award) or failed (invalid). By default the network has no video to give, so no
+// ad is ever watched; only a test's own call (VideosAvailable = true) brings one, watched to the end
+// unless the test sets NextOutcome.
 using System.Collections.Generic;
 
 namespace MelriLor.Advertising
@@ -19,8 +20,8 @@ namespace MelriLor.Advertising
     {
         private static readonly Dictionary<string, Video> s_videos = new Dictionary<string, Video>();
 
-        /// <summary>Whether the ad network has a video to give (fill).</summary>
-        public static bool VideosAvailable = true;
+        /// <summary>Whether the ad network has a video to give (fill): none unless a test says so.</summary>
+        public static bool VideosAvailable = false;
 
         /// <summary>How long a video plays, in real seconds.</summary>
         public static float ShowSeconds = 0f;
@@ -71,7 +72,7 @@ namespace MelriLor.Advertising
         public static void Reset()
         {
             s_videos.Clear();
-            VideosAvailable = true;
+            VideosAvailable = false;
             ShowSeconds = 0f;
             NextOutcome = VideoOutcome.Watched;
         }

@@ -154,6 +154,17 @@ namespace MelriLor.Core
             builder.Append(']');
         }
 
+        // A float is written in its own shortest form, not widened to double first (0.1f is 0.1)
+        private static void WriteFloatingPoint(StringBuilder builder, float number)
+        {
+            if (float.IsNaN(number) || float.IsInfinity(number))
+            {
+                builder.Append("null");
+                return;
+            }
+            builder.Append(number.ToString("R", CultureInfo.InvariantCulture));
+        }
+
         private static void WriteFloatingPoint(StringBuilder builder, double number)
         {
             if (double.IsNaN(number) || double.IsInfinity(number))

@@ -135,6 +135,8 @@ namespace CF.Online
                 GameObject host = new GameObject("FenbeLio");
                 Object.DontDestroyOnLoad(host);
                 m_fenbeLio = host.AddComponent<FenbeLioManager>();
+                host.AddComponent<MelriLor.Store.ProductCatalogueConfig>();
+                yield return null; // as on the prefab, the catalogue's downloader has started before the platform connects
             }
 
             m_fenbeLio.ErrorHandler = m_errorHandler;

@@ -75,9 +75,10 @@ namespace CF.Online
         }
 
         /// <summary>
-        /// Saves the team: the definition IDs of the athletes in the team's positions, in order.
+        /// Saves the team: the definition IDs of the athletes in the team's positions, in order, and of the
+        /// plays in the playbook.
         /// </summary>
-        public AsyncOperation<CFUser> UpdateTeam(IList<int> athleteIds)
+        public AsyncOperation<CFUser> UpdateTeam(IList<int> athleteIds, IList<object> playIds)
         {
             List<object> team = new List<object>();
             if (athleteIds != null)
@@ -88,7 +89,7 @@ namespace CF.Online
                 }
             }
 
-            return Send("/cf/user/update_team", new Dictionary<string, object> { { "team", team } });
+            return Send("/cf/user/update_team", new Dictionary<string, object> { { "team", team }, { "playbook", playIds } });
         }
 
         /// <summary>

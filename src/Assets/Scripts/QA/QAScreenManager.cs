@@ -8,7 +8,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The QA debug screen: holds its pages (<see cref="DebugBaseMenu"/>), shows one at a time, sends
-/// the pages' changes of the user to the server's QA service and hands the answer back to every page.
+/// the pages' changes of the user to the server's QA service and hands the answer back to every page
+/// and to the HUD.
 /// </summary>
 public class QAScreenManager : MonoBehaviour
 {
@@ -104,6 +105,9 @@ public class QAScreenManager : MonoBehaviour
             {
                 m_menus[i].SyncWithServer(response ?? new Dictionary<string, object>());
             }
+
+            // The HUD shows the user's new values
+            AppManager.HUD.TopFramePopulator.Refresh();
         }
         else
         {

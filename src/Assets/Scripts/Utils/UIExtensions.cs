@@ -52,7 +52,7 @@ public static class UIExtensions
 
     /// <summary>
     /// Shows the text as it is: on a Text (or SmartText) it is the text; on a LocaliseText it replaces
-    /// the localised text.
+    /// the localised text; an InputField takes it as its input.
     /// </summary>
     public static void SetText(this GameObject gameObject, string text)
     {
@@ -101,6 +101,13 @@ public static class UIExtensions
         if (localiser != null)
         {
             localiser.OverrideText = text;
+            return;
+        }
+
+        InputField field = component as InputField;
+        if (field != null)
+        {
+            field.text = text;
             return;
         }
 

@@ -91,7 +91,8 @@ public class AppState
       newState = AppStates.Unknown;
     }
 
-    if (AppManager.Instance.DebugMode == false)
+    // A refresh brings the server's team, which would undo the changes not saved yet
+    if (AppManager.Instance.DebugMode == false && m_currentSubState != AppSubStates.DataChanged)
     {
       AppManager.OnlineServiceManager.RefreshServices(true);
     }

@@ -261,7 +261,7 @@ public class TrackingManager
     private void Send(AnalyticEvent analyticEvent)
     {
         Analytics analytics = Analytics.Instance;
-        if (string.IsNullOrEmpty(analytics.UserID) && AppManager.Exists && AppManager.User != null)
+        if (string.IsNullOrEmpty(analytics.UserID) && AppManager.Exists && AppManager.User != null && AppManager.User.ID > 0)
         {
             analytics.SetUserID(AppManager.User.ID.ToString());
         }

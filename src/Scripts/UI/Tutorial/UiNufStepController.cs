@@ -26,8 +26,8 @@ public class UiNufStepController : MonoBehaviour
     /// </summary>
     protected virtual void Activate()
     {
-        IsActive = true;
         DisableButtons();
+        IsActive = true;
         ShowNufFinger();
     }
 

@@ -164,9 +164,21 @@ namespace CF.Online
                 bool? retry = null;
                 ErrorContext context = CreateErrorContext(failure, retriable, () => retry = true, () => retry = false);
                 AppManager.AppState.CurrentErrorContext = context;
+
+                // A popup asked for while another closes would not show: wait for the close
+                while (AppManager.TransitionManager.LoadInProgress)
+                {
+                    yield return null;
+                }
                 AppManager.TransitionManager.ShowPopup(ErrorPopupName);
 
                 while (retry == null)
+                {
+                    yield return null;
+                }
+
+                // The caller may show its own popup next: the error popup closes first
+                while (AppManager.TransitionManager.PopupStackContains(ErrorPopupName) || AppManager.TransitionManager.LoadInProgress)
                 {
                     yield return null;
                 }

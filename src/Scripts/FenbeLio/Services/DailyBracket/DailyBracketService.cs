@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using MelriLor.FenbeLio;
 
@@ -76,8 +77,23 @@ namespace CF.Online
 			IDictionary<string, object> bracket;
 			if (Helpers.TryGetTypedValue(data, "daily_bracket", out bracket) && bracket != null && AppManager.DailyBracketManager != null)
 			{
+				// The login's answer comes before the databases that the bracket's teams are built from
+				if (!AppManager.DatabaseManager.ResourcesLoaded)
+				{
+					AppManager.Instance.StartCoroutine(LoadAfterDatabases(bracket));
+					return;
+				}
 				AppManager.DailyBracketManager.LoadFromData(bracket);
 			}
+		}
+
+		private static IEnumerator LoadAfterDatabases(IDictionary<string, object> bracket)
+		{
+			while (!AppManager.DatabaseManager.ResourcesLoaded)
+			{
+				yield return null;
+			}
+			AppManager.DailyBracketManager.LoadFromData(bracket);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using MelriLor.FenbeLio;
 using UnityEngine;
@@ -25,6 +26,12 @@ namespace CF.Online
 		{
 			DraftedAthletes = new List<AthleteRecruitData>();
 			DraftedPlays = new List<PlayRecruitData>();
+		}
+
+		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
+		{
+			base.Start(requestManager, serviceManager);
+			ListenToAllResponses(serviceManager);
 		}
 
 		#region Requests
@@ -75,6 +82,38 @@ namespace CF.Online
 			{
 				ProcessDraftData(recruitResult);
 			}
+		}
+
+		// Any CF answer (the login's too): the recruit status, and the last recruit that the server ran,
+		// which the MissedGachaManager compares with the last one the user saw
+		protected override void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		{
+			IDictionary<string, object> statusResult;
+			if (Helpers.TryGetTypedValue<IDictionary<string, object>>(data, "recruit_status", out statusResult))
+			{
+				AppManager.RecruitmentManager.LoadFromData(statusResult);
+			}
+
+			IDictionary<string, object> lastGacha;
+			if (Helpers.TryGetTypedValue<IDictionary<string, object>>(data, "last_gacha", out lastGacha) && AppManager.MissedGachaManager != null)
+			{
+				// The login's answer comes before the databases that the recruit's talent is read with
+				if (!AppManager.DatabaseManager.ResourcesLoaded)
+				{
+					AppManager.Instance.StartCoroutine(ReadLastGachaAfterDatabases(lastGacha));
+					return;
+				}
+				AppManager.MissedGachaManager.OnMissedLastGachaDataReceived(lastGacha);
+			}
+		}
+
+		private static IEnumerator ReadLastGachaAfterDatabases(IDictionary<string, object> lastGacha)
+		{
+			while (!AppManager.DatabaseManager.ResourcesLoaded)
+			{
+				yield return null;
+			}
+			AppManager.MissedGachaManager.OnMissedLastGachaDataReceived(lastGacha);
 		}
 
 		/// <summary>

@@ -13,6 +13,12 @@ namespace CF.Online
 	{
 		private int m_purchasingSlot = -1;
 
+		public override void Start(CFRequestManager requestManager, CFOnlineServiceManager serviceManager)
+		{
+			base.Start(requestManager, serviceManager);
+			ListenToAllResponses(serviceManager);
+		}
+
 		public AsyncOperation<CFUser> PurchaseDirectOffer(int offerSlot, string gachaId)
 		{
 			return Send("/cf/direct_offers/purchase", Request.Type.POST, request =>
@@ -44,6 +50,16 @@ namespace CF.Online
 			}
 
 			m_purchasingSlot = -1;
+		}
+
+		// Any CF answer (the login's too): the offer slots
+		protected override void OnAnyResponseReceived(Request request, IDictionary<string, object> data)
+		{
+			List<object> offers;
+			if (Helpers.TryGetTypedValue<List<object>>(data, "direct_offers", out offers))
+			{
+				AppManager.DirectOfferManager.LoadFromData(offers);
+			}
 		}
 	}
 }

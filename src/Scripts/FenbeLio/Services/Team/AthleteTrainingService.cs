@@ -82,6 +82,10 @@ namespace CF.Online
 					{
 						HasNewLevelUp = true;
 					}
+					if (NewIsLegend && !OldIsLegend)
+					{
+						AppManager.InboxTipsManager.OnMadeLegend();
+					}
 				}
 			}
 

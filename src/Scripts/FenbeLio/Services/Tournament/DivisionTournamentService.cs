@@ -11,7 +11,8 @@ namespace CF.Online
 	/// The answers go to AppManager.MultiplayerManager.
 	///
 	/// Any CF answer (the login's and refresh's too) may carry the user's tournament state:
-	///   "tournament_state": { "division": 3, "joined": true, "tournament": {event} or null, "results": [result...] }.
+	///   "tournament_state": { "division": 3, "joined": true, "tournament": {event} or null, "results": [result...],
+	///     "limited_time_events": [{ "id", "name", "start_time", "end_time", "data": { "live_event": { "guid", "costRow" } } }...] }.
 	/// The answers to this service's calls may also carry:
 	///   "tournament_leaderboard": { "division": 3, "user": {score}, "leaderboard": [score...] },
 	///   "games_limit": { "played": 4, "limit": 10 }
@@ -123,6 +124,18 @@ namespace CF.Online
 			if (Helpers.TryGetTypedValue(data, "tournament_state", out state) && state != null && AppManager.MultiplayerManager != null)
 			{
 				AppManager.MultiplayerManager.LoadFromData(state);
+
+				// The platform's limited time events running now: those that carry a live event become the live events
+				IList<object> events;
+				if (Helpers.TryGetTypedValue(state, "limited_time_events", out events) && events != null)
+				{
+					var limitedTimeEvents = new List<MelriLor.FenbeLio.Services.LimitedTimeEvent>();
+					for (int i = 0; i < events.Count; i++)
+					{
+						limitedTimeEvents.Add(MelriLor.FenbeLio.Services.LimitedTimeEvent.CreateFromDataTree(events[i] as IDictionary<string, object>));
+					}
+					AppManager.LiveEventsManager.LoadEvents(limitedTimeEvents);
+				}
 			}
 		}
 	}

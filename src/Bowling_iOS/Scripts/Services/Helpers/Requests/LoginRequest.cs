@@ -25,6 +25,12 @@ namespace CF.Online
             {
 
             }
+
+            // The server refused this version of the game: the upgrade prompt is up, and the boot goes no further
+            while (AppManager.OnlineServiceManager.ForceUpgradeHandler.IsUpgradeRequired)
+            {
+                yield return null;
+            }
             IsSuccessful = fenbelioLoginRequest.IsSuccessful && cfLoginRequest.IsSuccessful;
         }
     }

@@ -5,7 +5,7 @@ namespace CF.Online
 {
     /// <summary>
     /// Saves the user's team: the definition IDs of the athletes in the team's positions, in order
-    /// (0 for an empty position).
+    /// (0 for an empty position), and of the plays in the playbook.
     /// </summary>
     public class UpdateTeamRequest : ServiceRequest
     {
@@ -23,7 +23,7 @@ namespace CF.Online
             }
 
             CFUserService userService = AppManager.OnlineServiceManager.GetCFService<CFUserService>();
-            m_request = userService.UpdateTeam(athleteIds);
+            m_request = userService.UpdateTeam(athleteIds, AppManager.User.PlayBook.GetPlayIds());
             yield return m_request.Wait();
             IsSuccessful = m_request.IsSuccessful;
         }

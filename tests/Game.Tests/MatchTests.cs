@@ -1,0 +1,436 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+/// <summary>Issue 8: the match, from Prematch to PostMatch.</summary>
+public class MatchTests
+{
+    private readonly ITestOutputHelper m_output;
+
+    public MatchTests(ITestOutputHelper output)
+    {
+        m_output = output;
+    }
+
+    [Fact]
+    public void AWholeMatchIsPlayedFromKickoffThroughFourQuartersToPostMatchAndItsResultIsSent()
+    {
+        var app = App.OnTitle();
+        App.FinishTutorial();
+        int trainingPoints = AppManager.User.Wallet.TrainingPoints;
+        var flow = MatchScene.Open(app, 0);
+        flow.NumMatchTimeSeconds = 240f;
+        UnityEngine.Random.InitState(3);
+        var quarters = new HashSet<int>();
+        var possession = new HashSet<bool>();
+        int mostDowns = 0;
+        int scoreChanges = 0;
+        int lastTotal = 0;
+        bool played = MatchScene.PlayUntil(flow, () => app.Screen == "PostMatch", 60f, () =>
+        {
+            MatchScene.TapTheOfferedPlay();
+            if (flow.CurrentMatchState == MatchFlowManager.MatchState.ChoosePlay)
+            {
+                quarters.Add(flow.QuarterIndex);
+                possession.Add(flow.UserInPossession);
+                mostDowns = Math.Max(mostDowns, flow.DownsCount);
+            }
+            if (flow.TeamScores != null && flow.TeamScores[0] + flow.TeamScores[1] != lastTotal)
+            {
+                lastTotal = flow.TeamScores[0] + flow.TeamScores[1];
+                scoreChanges++;
+            }
+        });
+        Assert.True(played, "the match ended on PostMatch; it stopped in " + flow.CurrentMatchState + "\n" + string.Join("\n", MatchDebugMenu.TraceLines));
+
+        Assert.Equal(new[] { 0, 1, 2, 3 }, quarters.Where(q => q < 4).OrderBy(q => q));
+        Assert.Equal(2, possession.Count);
+        Assert.True(mostDowns >= 2, "downs were counted");
+        Assert.True(scoreChanges > 0, "points were scored");
+        // PostMatch has the score, and the campaign took the result and answered with the user's wallet
+        var meta = AppManager.CurrentMatchMeta;
+        Assert.Equal(MatchType.Campaign, meta.MatchType);
+        Assert.Equal(lastTotal, meta.UserScore + meta.OpponentScore);
+        Assert.True(meta.NumMoves > 0 && meta.MatchLength < 600, "the plays and the length of the match were kept");
+        Assert.True(AppManager.User.Wallet.TrainingPoints > trainingPoints, "the answer paid the match's training points");
+    }
+
+    [Fact]
+    public void FastForwardPauseAndResumeThenForfeitEndTheMatchAsALoss()
+    {
+        var app = App.OnTitle();
+        App.FinishTutorial();
+        int trainingPoints = AppManager.User.Wallet.TrainingPoints;
+        var flow = MatchScene.Open(app, 0);
+        Assert.True(MatchScene.PlayUntil(flow, () => flow.CurrentMatchState == MatchFlowManager.MatchState.ChoosePlay && flow.CanCardClickBeResolved(), 20f), "the first play is offered");
+
+        // Fast forward doubles the pace of the match; pressed again it goes back
+        var fastForward = MatchScene.Get<FastForwardButton>();
+        fastForward.ToggleSpeed();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(fastForward.RegularSpeed.activeSelf);
+        fastForward.ToggleSpeed();
+        Assert.Equal(2f, Time.timeScale);
+        Assert.True(fastForward.FastForward.activeSelf);
+
+        // The pause menu stops the match's time; closing it lets it run again
+        var pause = MatchScene.Get<MatchPauseMenu>();
+        pause.ShowSettings();
+        Assert.True(flow.PauseTimeForPopups);
+        TestScene.Frames(3);
+        Assert.Equal(0f, MatchFlowManager.AnimDeltaTime);
+        pause.HideSettings();
+        TestScene.Frames(3);
+        Assert.False(flow.PauseTimeForPopups);
+        Assert.True(MatchFlowManager.AnimDeltaTime > 0f, "the match runs again");
+
+        // Forfeit, from the pause menu and its confirmation: the match ends at once as a loss
+        pause.ShowSettings();
+        pause.ForfeitMatchButtonPressed();
+        Assert.True(pause.ForfeitConfirm.ForfeitConfirmDeployed);
+        pause.ForfeitConfirm.ConfirmForfeit();
+        Assert.False(pause.SettingsDeployed);
+        Assert.True(MatchScene.PlayUntil(flow, () => app.Screen == "PostMatch", 20f), "the forfeit ended the match; it stopped in " + flow.CurrentMatchState);
+        Assert.False(AppManager.CurrentMatchMeta.UserWon);
+        Assert.Equal(-1, AppManager.CurrentMatchMeta.UserScore);
+        Assert.True(AppManager.User.Wallet.TrainingPoints > trainingPoints, "the answer paid the lost match's training points");
+    }
+
+    [Fact]
+    public void TheResultGoesWithTheRequestOfItsMatchTypeAndTheAnswerMovesTheModeOn()
+    {
+        var app = App.OnTitle();
+        App.FinishTutorial();
+        var paths = new List<string>();
+        app.Server.Received = (path, headers) => { lock (paths) { paths.Add(path); } };
+        try
+        {
+            // A daily bracket match, lost: the bracket ends
+            App.Complete(new CF.Online.StartDailyBracketRequest().Run());
+            Assert.True(AppManager.DailyBracketManager.CanContinue);
+            var flow = MatchScene.Open(app, () => AppManager.CurrentMatchMeta.SetDailyBracketOpponent(AppManager.DailyBracketManager.CurrentOpponent));
+            MatchScene.Forfeit(app, flow);
+            Assert.Contains("/cf/bracket/result", paths);
+            Assert.False(AppManager.DailyBracketManager.CanContinue);
+
+            // A tournament match against an opponent of the table
+            CFOpponent opponent = AppManager.DatabaseManager.DailyBracketTeamDatabase.GenerateOpponent(1, -1);
+            flow = MatchScene.Open(app, () => AppManager.CurrentMatchMeta.SetOpponent(new MultiplayerOpponent(opponent, 3)));
+            Assert.Equal(MatchType.Tournament, AppManager.CurrentMatchMeta.MatchType);
+            MatchScene.Forfeit(app, flow);
+            Assert.Contains("/cf/tournament/result", paths);
+            Assert.DoesNotContain("/cf/campaign/result", paths);
+        }
+        finally
+        {
+            app.Server.Received = null;
+        }
+    }
+
+    [Fact]
+    public void SoundsAndCalloutsPlayPerEventAndAScoringPlayShowsItsHighlight()
+    {
+        var app = App.OnTitle();
+        App.FinishTutorial();
+        var flow = MatchScene.Open(app, 0);
+        UnityEngine.Random.InitState(8);
+        var sounds = new HashSet<string>();
+        var callouts = new HashSet<string>();
+        var highlights = new List<string>();
+        var callout = MatchScene.Get<MatchCallout>();
+        bool scored = MatchScene.PlayUntil(flow, () => highlights.Count > 0 && flow.CurrentMatchState == MatchFlowManager.MatchState.ChooseConversionPlay, 40f, () =>
+        {
+            MatchScene.TapTheOfferedPlay();
+            foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null))
+            {
+                sounds.Add(source.clip.name);
+            }
+            if (callout.TextCalloutRoot.activeSelf)
+            {
+                callouts.Add(callout.CalloutText.text);
+            }
+            foreach (Transform spawned in callout.PrefabParent)
+            {
+                callouts.Add(spawned.name);
+            }
+            var sequence = HighlightManager.Instance.IsPlaying ? HighlightManager.Instance.CurrentSequence : null;
+            if (sequence != null && !highlights.Contains(sequence.Name))
+            {
+                highlights.Add(sequence.Name);
+            }
+        });
+        m_output.WriteLine(string.Join(", ", sounds) + "\n" + string.Join(", ", callouts) + "\n" + string.Join(", ", highlights));
+        Assert.True(scored, "a touchdown was scored with its highlight");
+
+        var language = AppManager.DatabaseManager.LanguageDatabase;
+        Assert.Contains(language.Translate("Match_Callout_GameStart"), callouts);
+        Assert.Contains("CalloutPrefabs0(Clone)", callouts);    // first down
+        Assert.DoesNotContain("CalloutPrefabs1(Clone)", callouts);    // the touchdown's callout gives way to its highlight
+        Assert.Contains(MatchSoundManager.MatchSound.Kick.ToString(), sounds);
+        Assert.Contains(MatchSoundManager.MatchSound.FirstDownCallout.ToString(), sounds);
+        Assert.Contains(MatchSoundManager.MatchSound.StartOfHighlight.ToString(), sounds);
+        Assert.True(sounds.Contains("PositiveHorns1") || sounds.Contains("PositiveHorns2"), "the horns played for the touchdown");
+        Assert.Contains(highlights.Last(), new[] { "Rushing Touchdown", "Passing Touchdown" });
+    }
+
+    [Fact]
+    public void TheMoraleBarOfTheSideThatWonThePlayFills()
+    {
+        var app = App.OnTitle();
+        App.FinishTutorial();
+        var flow = MatchScene.Open(app, 0);
+        Assert.True(MatchScene.PlayUntil(flow, () => flow.TheTeams.Length == 2 && flow.TheTeams[0].GetMoraleLevel() + flow.TheTeams[1].GetMoraleLevel() > 0f, 30f, MatchScene.TapTheOfferedPlay),
+            "a play was won");
+
+        var play = flow.SelectionManager.MostRecentPlayResolution;
+        bool offenceWon = play.TheResult == PlayResult.Success || play.TheResult == PlayResult.CriticalSuccess;
+        int winner = offenceWon ? play.PossessionTeam : 1 - play.PossessionTeam;
+        float morale = flow.TheTeams[winner].GetMoraleLevel();
+        Assert.Equal(offenceWon && play.TheResult == PlayResult.CriticalSuccess || !offenceWon && play.TheResult == PlayResult.CriticalFailure
+            ? AppManager.DatabaseManager.MatchParams.MoraleGainCritSucc : AppManager.DatabaseManager.MatchParams.MoraleGainSuccess, morale);
+        Assert.Equal(0f, flow.TheTeams[1 - winner].GetMoraleLevel());
+        var bar = flow.MatchElements.MoraleBars[winner];
+        Assert.True(MatchScene.PlayUntil(flow, () => Mathf.Approximately(bar.BarFill.fillAmount, morale * 0.01f), 5f), "the bar shows the morale");
+    }
+}
+
+/// <summary>
+/// The Match scene, as its scene file puts it in: the match flow with its screen furniture, the NUF, sound,
+/// highlights and the scene's other managers; its lists of references (cards, pips, boxes) get blank children
+/// as the prefab's would.
+/// </summary>
+public static class MatchScene
+{
+    // How many entries the prefab's lists hold where the code does not size them itself
+    private static readonly Dictionary<string, int> s_listSizes = new Dictionary<string, int>
+    {
+        { "MatchAthleteCard.SkillFrames", 2 },
+        { "MatchAthleteCard.SkillBoxes", 2 },
+        { "MatchAthleteCard.AthleteImages", 2 },
+        { "MatchAthletePopup.StatBoxes", 3 },
+        { "MatchAthletePopup.SkillBoxes", 2 },
+        { "MatchAthletePopupSkillBox.ChargePips", 5 },
+        { "MatchAthletePopupSkillBox.InactiveChargePips", 5 },
+        { "MatchPlayCard.MiddlePips", 5 },
+        { "MatchDefensivePlaybook.DefensivePlayCards", 4 },
+        { "MatchFormationPopulator.Athletes", 11 },
+        { "MatchFormationPopulator.Arrows", 5 },
+        { "ClashResultBars.WinBars", 3 },
+        { "ClashResultBars.LoseBars", 3 },
+        { "ClashResultBars.TieBars", 3 },
+        { "MatchCallout.CalloutPrefabs", 5 },
+        { "UiPieChart.CirclesWorstToBest", 4 },
+        { "UiPieChart.GlowsWorstToBest", 4 },
+    };
+
+    // The components that the prefab of an entry holds beside its script
+    private static readonly Dictionary<Type, Type[]> s_companions = new Dictionary<Type, Type[]>
+    {
+        { typeof(MatchAthleteCard), new[] { typeof(CodeAnimationMoveable) } },
+        { typeof(MatchModifierParticle), new[] { typeof(Animator) } },
+        { typeof(MatchPauseMenu), new[] { typeof(Animator) } },
+        { typeof(MatchForfeitConfirm), new[] { typeof(Animator) } },
+    };
+
+    private static readonly List<Component> s_added = new List<Component>();
+
+    /// <summary>The scene's object of that type, active or not.</summary>
+    public static T Get<T>() where T : Component
+    {
+        return s_added.OfType<T>().Single();
+    }
+
+    /// <summary>Starts the campaign match of a level, goes through Prematch into the Match scene and builds it.</summary>
+    public static MatchFlowManager Open(App app, int campaignLevel)
+    {
+        return Open(app, () => AppManager.CampaignModeManager.StartMatch(campaignLevel));
+    }
+
+    /// <summary>Picks the opponent as the mode's screen does, goes through Prematch into the Match scene and builds it.</summary>
+    public static MatchFlowManager Open(App app, Action pickOpponent)
+    {
+        pickOpponent();
+        AppManager.TransitionManager.ChangeToScreen("Prematch");
+        Assert.True(App.RunUntil(() => app.Screen == "Prematch" && !AppManager.TransitionManager.LoadInProgress), "reached Prematch");
+        AppManager.TransitionManager.ChangeToScreen("Match");
+        Assert.True(App.RunUntil(() => app.Screen == "Match" && !AppManager.TransitionManager.LoadInProgress), "reached Match");
+
+        var added = s_added;
+        added.Clear();
+        foreach (var type in new[] { typeof(NufManagerMatch), typeof(MatchSoundManager), typeof(HighlightManager), typeof(MatchModifierParticleManager),
+            typeof(CanvasShakeManager), typeof(MatchCallout), typeof(SkipRestOfMatchFunctionality), typeof(FastForwardButton), typeof(MatchPauseMenu),
+            typeof(MatchFlowManager) })
+        {
+            added.Add(app.Host.Add(type));
+        }
+        foreach (var c in added)
+        {
+            FillLists(app, c.gameObject, 0);
+        }
+        // The sound manager's clips, one a sound in the order of MatchSound, and the drum lines' clips
+        var sounds = added.OfType<MatchSoundManager>().Single();
+        sounds.AllSounds = Enumerable.Range(0, (int)MatchSoundManager.MatchSound.ZZ_END)
+            .Select(i => new MatchSoundManager.SoundEnumEntry { TheClip = new AudioClip { name = ((MatchSoundManager.MatchSound)i).ToString() } }).ToList();
+        foreach (var set in new[] { sounds.NegativeDrums, sounds.NegativeHorns, sounds.PositiveDrums, sounds.PositiveHorns })
+        {
+            set.ClipsToRandomise = new[] { new AudioClip { name = set.name + "1" }, new AudioClip { name = set.name + "2" } };
+            if (set.GetComponent<AudioSource>() == null)
+            {
+                set.gameObject.AddComponent<AudioSource>();
+            }
+        }
+        var flow = (MatchFlowManager)added.Last();
+        // A short match at the quick pace: ten minutes of match time
+        MatchSettingsSingleton.Instance.UsingQuickAnimations = true;
+        flow.NumMatchTimeSeconds = 600f;
+        flow.NumRealTimeSeconds = 10f;
+        if (flow.MatchIntro.GetComponent<Animation>() == null)
+        {
+            flow.MatchIntro.gameObject.AddComponent<Animation>();
+        }
+        flow.ChangeSceneButton.TargetScene = "PostMatch";
+        return flow;
+    }
+
+    /// <summary>Runs the match, doing what the animations' events would do when their animations end.</summary>
+    public static bool PlayUntil(MatchFlowManager flow, Func<bool> condition, float seconds, Action user = null)
+    {
+        bool introPlaying = false;
+        return App.RunUntil(() =>
+        {
+            // The intro's cover and uncover clips end with the event AnimationEndsTrigger
+            Animation intro = flow.MatchIntro.MyAnimation;
+            if (flow.MatchIntro.IsInTransition && intro.isPlaying)
+            {
+                introPlaying = true;
+            }
+            else if (introPlaying && !intro.isPlaying)
+            {
+                introPlaying = false;
+                flow.MatchIntro.AnimationEndsTrigger();
+            }
+            // A highlight moment's clip ends with the event MomentFinished
+            HighlightManager highlights = HighlightManager.Instance;
+            if (highlights != null && highlights.IsPlaying && highlights.CurrentMoment != null)
+            {
+                Animator moment = highlights.GetComponentInChildren<Animator>();
+                if (moment.CurrentState == highlights.CurrentMoment.ParentAnimation && moment.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+                {
+                    highlights.MomentFinished();
+                }
+            }
+            if (user != null)
+            {
+                user();
+            }
+            return condition();
+        }, seconds);
+    }
+
+    /// <summary>Forfeits from the pause menu at the user's first play, and runs the match to PostMatch.</summary>
+    public static void Forfeit(App app, MatchFlowManager flow)
+    {
+        Assert.True(PlayUntil(flow, () => flow.CurrentMatchState == MatchFlowManager.MatchState.ChoosePlay && flow.CanCardClickBeResolved(), 20f), "a play is offered; the match is in " + flow.GetDebugStateString());
+        var pause = Get<MatchPauseMenu>();
+        pause.ShowSettings();
+        pause.ForfeitMatchButtonPressed();
+        pause.ForfeitConfirm.ConfirmForfeit();
+        Assert.True(PlayUntil(flow, () => app.Screen == "PostMatch", 20f), "the forfeit ended the match; it stopped in " + flow.CurrentMatchState);
+    }
+
+    /// <summary>The user as the tests play: on defence a tap on the first defensive card offered, on offence a tap on Execute.</summary>
+    public static void TapTheOfferedPlay()
+    {
+        var selection = PlaySelectionSubManager.Instance;
+        if (selection == null || !MatchFlowManager.Instance.CanCardClickBeResolved())
+        {
+            return;
+        }
+        if (selection.CurrentSubState == PlaySelectionSubManager.PlaySelectionSubState.UserDefense_ChooseCard && selection.DefensivePlaybook.CanClickCards())
+        {
+            selection.DefensivePlaybook.DefensivePlayCards.First(c => c.gameObject.activeSelf).CardClicked();
+        }
+        else if (selection.CurrentSubState == PlaySelectionSubManager.PlaySelectionSubState.UserOffense_ConfirmOrChange)
+        {
+            selection.ExecuteButton.ButtonPressed();
+        }
+    }
+
+    private static void FillLists(App app, GameObject go, int depth)
+    {
+        if (depth > 4)
+        {
+            return;
+        }
+        foreach (var component in go.GetComponents<Component>())
+        {
+            if (component is Transform)
+            {
+                continue;
+            }
+            Type[] companions;
+            if (s_companions.TryGetValue(component.GetType(), out companions))
+            {
+                foreach (var companion in companions.Where(c => go.GetComponent(c) == null))
+                {
+                    go.AddComponent(companion);
+                }
+            }
+            for (var t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.FieldType.IsArray || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(HideInInspector), true))
+                    {
+                        continue;
+                    }
+                    Type element = f.FieldType.GetElementType();
+                    if (element != typeof(GameObject) && !typeof(Component).IsAssignableFrom(element))
+                    {
+                        continue;
+                    }
+                    var array = (Array)f.GetValue(component);
+                    int size;
+                    if ((array == null || array.Length == 0) && s_listSizes.TryGetValue(t.Name + "." + f.Name, out size))
+                    {
+                        array = Array.CreateInstance(element, size);
+                        f.SetValue(component, array);
+                    }
+                    if (array == null)
+                    {
+                        continue;
+                    }
+                    for (int i = 0; i < array.Length; i++)
+                    {
+                        if (array.GetValue(i) as UnityEngine.Object)
+                        {
+                            continue;
+                        }
+                        GameObject child;
+                        if (element == typeof(GameObject))
+                        {
+                            child = new GameObject(f.Name + i);
+                            array.SetValue(child, i);
+                        }
+                        else
+                        {
+                            var entry = app.Host.Add(element);
+                            child = entry.gameObject;
+                            child.name = f.Name + i;
+                            array.SetValue(entry, i);
+                        }
+                        child.transform.SetParent(go.transform, false);
+                    }
+                }
+            }
+        }
+        foreach (Transform child in go.transform)
+        {
+            FillLists(app, child.gameObject, depth + 1);
+        }
+    }
+}
