@@ -267,7 +267,7 @@ public class AllianceTests
         var leader = new OtherTeam(app, "DECIDERS");
         string name = NewName();
         int id = leader.CreateAlliance(name, AllianceType.InviteOnly);
-        Join(id);
+        App.JoinAlliance(id);
         Assert.False(AppManager.AllianceManager.UserInAlliance);
         leader.Post("/cf/alliance/respond", new Dictionary<string, object> { { "user_id", AppManager.User.ID }, { "accept", true } });
 
@@ -352,7 +352,7 @@ public class AllianceTests
         Assert.Equal(AllianceRole.Leader, RoleOf(stayers, id));
 
         // Back in, the last one left: leaving ends the alliance
-        Join(id);
+        App.JoinAlliance(id);
         stayers.Post("/cf/alliance/leave", new Dictionary<string, object> { { "alliance_id", id } });
         LoadOwnMembers();
         Assert.Equal(1, AppManager.AllianceManager.Alliance.NumMembers);
@@ -418,7 +418,7 @@ public class AllianceTests
         var leader = new OtherTeam(app, "TALKERS");
         int id = leader.CreateAlliance(NewName(), AllianceType.Open);
         var talker = new OtherChat(leader, id);
-        Join(id);
+        App.JoinAlliance(id);
 
         app.GoTo<UiAllianceOverviewManager>("AllianceOverview");
         var chat = Chat(app);
@@ -757,16 +757,6 @@ public class AllianceTests
         chat.EvenMessagePrefab = Prefab<UiChatMessagePopulator>(app).gameObject;
         chat.OddMessagePrefab = Prefab<UiChatMessagePopulator>(app).gameObject;
         return chat;
-    }
-
-    private static void Join(int allianceId)
-    {
-        var alliance = new AllianceData();
-        alliance.SetId(allianceId);
-        AppManager.AllianceManager.SelectedAlliance = alliance;
-        var request = new JoinAllianceRequest();
-        App.Complete(request.Run());
-        Assert.True(request.IsSuccessful);
     }
 
     // The alliance tab from the Campus, as the HUD's button takes it: the join screen, or the hub's chat, shows the user's news

@@ -112,6 +112,27 @@ public sealed class App
         Xunit.Assert.Equal(-1, AppManager.User.NufStep);
     }
 
+    /// <summary>Joins the alliance as its join button does.</summary>
+    public static void JoinAlliance(int allianceId)
+    {
+        var alliance = new AllianceData();
+        alliance.SetId(allianceId);
+        AppManager.AllianceManager.SelectedAlliance = alliance;
+        var request = new CF.Online.JoinAllianceRequest();
+        Complete(request.Run());
+        Xunit.Assert.True(request.IsSuccessful);
+    }
+
+    /// <summary>The error popup the transition manager shows, with its screen component as the popup's scene holds it.</summary>
+    public ErrorPopupManager ErrorPopup()
+    {
+        var transitions = AppManager.TransitionManager;
+        Xunit.Assert.True(RunUntil(() => transitions.CurrentPopUpName == "GenericErrorPopup" && !transitions.LoadInProgress), "the error popup shows");
+        var popup = (ErrorPopupManager)Host.Add(typeof(ErrorPopupManager));
+        TestScene.Frames(1);
+        return popup;
+    }
+
     /// <summary>Changes screen as a scene button does, and puts in the screen's own component, as its scene would.</summary>
     public T GoTo<T>(string screen) where T : Component
     {

@@ -17,7 +17,7 @@ public class InboxTests
         var app = AllianceTests.OnTitleOutOfAlliances();
         var mate = new AllianceTests.OtherTeam(app, "INBOXMATE");
         int allianceId = mate.CreateAlliance(AllianceTests.NewName(), AllianceType.Open);
-        Join(allianceId);
+        App.JoinAlliance(allianceId);
         try
         {
             app.Server.AddAppMessage((int)CFInboxMessageType.Pinned, Content("inbox1617 pinned", "PlayHub"), 3600);
@@ -314,16 +314,6 @@ public class InboxTests
             content["deeplink"] = deeplink;
         }
         return content;
-    }
-
-    private static void Join(int allianceId)
-    {
-        var alliance = new AllianceData();
-        alliance.SetId(allianceId);
-        AppManager.AllianceManager.SelectedAlliance = alliance;
-        var request = new JoinAllianceRequest();
-        App.Complete(request.Run());
-        Assert.True(request.IsSuccessful);
     }
 
     // The messages fetched from the platform again, as when the inbox's are older than a minute (once a fetch

@@ -36,16 +36,6 @@ public class OnlineTests
         return Convert.ToString(((IDictionary<string, object>)profile["data"])["fenbelio_id"]);
     }
 
-    // The error popup the transition manager shows, with its screen component as the popup's scene holds it
-    private static ErrorPopupManager ErrorPopup(App app)
-    {
-        var transitions = AppManager.TransitionManager;
-        Assert.True(App.RunUntil(() => transitions.CurrentPopUpName == "GenericErrorPopup" && !transitions.LoadInProgress), "the error popup shows");
-        var popup = (ErrorPopupManager)app.Host.Add(typeof(ErrorPopupManager));
-        TestScene.Frames(1);
-        return popup;
-    }
-
     // The request run as a screen runs it, with the gift's GUID
     private static System.Collections.IEnumerator Run(AutoRetryRequestHandler handler, string gift, Action done)
     {
@@ -160,7 +150,7 @@ public class OnlineTests
         app.Server.MinimumClientVersion = "99.0.0";
         try
         {
-            var popup = ErrorPopup(app);
+            var popup = app.ErrorPopup();
             Assert.True(AppManager.OnlineServiceManager.ForceUpgradeHandler.IsUpgradeRequired);
             Assert.Equal("FORCE_UPGRADE_TITLE", AppManager.AppState.CurrentErrorContext.TitleKey);
             Assert.Equal(AppManager.OnlineServiceManager.ForceUpgradeHandler.Body, popup.DescriptionText.GetComponent<Text>().text);
@@ -237,7 +227,7 @@ public class OnlineTests
         try
         {
             AppManager.Instance.StartCoroutine(Run(handler, gift, () => done = true));
-            var popup = ErrorPopup(app);
+            var popup = app.ErrorPopup();
             ErrorContext context = AppManager.AppState.CurrentErrorContext;
             Assert.Equal("ErrorPopup_Offline", context.MessageKey);
             Assert.True(context.ShowNoWifiIcon && context.ShowButton2);
@@ -268,7 +258,7 @@ public class OnlineTests
         var handler = new AutoRetryRequestHandler(new ClaimGlobalGiftRequest());
         bool done = false;
         AppManager.Instance.StartCoroutine(Run(handler, "app:0", () => done = true));
-        var popup = ErrorPopup(app);
+        var popup = app.ErrorPopup();
         Assert.Equal("Something went wrong talking to the server.", popup.DescriptionText.GetComponent<Text>().text);
         Assert.False(popup.Button02.activeSelf);
         Assert.Equal("Code: " + (int)MelriLor.FenbeLio.Error.InvalidRequest, popup.ErrorCodeText.text);
@@ -283,9 +273,9 @@ public class OnlineTests
         handler.Configure(retryOnClientError: true, errorContext: own);
         done = false;
         AppManager.Instance.StartCoroutine(Run(handler, "app:0", () => done = true));
-        Press(ErrorPopup(app), 1);
+        Press(app.ErrorPopup(), 1);
         App.RunUntil(() => handler.Attempts == 2);
-        popup = ErrorPopup(app);
+        popup = app.ErrorPopup();
         Assert.Same(own, AppManager.AppState.CurrentErrorContext);
         Assert.Equal("Code: " + (int)MelriLor.FenbeLio.Error.InvalidRequest, popup.ErrorCodeText.text);
         Press(popup, 2);

@@ -14,16 +14,6 @@ using UnityAnalytics = UnityEngine.Analytics.Analytics;
 /// <summary>Issue 18: Facebook, sharing, screen recording, permissions, analytics and tracking, rate the game.</summary>
 public class SocialTests
 {
-    // The error popup the transition manager shows, with its screen component as the popup's scene holds it
-    private static ErrorPopupManager ErrorPopup(App app)
-    {
-        var transitions = AppManager.TransitionManager;
-        Assert.True(App.RunUntil(() => transitions.CurrentPopUpName == "GenericErrorPopup" && !transitions.LoadInProgress), "the error popup shows");
-        var popup = (ErrorPopupManager)app.Host.Add(typeof(ErrorPopupManager));
-        TestScene.Frames(1);
-        return popup;
-    }
-
     // A tap on the popup's first button, then the events that end its exit animation
     private static void PressFirst(ErrorPopupManager popup)
     {
@@ -65,10 +55,10 @@ public class SocialTests
 
             title.RestoreProfilePressed();
             // The server knows no user of this Facebook account: its refusal, then the offer to connect instead
-            var refused = ErrorPopup(app);
+            var refused = app.ErrorPopup();
             Assert.Equal("ErrorPopup_ServerError", AppManager.AppState.CurrentErrorContext.MessageKey);
             PressFirst(refused);
-            var offer = ErrorPopup(app);
+            var offer = app.ErrorPopup();
             Assert.Equal("ErrorPopup_NoFacebookProfile", AppManager.AppState.CurrentErrorContext.MessageKey);
             bool connected = false;
             AppManager.FacebookManager.ConnectCallback += () => connected = true;
@@ -191,7 +181,7 @@ public class SocialTests
         {
             App.Complete(AppManager.SocialShareManager.DoShare(new Texture2D(8, 8), "facebook", "My team", "Come and play"));
             // The invites' own message gives way to the offline one
-            ErrorPopup(app);
+            app.ErrorPopup();
             Assert.Equal("ErrorPopup_Offline", AppManager.AppState.CurrentErrorContext.MessageKey);
             Assert.Equal(invites, GetSocial.Instance.SentInvites.Count);
             Assert.Empty(EventsSince(events, "Social Share"));
