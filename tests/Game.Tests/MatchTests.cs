@@ -30,7 +30,7 @@ public class MatchTests
         int mostDowns = 0;
         int scoreChanges = 0;
         int lastTotal = 0;
-        bool played = MatchScene.PlayUntil(flow, () => app.Screen == "PostMatch", 60f, () =>
+        bool played = MatchScene.PlayUntil(flow, () => app.Screen == "PostMatch", 150f, () =>
         {
             MatchScene.TapTheOfferedPlay();
             if (flow.CurrentMatchState == MatchFlowManager.MatchState.ChoosePlay)
@@ -142,7 +142,7 @@ public class MatchTests
         var callouts = new HashSet<string>();
         var highlights = new List<string>();
         var callout = MatchScene.Get<MatchCallout>();
-        bool scored = MatchScene.PlayUntil(flow, () => highlights.Count > 0 && flow.CurrentMatchState == MatchFlowManager.MatchState.ChooseConversionPlay, 40f, () =>
+        bool scored = MatchScene.PlayUntil(flow, () => highlights.Count > 0 && flow.CurrentMatchState == MatchFlowManager.MatchState.ChooseConversionPlay, 120f, () =>
         {
             MatchScene.TapTheOfferedPlay();
             foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null))

@@ -106,6 +106,11 @@ public class TournamentTests
     {
         var app = OnTitleInDivisionFour();
         MultiplayerManager tournaments = AppManager.MultiplayerManager;
+        // Rewards of tournaments that other tests ended are claimed first, so that this one's result is the one shown
+        foreach (var old in tournaments.PendingResults.ToList())
+        {
+            App.Complete(new CF.Online.ClaimEventRewardRequest().Run(old));
+        }
         // The user has seen its division's popup before
         tournaments.UpdatePreviousDivision();
         Post(new AllianceTests.OtherTeam(app, "WINNERS"), RivalPoints);
