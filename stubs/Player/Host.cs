@@ -1,7 +1,8 @@
 // Stand-in for the Unity player's host side: it loads the boot scene with the game's AppManager, adds
 // objects as a scene file would (serialized references get blank child objects, as a prefab's would, and
 // asset references blank assets, since no art exists),
-// and carries out the commands frames, wait, add, call, set, show and quit.
+// and carries out the commands frames, wait, add, list, call, set, show and quit. What add, list and set put
+// in comes in before the next frame, as a scene file's objects and values do.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -75,7 +76,12 @@ namespace Player
                         EngineLoop.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                         break;
                     case "add":
-                        Add(RequireType(rest));
+                        string[] words = rest.Split(' ');
+                        if (words.Length == 3 && words[1] == "on") AddBeside(RequireType(words[0]), RequireType(words[2]));
+                        else Add(RequireType(rest));
+                        break;
+                    case "list":
+                        List(rest.Split(' ')[0], int.Parse(rest.Split(' ')[1], CultureInfo.InvariantCulture));
                         break;
                     case "call":
                         Call(rest);
@@ -96,7 +102,7 @@ namespace Player
                 if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
                 m_out.WriteLine("Player: " + e.GetType().Name + ": " + e.Message);
             }
-            EngineLoop.Step();
+            if (parts[0] != "add" && parts[0] != "list" && parts[0] != "set") EngineLoop.Step();
             return true;
         }
 
@@ -140,7 +146,8 @@ namespace Player
         private static object Instance(Type type)
         {
             if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
-            var found = UnityEngine.Object.FindObjectOfType(type);
+            // A button may be bound to an object that is not active yet (a hidden menu)
+            var found = UnityEngine.Object.FindObjectOfType(type) ?? (typeof(Component).IsAssignableFrom(type) ? Live(type).FirstOrDefault() : null);
             if (found == null) throw new ArgumentException("no live " + type.Name);
             return found;
         }
@@ -175,6 +182,53 @@ namespace Player
             Fill(go, 0);
             go.SetActive(true);
             return component;
+        }
+
+        /// <summary>Adds the component beside every object of the other type, active or not, as the prefab holds it there.</summary>
+        public void AddBeside(Type type, Type holderType)
+        {
+            foreach (Component holder in Live(holderType))
+            {
+                if (holder.GetComponent(type) == null) FillFields(holder.gameObject.AddComponent(type), holder.gameObject, string.Empty, 0, 0);
+            }
+        }
+
+        /// <summary>Gives every object of the type, active or not, that many entries in the list at the path, blank ones as a prefab's list holds.</summary>
+        public void List(string path, int size)
+        {
+            SplitPath(path, out Type type, out string[] members);
+            foreach (Component live in Live(type))
+            {
+                object holder = live;
+                for (int m = 0; m < members.Length - 1; m++) holder = GetMember(holder, members[m]);
+                var field = (FieldInfo)FindMember(holder.GetType(), members[members.Length - 1]);
+                GameObject go = holder is Component ? ((Component)holder).gameObject : live.gameObject;
+                Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
+                IList list = field.FieldType.IsArray ? Array.CreateInstance(element, size) : (IList)Activator.CreateInstance(field.FieldType);
+                for (int i = 0; i < size; i++)
+                {
+                    object entry;
+                    if (typeof(UnityEngine.Object).IsAssignableFrom(element)) entry = Blank(element, field.Name + i, go, 0);
+                    else
+                    {
+                        entry = Activator.CreateInstance(element);
+                        if (IsSerializableData(element)) FillFields(entry, go, field.Name + i + ".", 0, 1);
+                    }
+                    if (list.IsFixedSize) list[i] = entry;
+                    else list.Add(entry);
+                }
+                field.SetValue(holder, list);
+            }
+        }
+
+        private static List<Component> Live(Type type)
+        {
+            var result = new List<Component>();
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+            {
+                foreach (var root in SceneManager.GetSceneAt(i).GetRootGameObjects()) result.AddRange(root.GetComponentsInChildren(type, true));
+            }
+            return result;
         }
 
         private static bool IsUi(Type type)
@@ -228,27 +282,44 @@ namespace Player
                     if (t.IsValueType) field.SetValue(holder, data);
                     continue;
                 }
+                if (t.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType()) && !t.GetElementType().IsAbstract && field.GetValue(holder) != null)
+                {
+                    // A list that the code sizes: the prefab's entries
+                    var array = (Array)field.GetValue(holder);
+                    for (int i = 0; i < array.Length; i++)
+                    {
+                        if (!(array.GetValue(i) as UnityEngine.Object)) array.SetValue(Blank(t.GetElementType(), prefix + field.Name + i, go, depth), i);
+                    }
+                    continue;
+                }
                 if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
                 if (field.GetValue(holder) as UnityEngine.Object) continue;
                 if (t.IsAbstract && t != typeof(Transform)) continue;
-                if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))
-                {
-                    // An asset the prefab points at: no art exists, so a blank one named after the field
-                    var asset = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (UnityEngine.Object)Activator.CreateInstance(t, true);
-                    asset.name = field.Name;
-                    field.SetValue(holder, asset);
-                    continue;
-                }
-                var child = new GameObject(prefix + field.Name);
-                if (go.transform is RectTransform || IsUi(t)) child.AddComponent<RectTransform>();
-                child.transform.SetParent(go.transform, false);
-                object value;
-                if (t == typeof(GameObject)) value = child;
-                else if (t == typeof(Transform) || t == typeof(RectTransform)) value = t == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.transform;
-                else value = child.AddComponent(t);
-                field.SetValue(holder, value);
-                Fill(child, depth + 1);
+                field.SetValue(holder, Blank(t, t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) ? prefix + field.Name : field.Name, go, depth));
             }
+        }
+
+        // A blank object for a reference: an asset the prefab points at (no art exists, so a blank one named after
+        // the field), or a child object holding the component
+        private static UnityEngine.Object Blank(Type t, string name, GameObject go, int depth)
+        {
+            if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))
+            {
+                var asset = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (UnityEngine.Object)Activator.CreateInstance(t, true);
+                asset.name = name;
+                return asset;
+            }
+            var child = new GameObject(name);
+            if (go.transform is RectTransform || IsUi(t)) child.AddComponent<RectTransform>();
+            child.transform.SetParent(go.transform, false);
+            child.SetActive(false);
+            UnityEngine.Object value;
+            if (t == typeof(GameObject)) value = child;
+            else if (t == typeof(Transform) || t == typeof(RectTransform)) value = t == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.transform;
+            else value = child.AddComponent(t);
+            Fill(child, depth + 1);
+            child.SetActive(true);
+            return value;
         }
 
         #endregion
@@ -330,6 +401,8 @@ namespace Player
 
         private static object GetMember(object target, string name)
         {
+            int index;
+            if (target is IList && int.TryParse(name, out index)) return ((IList)target)[index];
             var m = FindMember(target.GetType(), name);
             object value = m is PropertyInfo ? ((PropertyInfo)m).GetValue(target) : ((FieldInfo)m).GetValue(target);
             if (value == null) throw new ArgumentException(name + " is null");

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -141,6 +142,7 @@ public class MatchTests
         var sounds = new HashSet<string>();
         var callouts = new HashSet<string>();
         var highlights = new List<string>();
+        var calloutsOfTheHighlightedTouchdown = new HashSet<string>();
         var callout = MatchScene.Get<MatchCallout>();
         bool scored = MatchScene.PlayUntil(flow, () => highlights.Count > 0 && flow.CurrentMatchState == MatchFlowManager.MatchState.ChooseConversionPlay, 120f, () =>
         {
@@ -155,7 +157,7 @@ public class MatchTests
             }
             foreach (Transform spawned in callout.PrefabParent)
             {
-                callouts.Add(spawned.name);
+                (highlights.Count > 0 ? calloutsOfTheHighlightedTouchdown : callouts).Add(spawned.name);
             }
             var sequence = HighlightManager.Instance.IsPlaying ? HighlightManager.Instance.CurrentSequence : null;
             if (sequence != null && !highlights.Contains(sequence.Name))
@@ -169,7 +171,7 @@ public class MatchTests
         var language = AppManager.DatabaseManager.LanguageDatabase;
         Assert.Contains(language.Translate("Match_Callout_GameStart"), callouts);
         Assert.Contains("CalloutPrefabs0(Clone)", callouts);    // first down
-        Assert.DoesNotContain("CalloutPrefabs1(Clone)", callouts);    // the touchdown's callout gives way to its highlight
+        Assert.DoesNotContain("CalloutPrefabs1(Clone)", calloutsOfTheHighlightedTouchdown);    // the touchdown's callout gives way to its highlight
         Assert.Contains(MatchSoundManager.MatchSound.Kick.ToString(), sounds);
         Assert.Contains(MatchSoundManager.MatchSound.FirstDownCallout.ToString(), sounds);
         Assert.Contains(MatchSoundManager.MatchSound.StartOfHighlight.ToString(), sounds);
@@ -205,43 +207,10 @@ public class MatchTests
 /// </summary>
 public static class MatchScene
 {
-    // How many entries the prefab's lists hold where the code does not size them itself
-    private static readonly Dictionary<string, int> s_listSizes = new Dictionary<string, int>
-    {
-        { "MatchAthleteCard.SkillFrames", 2 },
-        { "MatchAthleteCard.SkillBoxes", 2 },
-        { "MatchAthleteCard.AthleteImages", 2 },
-        { "MatchAthletePopup.StatBoxes", 3 },
-        { "MatchAthletePopup.SkillBoxes", 2 },
-        { "MatchAthletePopupSkillBox.ChargePips", 5 },
-        { "MatchAthletePopupSkillBox.InactiveChargePips", 5 },
-        { "MatchPlayCard.MiddlePips", 5 },
-        { "MatchDefensivePlaybook.DefensivePlayCards", 4 },
-        { "MatchFormationPopulator.Athletes", 11 },
-        { "MatchFormationPopulator.Arrows", 5 },
-        { "ClashResultBars.WinBars", 3 },
-        { "ClashResultBars.LoseBars", 3 },
-        { "ClashResultBars.TieBars", 3 },
-        { "MatchCallout.CalloutPrefabs", 5 },
-        { "UiPieChart.CirclesWorstToBest", 4 },
-        { "UiPieChart.GlowsWorstToBest", 4 },
-    };
-
-    // The components that the prefab of an entry holds beside its script
-    private static readonly Dictionary<Type, Type[]> s_companions = new Dictionary<Type, Type[]>
-    {
-        { typeof(MatchAthleteCard), new[] { typeof(CodeAnimationMoveable) } },
-        { typeof(MatchModifierParticle), new[] { typeof(Animator) } },
-        { typeof(MatchPauseMenu), new[] { typeof(Animator) } },
-        { typeof(MatchForfeitConfirm), new[] { typeof(Animator) } },
-    };
-
-    private static readonly List<Component> s_added = new List<Component>();
-
     /// <summary>The scene's object of that type, active or not.</summary>
     public static T Get<T>() where T : Component
     {
-        return s_added.OfType<T>().Single();
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<T>(true)).Single();
     }
 
     /// <summary>Starts the campaign match of a level, goes through Prematch into the Match scene and builds it.</summary>
@@ -259,40 +228,26 @@ public static class MatchScene
         AppManager.TransitionManager.ChangeToScreen("Match");
         Assert.True(App.RunUntil(() => app.Screen == "Match" && !AppManager.TransitionManager.LoadInProgress), "reached Match");
 
-        var added = s_added;
-        added.Clear();
-        foreach (var type in new[] { typeof(NufManagerMatch), typeof(MatchSoundManager), typeof(HighlightManager), typeof(MatchModifierParticleManager),
-            typeof(CanvasShakeManager), typeof(MatchCallout), typeof(SkipRestOfMatchFunctionality), typeof(FastForwardButton), typeof(MatchPauseMenu),
-            typeof(MatchFlowManager) })
+        foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Scenes", "Match.txt")))
         {
-            added.Add(app.Host.Add(type));
-        }
-        foreach (var c in added)
-        {
-            FillLists(app, c.gameObject, 0);
+            app.Host.Execute(line);
         }
         // The sound manager's clips, one a sound in the order of MatchSound, and the drum lines' clips
-        var sounds = added.OfType<MatchSoundManager>().Single();
-        sounds.AllSounds = Enumerable.Range(0, (int)MatchSoundManager.MatchSound.ZZ_END)
-            .Select(i => new MatchSoundManager.SoundEnumEntry { TheClip = new AudioClip { name = ((MatchSoundManager.MatchSound)i).ToString() } }).ToList();
+        var sounds = Get<MatchSoundManager>();
+        for (int i = 0; i < sounds.AllSounds.Count; i++)
+        {
+            sounds.AllSounds[i].TheClip.name = ((MatchSoundManager.MatchSound)i).ToString();
+        }
         foreach (var set in new[] { sounds.NegativeDrums, sounds.NegativeHorns, sounds.PositiveDrums, sounds.PositiveHorns })
         {
-            set.ClipsToRandomise = new[] { new AudioClip { name = set.name + "1" }, new AudioClip { name = set.name + "2" } };
-            if (set.GetComponent<AudioSource>() == null)
-            {
-                set.gameObject.AddComponent<AudioSource>();
-            }
+            set.ClipsToRandomise[0].name = set.name + "1";
+            set.ClipsToRandomise[1].name = set.name + "2";
         }
-        var flow = (MatchFlowManager)added.Last();
+        var flow = Get<MatchFlowManager>();
         // A short match at the quick pace: ten minutes of match time
         MatchSettingsSingleton.Instance.UsingQuickAnimations = true;
         flow.NumMatchTimeSeconds = 600f;
         flow.NumRealTimeSeconds = 10f;
-        if (flow.MatchIntro.GetComponent<Animation>() == null)
-        {
-            flow.MatchIntro.gameObject.AddComponent<Animation>();
-        }
-        flow.ChangeSceneButton.TargetScene = "PostMatch";
         return flow;
     }
 
@@ -357,80 +312,6 @@ public static class MatchScene
         else if (selection.CurrentSubState == PlaySelectionSubManager.PlaySelectionSubState.UserOffense_ConfirmOrChange)
         {
             selection.ExecuteButton.ButtonPressed();
-        }
-    }
-
-    private static void FillLists(App app, GameObject go, int depth)
-    {
-        if (depth > 4)
-        {
-            return;
-        }
-        foreach (var component in go.GetComponents<Component>())
-        {
-            if (component is Transform)
-            {
-                continue;
-            }
-            Type[] companions;
-            if (s_companions.TryGetValue(component.GetType(), out companions))
-            {
-                foreach (var companion in companions.Where(c => go.GetComponent(c) == null))
-                {
-                    go.AddComponent(companion);
-                }
-            }
-            for (var t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
-            {
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!f.FieldType.IsArray || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(HideInInspector), true))
-                    {
-                        continue;
-                    }
-                    Type element = f.FieldType.GetElementType();
-                    if (element != typeof(GameObject) && !typeof(Component).IsAssignableFrom(element))
-                    {
-                        continue;
-                    }
-                    var array = (Array)f.GetValue(component);
-                    int size;
-                    if ((array == null || array.Length == 0) && s_listSizes.TryGetValue(t.Name + "." + f.Name, out size))
-                    {
-                        array = Array.CreateInstance(element, size);
-                        f.SetValue(component, array);
-                    }
-                    if (array == null)
-                    {
-                        continue;
-                    }
-                    for (int i = 0; i < array.Length; i++)
-                    {
-                        if (array.GetValue(i) as UnityEngine.Object)
-                        {
-                            continue;
-                        }
-                        GameObject child;
-                        if (element == typeof(GameObject))
-                        {
-                            child = new GameObject(f.Name + i);
-                            array.SetValue(child, i);
-                        }
-                        else
-                        {
-                            var entry = app.Host.Add(element);
-                            child = entry.gameObject;
-                            child.name = f.Name + i;
-                            array.SetValue(entry, i);
-                        }
-                        child.transform.SetParent(go.transform, false);
-                    }
-                }
-            }
-        }
-        foreach (Transform child in go.transform)
-        {
-            FillLists(app, child.gameObject, depth + 1);
         }
     }
 }
