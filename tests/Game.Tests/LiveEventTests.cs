@@ -158,7 +158,7 @@ public class LiveEventTests
         {
             var flow = MatchScene.Open(app, 0);
             Assert.True(MatchScene.PlayUntil(flow, () => flow.CurrentMatchState == MatchFlowManager.MatchState.ChoosePlay && flow.CanCardClickBeResolved(), 20f), "a play is offered");
-            PepTalksPopupManager pepTalks = PepTalks(app);
+            PepTalksPopupManager pepTalks = MatchScene.Get<PepTalksPopupManager>();
             pepTalks.ShowPepTalks();
             UiPepTalkPopulator fireUp = pepTalks.PepTalkPopulators[0];
             Assert.Same(AppManager.DatabaseManager.CoachSkillDatabase.GetDefinitionByIndex(0), fireUp.CoachSkill);
@@ -206,23 +206,6 @@ public class LiveEventTests
         AllianceTests.Refresh();
     }
 
-    // The match's pep talk popup, as its prefab holds it: a talk for each coach skill, and the used talks' icons
-    private static PepTalksPopupManager PepTalks(App app)
-    {
-        var popup = (PepTalksPopupManager)app.Host.Add(typeof(PepTalksPopupManager));
-        int skills = AppManager.DatabaseManager.CoachSkillDatabase.Count;
-        popup.PepTalkPopulators = Enumerable.Range(0, skills).Select(i =>
-        {
-            var talk = AllianceTests.Prefab<UiPepTalkPopulator>(app);
-            talk.gameObject.AddComponent<Animation>();
-            talk.SkillIcons = Enumerable.Range(0, skills).Select(n => new Sprite { name = "Skill" + n }).ToArray();
-            talk.transform.SetParent(popup.transform, false);
-            return talk;
-        }).ToArray();
-        popup.UsedIcons = Enumerable.Range(0, 3).Select(i => TestScene.UiObject("Used" + i, popup.transform).AddComponent<Image>()).ToArray();
-        TestScene.Frames(1);
-        return popup;
-    }
     #endregion Job 2: pep talks
 
     #region Job 3: settings
