@@ -180,6 +180,43 @@ public class MatchTests
     }
 
     [Fact]
+    public void AnAthletesSkillTakesEffectOnlyWhenItsConditionHolds()
+    {
+        var app = App.OnTitle();
+        App.FinishTutorial();
+        var flow = MatchScene.Open(app, 0);
+        Func<bool> offered = () => PlaySelectionSubManager.Instance != null
+            && PlaySelectionSubManager.Instance.CurrentSubState == PlaySelectionSubManager.PlaySelectionSubState.UserOffense_ConfirmOrChange;
+        Assert.True(MatchScene.PlayUntil(flow, offered, 60f, () =>
+        {
+            if (!offered())
+            {
+                MatchScene.TapTheOfferedPlay();
+            }
+        }), "the user's play is offered");
+        MatchAthlete athlete = Enumerable.Range(0, 11).Select(flow.TheTeams[0].GetMatchAthlete).First(a => a != null && a.HasClashOpponent);
+        var skills = AppManager.DatabaseManager.SkillDatabase;
+        var hotHands = new MatchAthleteSkill(athlete, skills.GetDefinitionByIndex(0));    // always, +10% short pass
+        var rally = new MatchAthleteSkill(athlete, skills.GetDefinitionByIndex(1));       // once charged three times, and used
+        MatchSkillManager.Instance.AddSkill(hotHands);
+        MatchSkillManager.Instance.AddSkill(rally);
+        int shortPass = athlete.GetClashStat(AthleteStyle.ShortPass);
+
+        MatchSkillManager.Instance.CheckAndActivateSkills(hotHands.ConditionCheckAdjusted, 0, true);
+        MatchSkillManager.Instance.CheckAndActivateSkills(rally.ConditionCheckAdjusted, 0, true);
+        Assert.True(hotHands.IsCurrentlyActive);
+        Assert.True(athlete.GetClashStat(AthleteStyle.ShortPass) > shortPass, "the skill raised the athlete's short pass");
+        Assert.False(rally.IsCurrentlyActive);
+        rally.AddCharge(2);
+        Assert.False(rally.IsCurrentlyActive);
+        rally.AddCharge(1);
+        Assert.Equal(rally.SkillChargeThreshold, rally.SkillChargeLevel);
+        Assert.True(rally.ActivateUserSkill());
+        MatchSkillManager.Instance.CheckAndActivateSkills(rally.ConditionCheckAdjusted, 0, true);
+        Assert.True(rally.IsCurrentlyActive, "a used skill stays in effect for its plays");
+    }
+
+    [Fact]
     public void TheMoraleBarOfTheSideThatWonThePlayFills()
     {
         var app = App.OnTitle();
