@@ -63,6 +63,7 @@ namespace Player
             m_out.WriteLine("> " + line);
             string[] parts = line.Split(new[] { ' ' }, 2);
             string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            string[] words = rest.Split(' ');
             try
             {
                 switch (parts[0])
@@ -76,12 +77,11 @@ namespace Player
                         EngineLoop.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                         break;
                     case "add":
-                        string[] words = rest.Split(' ');
                         if (words.Length == 3 && words[1] == "on") AddBeside(RequireType(words[0]), RequireType(words[2]));
                         else Add(RequireType(rest));
                         break;
                     case "list":
-                        List(rest.Split(' ')[0], int.Parse(rest.Split(' ')[1], CultureInfo.InvariantCulture));
+                        List(words[0], int.Parse(words[1], CultureInfo.InvariantCulture));
                         break;
                     case "call":
                         Call(rest);

@@ -133,6 +133,15 @@ public sealed class App
         return popup;
     }
 
+    /// <summary>Carries out the Player's lines of a file beside the tests (a scene's layout), as the Player does.</summary>
+    public void Run(string file)
+    {
+        foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, file)))
+        {
+            Host.Execute(line);
+        }
+    }
+
     /// <summary>Changes screen as a scene button does, and puts in the screen's own component, as its scene would.</summary>
     public T GoTo<T>(string screen) where T : Component
     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CF.Online;
-using MelriLor.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,43 +16,11 @@ public class DailyTests
 
     private static long Premium { get { return AppManager.User.Wallet.PremiumCurrency; } }
 
-    // The bracket's rounds and round buttons, as the PlayHub scene lays them out: 16, 8, 4 then 2 teams
-    private static void LayOutRounds(UiDailyBracketManager bracket)
-    {
-        bracket.RoundParents = new[] { 16, 8, 4, 2 }.Select((teams, round) =>
-        {
-            var populator = TestScene.UiObject("Round" + round, bracket.transform).AddComponent<UiDailyBracketRoundPopulator>();
-            populator.Animator = populator.gameObject.AddComponent<Animator>();
-            populator.Teams = Enumerable.Range(0, teams).Select(i =>
-            {
-                var root = TestScene.UiObject("Team" + i, populator.transform);
-                return new UiDailyBracketRoundPopulator.TeamSlot { Root = root, NameText = TestScene.UiObject("Name", root.transform).AddComponent<Text>() };
-            }).ToArray();
-            return populator;
-        }).ToArray();
-        bracket.RoundButtons = Enumerable.Range(0, DailyBracketManager.NumRoundsInTournament).Select(round =>
-        {
-            var button = TestScene.UiObject("RoundButton" + round, bracket.transform).transform;
-            return new UiDailyBracketManager.PlayRoundButtonConfig
-            {
-                CurrentRound = TestScene.UiObject("Current", button),
-                CompletedRound = TestScene.UiObject("Completed", button),
-                FutureRound = TestScene.UiObject("Future", button),
-                RewardParent = TestScene.UiObject("Reward", button),
-                RewardValue = TestScene.UiObject("Value", button).AddComponent<SmartText>()
-            };
-        }).ToArray();
-        bracket.MatchChangeSceneButton.TargetScene = "Prematch";
-    }
-
     private static UiPlayHubManager KnockoutTab(App app)
     {
         AppManager.AppState.PlayHubTab = AppState.PlayHubTabs.Knockout;
         var hub = app.GoTo<UiPlayHubManager>("PlayHub");
-        LayOutRounds(hub.DailyBracketUI);
-        TestScene.Frames(1);
-        // The tab's intro animation ends with this event
-        hub.ShowKnockoutContent();
+        app.Run("Scenes/Knockout.txt");
         return hub;
     }
 

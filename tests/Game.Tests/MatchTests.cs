@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -265,10 +264,7 @@ public static class MatchScene
         AppManager.TransitionManager.ChangeToScreen("Match");
         Assert.True(App.RunUntil(() => app.Screen == "Match" && !AppManager.TransitionManager.LoadInProgress), "reached Match");
 
-        foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Scenes", "Match.txt")))
-        {
-            app.Host.Execute(line);
-        }
+        app.Run("Scenes/Match.txt");
         // The sound manager's clips, one a sound in the order of MatchSound, and the drum lines' clips
         var sounds = Get<MatchSoundManager>();
         for (int i = 0; i < sounds.AllSounds.Count; i++)
