@@ -202,6 +202,14 @@ namespace GameServerStub
                 plays.Add(DraftPlay(player, PickPlay()));
             }
 
+            AnswerRecruit(call, player, athletes, plays);
+            AddRecruitStatus(call, player);
+            AddWallet(call, player);
+        }
+
+        // The drafted athletes and plays as the answer's recruit, kept as the user's last gacha
+        private void AnswerRecruit(Call call, Player player, List<object> athletes, List<object> plays)
+        {
             Dictionary<string, object> recruit = new Dictionary<string, object>
             {
                 { "athletes", athletes },
@@ -210,8 +218,6 @@ namespace GameServerStub
             };
             player.LastGacha = recruit;
             call.Answer["recruit"] = recruit;
-            AddRecruitStatus(call, player);
-            AddWallet(call, player);
         }
 
         private void AddRecruitStatus(Call call, Player player)
@@ -375,14 +381,7 @@ namespace GameServerStub
                 plays.Add(DraftPlay(player, m_data.GetPlay(offer.TalentId)));
             }
 
-            Dictionary<string, object> recruit = new Dictionary<string, object>
-            {
-                { "athletes", athletes },
-                { "plays", plays },
-                { "gacha_guid", Args.GetString(call.Args, "gacha_guid", NewToken()) }
-            };
-            player.LastGacha = recruit;
-            call.Answer["recruit"] = recruit;
+            AnswerRecruit(call, player, athletes, plays);
             AddDirectOffers(call, player);
             AddWallet(call, player);
         }
