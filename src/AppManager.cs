@@ -319,6 +319,8 @@ public class AppManager : MonoBehaviour
         yield return m_databaseManager.Load();
 
         SetLoadingStage(4);
+        // The first start on the device is the date that the offers count the user's days from
+        CFUtilities.GetUserStartedDateAsEpochTime();
         m_offersManager.Initialise();
         m_initialisation = null;
         m_transitionManager.ChangeToScreenAfterAppLoad();

@@ -331,6 +331,13 @@ public class CloudSaveManager
             yield break;
         }
 
+        // The local profile's wallet and records come with the CF login, which follows the FenbeLio one
+        CFUserService cfUserService = AppManager.OnlineServiceManager.GetCFService<CFUserService>();
+        while (!cfUserService.IsloggedIn)
+        {
+            yield return null;
+        }
+
         Profile cloudProfile = null;
         if (!string.IsNullOrEmpty(cloud.CloudData))
         {

@@ -426,7 +426,7 @@ namespace GameServerStub
             {
                 if (member.UserId != player.Id)
                 {
-                    SetAllianceMessage(member.UserId, "kicked", alliance.Name, 0);
+                    SetAllianceMessage(member.UserId, "kicked", alliance.Name, 2);
                 }
                 Player other = FindPlayer(member.UserId);
                 if (other != null)

@@ -90,9 +90,17 @@ namespace GameServerStub
         // {season, level, level_index, playoff, won, user_score, opponent_score, ...} -> {campaign, wallet, user,
         // season_complete_reward?, campaign_reward?}: trophies by the margin of a win (the best one kept); the
         // bowl game needs the season's cups, and its first win pays the season's rewards
+        // The user's records as the client keeps them after the match, serialised: {stats, monthly_stats}
+        private static void KeepStats(Player player, IDictionary<string, object> args)
+        {
+            player.Stats = Args.GetString(args, "stats", player.Stats);
+            player.MonthlyStats = Args.GetString(args, "monthly_stats", player.MonthlyStats);
+        }
+
         private void CampaignResult(Call call)
         {
             Player player = PlayerOf(call);
+            KeepStats(player, call.Args);
             int seasonId = Args.GetInt(call.Args, "season", -1);
             int level = Args.GetInt(call.Args, "level", -1);
             int levelIndex = Args.GetInt(call.Args, "level_index", seasonId * LevelsPerSeason + level);
@@ -289,6 +297,7 @@ namespace GameServerStub
         private void BracketResult(Call call)
         {
             Player player = PlayerOf(call);
+            KeepStats(player, call.Args);
             BracketState bracket = player.Bracket;
             if (!IsBracketRunning(bracket))
             {
@@ -501,7 +510,7 @@ namespace GameServerStub
             return new Dictionary<string, object>
             {
                 { "id", (long)id },
-                { "name", alliance ? "Tournament_Alliance_" + id : "Tournament_Name_" + id },
+                { "name", alliance ? "Tournament_Alliance" : "Tournament_Name" },
                 { "end", (id + 1) * TournamentLength },
                 { "rules", new Dictionary<string, object>
                     {
@@ -697,6 +706,7 @@ namespace GameServerStub
         private void TournamentResult(Call call)
         {
             Player player = PlayerOf(call);
+            KeepStats(player, call.Args);
             CheckCurrentEvent(call);
             int eventId = CurrentTournamentId;
             if (GamesPlayed(player) >= TournamentGamesLimit)

@@ -8,7 +8,7 @@ namespace GameServerStub
 {
     /// <summary>
     /// dotnet run --project stubs/GameServer [-- --port 5080] [--resources DIR] [--min-version X.Y.Z]
-    ///     [--live-event GUID[:SECONDS[:COSTROW]]]...
+    ///     [--live-event GUID[:SECONDS[:COSTROW]]]... [--message TYPE:TITLE[:DEEPLINK]]... [--gift PREMIUM:TITLE]...
     /// Runs the server until the process is stopped (Ctrl+C or a signal); standard input is not read.
     /// </summary>
     public static class Program
@@ -21,6 +21,8 @@ namespace GameServerStub
             string resources = null;
             string minVersion = null;
             System.Collections.Generic.List<string> liveEvents = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> gifts = new System.Collections.Generic.List<string>();
 
             for (int i = 0; i < args.Length; i++)
             {
@@ -52,9 +54,19 @@ namespace GameServerStub
                         liveEvents.Add(value);
                         i++;
                         break;
+                    case "--message":
+                    case "--gift":
+                        if (string.IsNullOrEmpty(value) || value.Split(':').Length < 2)
+                        {
+                            Console.Error.WriteLine(args[i] == "--gift" ? "--gift needs PREMIUM:TITLE" : "--message needs TYPE:TITLE[:DEEPLINK]");
+                            return 2;
+                        }
+                        (args[i] == "--gift" ? gifts : messages).Add(value);
+                        i++;
+                        break;
                     case "--help":
                     case "-h":
-                        Console.WriteLine("GameServer [--port N (default 5080, 0: a free one)] [--resources DIR] [--min-version X.Y.Z] [--live-event GUID[:SECONDS (default a day)[:COSTROW]]]...");
+                        Console.WriteLine("GameServer [--port N (default 5080, 0: a free one)] [--resources DIR] [--min-version X.Y.Z] [--live-event GUID[:SECONDS (default a day)[:COSTROW]]]... [--message TYPE:TITLE[:DEEPLINK]]... [--gift PREMIUM:TITLE]...");
                         return 0;
                     default:
                         Console.Error.WriteLine("Unknown argument: " + args[i]);
@@ -71,6 +83,24 @@ namespace GameServerStub
                 long seconds = parts.Length > 1 ? long.Parse(parts[1], CultureInfo.InvariantCulture) : 86400L;
                 int costRow = parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : -1;
                 Console.WriteLine("[GameServer] live event {0} (limited time event {1}) runs for {2} s", parts[0], server.StartLiveEvent(parts[0], seconds, costRow), seconds);
+            }
+
+            foreach (string message in messages)
+            {
+                // TYPE:TITLE[:DEEPLINK]: a message of the game's type (1: pinned) in every inbox
+                string[] parts = message.Split(':');
+                System.Collections.Generic.Dictionary<string, object> content = new System.Collections.Generic.Dictionary<string, object> { { "title", parts[1] }, { "text", parts[1] } };
+                if (parts.Length > 2)
+                {
+                    content["deeplink"] = parts[2];
+                }
+                server.AddAppMessage(int.Parse(parts[0], CultureInfo.InvariantCulture), content);
+            }
+            foreach (string gift in gifts)
+            {
+                // PREMIUM:TITLE: a gift of premium currency in every inbox, claimed once a user
+                string[] parts = gift.Split(':');
+                server.AddGlobalGift(new System.Collections.Generic.Dictionary<string, object> { { "title", parts[1] }, { "text", parts[1] }, { "pc", long.Parse(parts[0], CultureInfo.InvariantCulture) } });
             }
 
             // Ctrl+C and a termination signal end the wait, and the server stops before the process ends

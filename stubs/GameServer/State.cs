@@ -248,6 +248,8 @@ namespace GameServerStub
     {
         public long Id;
         public string TeamName = string.Empty;
+        public string Stats = "{}";
+        public string MonthlyStats = "{}";
         public int NufStep;
         public long ContextNuf;
         public int CostRow;

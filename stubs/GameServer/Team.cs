@@ -147,7 +147,9 @@ namespace GameServerStub
                 { "athletes", player.Athletes.Values.OrderBy(a => a.Id).Select(a => (object)a.ToData()).ToList() },
                 { "team", TeamData(player) },
                 { "plays", player.Plays.Values.OrderBy(p => p.Id).Select(p => (object)p.ToData()).ToList() },
-                { "playbook", player.Playbook.Select(id => (object)(long)id).ToList() }
+                { "playbook", player.Playbook.Select(id => (object)(long)id).ToList() },
+                { "stats", player.Stats },
+                { "monthly_stats", player.MonthlyStats }
             };
         }
 

@@ -22,6 +22,9 @@ namespace Player
 
         private readonly TextWriter m_out;
 
+        // The AppManager that the boot put in, which runs the coroutines of plain objects (a request)
+        private MonoBehaviour m_app;
+
         public Host(TextWriter output)
         {
             m_out = output;
@@ -52,7 +55,8 @@ namespace Player
                 m_out.WriteLine("Player: no AppManager in the game's assembly");
                 return null;
             }
-            return Add(appManager);
+            m_app = (MonoBehaviour)Add(appManager);
+            return m_app;
         }
 
         /// <summary>Carries out one command; false once the command is quit.</summary>
@@ -145,7 +149,8 @@ namespace Player
 
         private static object Instance(Type type)
         {
-            if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
+            // A plain object (a request that a screen sends) is made new, as the screen makes it
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
             // A button may be bound to an object that is not active yet (a hidden menu)
             var found = UnityEngine.Object.FindObjectOfType(type) ?? (typeof(Component).IsAssignableFrom(type) ? Live(type).FirstOrDefault() : null);
             if (found == null) throw new ArgumentException("no live " + type.Name);
@@ -189,7 +194,11 @@ namespace Player
         {
             foreach (Component holder in Live(holderType))
             {
-                if (holder.GetComponent(type) == null) FillFields(holder.gameObject.AddComponent(type), holder.gameObject, string.Empty, 0, 0);
+                if (holder.GetComponent(type) != null) continue;
+                bool active = holder.gameObject.activeSelf;
+                holder.gameObject.SetActive(false);
+                FillFields(holder.gameObject.AddComponent(type), holder.gameObject, string.Empty, 0, 0);
+                holder.gameObject.SetActive(active);
             }
         }
 
@@ -199,8 +208,12 @@ namespace Player
             SplitPath(path, out Type type, out string[] members);
             foreach (Component live in Live(type))
             {
-                object holder = live;
-                for (int m = 0; m < members.Length - 1; m++) holder = GetMember(holder, members[m]);
+                object holder = live, parent = null;
+                for (int m = 0; m < members.Length - 1; m++)
+                {
+                    parent = holder;
+                    holder = GetMember(holder, members[m]);
+                }
                 var field = (FieldInfo)FindMember(holder.GetType(), members[members.Length - 1]);
                 GameObject go = holder is Component ? ((Component)holder).gameObject : live.gameObject;
                 Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
@@ -218,6 +231,8 @@ namespace Player
                     else list.Add(entry);
                 }
                 field.SetValue(holder, list);
+                // A struct entry of a list is a copy: it goes back into its list
+                if (holder.GetType().IsValueType && parent is IList) ((IList)parent)[int.Parse(members[members.Length - 2])] = holder;
             }
         }
 
@@ -307,6 +322,8 @@ namespace Player
             {
                 var asset = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (UnityEngine.Object)Activator.CreateInstance(t, true);
                 asset.name = name;
+                // A data asset's own references (the prefabs it names) are blank children too
+                if (asset is ScriptableObject) FillFields(asset, go, name + ".", depth + 1, 1);
                 return asset;
             }
             var child = new GameObject(name);
@@ -340,16 +357,19 @@ namespace Player
             string[] args = words.Skip(1).ToArray();
             Type targetType = target != null ? target.GetType() : type;
             var methods = targetType.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)
-                .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+                .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional && !IsParams(p)) <= args.Length && m.GetParameters().Length >= args.Length)
                 .ToList();
             if (methods.Count == 0) throw new ArgumentException("no method " + methodName + " with " + args.Length + " arguments on " + targetType.Name);
             MethodInfo method = methods.OrderBy(m => m.GetParameters().Length).First();
             if (!method.IsStatic && target == null) target = Instance(type);
             ParameterInfo[] ps = method.GetParameters();
             var values = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++) values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+            for (int i = 0; i < ps.Length; i++)
+            {
+                values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType) : IsParams(ps[i]) ? Array.CreateInstance(ps[i].ParameterType.GetElementType(), 0) : ps[i].DefaultValue;
+            }
             object result = method.Invoke(target, values);
-            if (result is IEnumerator && target is MonoBehaviour) ((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
+            if (result is IEnumerator) (target as MonoBehaviour ?? m_app).StartCoroutine((IEnumerator)result);
             else if (method.ReturnType != typeof(void)) m_out.WriteLine("= " + Describe(result));
         }
 
@@ -419,14 +439,61 @@ namespace Player
         private static object Convert(string text, Type type)
         {
             if (type == typeof(string)) return text;
+            if (type == typeof(Type)) return RequireType(text);
+            if (type == typeof(object))
+            {
+                // An argument of no set type (a request's): a whole number, a number, true or false, or the text
+                int whole;
+                float number;
+                bool flag;
+                if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole)) return whole;
+                if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) return number;
+                if (bool.TryParse(text, out flag)) return flag;
+                return text;
+            }
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(bool)) return bool.Parse(text);
             if (type == typeof(int)) return int.Parse(text, CultureInfo.InvariantCulture);
             if (type == typeof(long)) return long.Parse(text, CultureInfo.InvariantCulture);
             if (type == typeof(float)) return float.Parse(text, CultureInfo.InvariantCulture);
             if (type == typeof(double)) return double.Parse(text, CultureInfo.InvariantCulture);
-            if (typeof(UnityEngine.Object).IsAssignableFrom(type)) return text == "null" ? null : UnityEngine.Object.FindObjectOfType(RequireType(text));
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+            {
+                // An object named by its component's type; a field of another type takes its object, or that object's component
+                UnityEngine.Object found = text == "null" ? null : UnityEngine.Object.FindObjectOfType(RequireType(text));
+                if (!(found is Component) || type.IsInstanceOfType(found)) return found;
+                return type == typeof(GameObject) ? (UnityEngine.Object)((Component)found).gameObject : ((Component)found).GetComponent(type);
+            }
+            if (type.IsArray)
+            {
+                // A list's entries are split by ';'
+                string[] items = text.Length == 0 ? new string[0] : text.Split(';');
+                Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(Convert(items[i], type.GetElementType()), i);
+                return array;
+            }
+            if (type.IsValueType && !type.IsPrimitive && type != typeof(decimal))
+            {
+                // A struct: "1,0,0,1" fills its fields in order (Vector2, Vector3, Color); "member:value/member:value" names its members (Touch)
+                object value = Activator.CreateInstance(type);
+                if (text.Contains(":"))
+                {
+                    foreach (string pair in text.Split('/')) SetMember(value, pair.Split(':')[0], pair.Split(':')[1]);
+                }
+                else
+                {
+                    FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+                    string[] items = text.Split(',');
+                    for (int i = 0; i < items.Length; i++) fields[i].SetValue(value, Convert(items[i], fields[i].FieldType));
+                }
+                return value;
+            }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        private static bool IsParams(ParameterInfo parameter)
+        {
+            return parameter.IsDefined(typeof(ParamArrayAttribute), false);
         }
 
         private static string Describe(object value)

@@ -45,6 +45,8 @@ namespace Player
                     EngineLoop.Step();
                 }
             }
+            // Quitting sends the app to the background first, as the device does, so the game saves what it holds
+            Application.RaiseApplicationPaused(true);
             return 0;
         }
     }

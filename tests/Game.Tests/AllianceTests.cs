@@ -530,7 +530,7 @@ public class AllianceTests
         TestScene.Frames(1);
         Assert.True(rewards.InTournamentState.activeSelf);
         Assert.Equal("#1", rewards.AllianceRankText.text);
-        Assert.StartsWith("9,000,000", rewards.AlliancePointsText.text);
+        Assert.Equal("9,000,000 pts", rewards.AlliancePointsText.text);
         Assert.Equal("1", rewards.PrizeTierText.text);
         Assert.True(rewards.PrizeTierShields[0].activeSelf && !rewards.PrizeTierShields[1].activeSelf);
         Assert.Contains("gold_small/> 100", rewards.CurrentPrizeText.GetComponent<UnityEngine.UI.Text>().text);

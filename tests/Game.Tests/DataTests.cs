@@ -49,10 +49,10 @@ public class DataTests
         var app = App.OnTitle();
         File.WriteAllText(PlayDatabase.StoragePath, "not a database");
         App.OnTitle();
-        Assert.Equal(12, AppManager.DatabaseManager.PlayDatabase.Count);
+        Assert.Equal(14, AppManager.DatabaseManager.PlayDatabase.Count);
         var saved = ScriptableObject.CreateInstance<PlayDatabase>();
         saved.LoadVersion();
-        Assert.Equal(1, saved.Version);
+        Assert.Equal(2, saved.Version);
 
         // A start without the server and without a copy on the device reads the data file shipped with the game
         File.Delete(PlayDatabase.StoragePath);

@@ -22,6 +22,14 @@ public class MatchTests
         var app = App.OnTitle();
         App.FinishTutorial();
         int trainingPoints = AppManager.User.Wallet.TrainingPoints;
+        // The team's dreams of wins, and how far a won match moves each
+        var dreams = AppManager.User.Team.Attackers.Concat(AppManager.User.Team.Defenders)
+            .Where(a => a.GetDream().EventToTest == AthleteDreamEvent.MatchWins)
+            .ToDictionary(a => a.Definition.Id, a => Math.Min(1f, a.DreamProgressProportion + 1f / a.GetDream().EventAmount));
+        AppManager.User.AllTimeStats.UpdateCachedRecords();
+        AppManager.User.MonthlyStats.UpdateCachedRecords();
+        int games = AppManager.User.AllTimeStats.CachedRecord.TotalGames;
+        int monthGames = AppManager.User.MonthlyStats.CachedRecord.TotalGames;
         var flow = MatchScene.Open(app, 0);
         flow.NumMatchTimeSeconds = 240f;
         UnityEngine.Random.InitState(3);
@@ -57,6 +65,17 @@ public class MatchTests
         Assert.Equal(lastTotal, meta.UserScore + meta.OpponentScore);
         Assert.True(meta.NumMoves > 0 && meta.MatchLength < 600, "the plays and the length of the match were kept");
         Assert.True(AppManager.User.Wallet.TrainingPoints > trainingPoints, "the answer paid the match's training points");
+
+        // The win moved the dreams of wins on, and the records counted the match: the server kept both
+        Assert.True(meta.UserWon, "the match was won");
+        Assert.NotEmpty(dreams);
+        App.OnTitle();
+        Assert.Equal(games + 1, AppManager.User.AllTimeStats.CachedRecord.TotalGames);
+        Assert.Equal(monthGames + 1, AppManager.User.MonthlyStats.CachedRecord.TotalGames);
+        foreach (var dream in dreams)
+        {
+            Assert.Equal(dream.Value, AppManager.User.AthleteCollection.GetAthleteById(dream.Key).DreamProgressProportion, 3);
+        }
     }
 
     [Fact]

@@ -153,6 +153,8 @@ public class OnlineTests
             var popup = app.ErrorPopup();
             Assert.True(AppManager.OnlineServiceManager.ForceUpgradeHandler.IsUpgradeRequired);
             Assert.Equal("FORCE_UPGRADE_TITLE", AppManager.AppState.CurrentErrorContext.TitleKey);
+            // The strings ship with the game, so the prompt reads them before the game data loads
+            Assert.Equal("Update required", popup.TitleText.GetComponent<Text>().text);
             Assert.Equal(AppManager.OnlineServiceManager.ForceUpgradeHandler.Body, popup.DescriptionText.GetComponent<Text>().text);
             Assert.False(popup.Button02.activeSelf);
 

@@ -126,6 +126,7 @@ public class RecruitTests
             var offered = plays.PlayCardHolders.Where(c => c.gameObject.activeSelf).Select(c => c.GetPlayInstance()).ToList();
             Assert.Same(inBook, offered[0]);
             Assert.True(offered.Count > 1, "the collection holds plays that are not in the playbook");
+            Assert.DoesNotContain(offered, PlayBook.IsSpecialTeamsPlay);
             PlayInstance chosen = offered[1];
 
             plays.SetNewCard(plays.PlayCardHolders[1]);
@@ -221,6 +222,12 @@ public class RecruitTests
             Assert.Equal(5, missed.DraftedPlays.Count);
             Assert.True(App.RunUntil(() => AppManager.GenericAlertManager.HasPendingAlerts), "the alert waits to be shown");
             Assert.Equal(GenericAlertType.MissedGacha, AppManager.GenericAlertManager.NextAlert.AlertType);
+
+            // The hub tells it: the alert's popup comes up over it
+            AppManager.TransitionManager.ChangeToScreen("PlayHub");
+            Assert.True(App.RunUntil(() => app.Screen == "PlayHub" && !AppManager.TransitionManager.LoadInProgress), "reached PlayHub");
+            app.Host.Add(typeof(UiPlayHubManager));
+            Assert.True(App.RunUntil(() => AppManager.TransitionManager.CurrentPopUpName == "GenericAlertPopup"), "the hub shows the alert");
 
             // The alert popup puts in the missed recruit's list: each athlete and play drawn
             var list = StoreTests.Prefab<MissedGachaPopupPopulator>();

@@ -352,6 +352,8 @@ public class StoreTests
             Assert.True(App.RunUntil(() => AppManager.User.AthleteCollection.GetAthleteById(FourStarAthlete).NumDupes == dupes + 1), "the athlete was granted");
             Assert.True(App.RunUntil(() => AppManager.StoreManager.PendingTransactions.Count == 0), "the purchase was finished");
             Assert.Contains("Exit", popup.GetComponent<Animator>().Triggers);
+            // The offer bought is the one-chance offer, which is over
+            Assert.Null(AppManager.OffersManager.CurrentOneChanceOffer);
         }
     }
 

@@ -72,7 +72,7 @@ public class TournamentTests
         Assert.False(info.PrizesContent.gameObject.activeSelf);
         Assert.False(info.RankingsContent.gameObject.activeSelf);
         Assert.Equal(new[] { false, false, false, true }, divisions.UserIdentifiers.Select(u => u.activeSelf));
-        Assert.All(divisions.DivisionPrestigeLevels, level => Assert.StartsWith("Prestige", level.GetComponent<UnityEngine.UI.Text>().text));
+        Assert.All(divisions.DivisionPrestigeLevels, level => Assert.Matches(@"^Prestige \d+(-\d+|\+)$", level.GetComponent<UnityEngine.UI.Text>().text));
 
         // Prizes: the division's tiers, the user's marked
         info.ShowPrizes();

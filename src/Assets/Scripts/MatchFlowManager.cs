@@ -460,7 +460,9 @@ public class MatchFlowManager : MonoBehaviour
 					m_debriefPushPending = false;
 					Screen.sleepTimeout = SleepTimeout.SystemSetting;
 					RecheckMatchTimeScale();
+					AppManager.User.AthleteCollection.UpdateBeforeMatchDreamCompletion();
 					this.TheTeams[ 0 ].PostMatchTeamUpdate( m_teamScores[ 0 ], m_teamScores[ 1 ] );
+					AppManager.User.AthleteCollection.UpdateAfterMatchDreamCompletion();
 
 					StartCoroutine( LaunchPostMatchFlow() );
 				}
@@ -1788,9 +1790,23 @@ public class MatchFlowManager : MonoBehaviour
 
 		if( !AppManager.Instance.DebugMode )
 		{
+			yield return StartCoroutine( SendDreamProgressRequests() );
 			yield return StartCoroutine( SendResultRequest() );
 		}
 		else ChangeSceneButton.ButtonPressed();
+	}
+
+	private System.Collections.IEnumerator SendDreamProgressRequests()
+	{
+		for( int i = 0; i < 10; i++ )
+		{
+			MatchAthlete athlete = this.TheTeams[ 0 ].GetMatchAthlete( i );
+			if( athlete != null && athlete.DreamProgressionToPush > 0 )
+			{
+				CF.Online.AthleteUpdateDreamRequest request = new CF.Online.AthleteUpdateDreamRequest();
+				yield return StartCoroutine( request.Run( new object[]{ athlete.MyAthleteInstance.Definition.Id, athlete.MyAthleteInstance.DreamProgressProportion } ) );
+			}
+		}
 	}
 
 	private System.Collections.IEnumerator SendResultRequest()

@@ -7,8 +7,8 @@ using MelriLor.FenbeLio;
 
 /// <summary>
 /// The plays a user owns (recruited and practised), with their level and knowledge, and the
-/// special-teams plays (kneel, punt, field goal, extra point) that every team has without
-/// owning them. Keeps which plays the user has not seen yet.
+/// special-teams plays (kneel, punt, field goal, extra point) that every team has, owned or not.
+/// Keeps which plays the user has not seen yet.
 /// </summary>
 public class PlayCollection
 {
@@ -211,9 +211,13 @@ public class PlayCollection
             {
                 if (definition.Category == specialStyles[s])
                 {
-                    PlayInstance play = new PlayInstance();
-                    play.Initialise(definition, 1);
-                    play.IsNew = false;
+                    PlayInstance play = GetPlayById(definition.Id, false);
+                    if (play == null)
+                    {
+                        play = new PlayInstance();
+                        play.Initialise(definition, 1);
+                        play.IsNew = false;
+                    }
                     m_specialPlays.Add(play);
                     break;
                 }

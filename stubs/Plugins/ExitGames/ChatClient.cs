@@ -123,6 +123,10 @@ namespace ExitGames.Client.Photon.Chat
         /// </summary>
         public void Service()
         {
+            if (m_server != null)
+            {
+                m_server.ReadShared();
+            }
             int count = m_pending.Count;
             for (int i = 0; i < count && m_pending.Count > 0; i++)
             {

@@ -29,7 +29,8 @@ public class DatabaseManager
     #endregion Constants
 
     #region Fields
-    private LanguageDatabase m_languageDatabase;
+    // The strings ship with the game: the boot's prompts (a forced upgrade, no network) read them before the data loads
+    private LanguageDatabase m_languageDatabase = new LanguageDatabase();
     private MatchParams m_matchParams;
 
     private AthleteDatabase m_athleteDatabase;

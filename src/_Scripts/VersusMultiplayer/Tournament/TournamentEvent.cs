@@ -8,7 +8,7 @@ using MelriLor.FenbeLio;
 /// an alliance tournament has the single partition 1. Each partition lists prize tiers by rank.
 ///
 /// Read from the server's dictionary:
-/// { "id": 7, "name": "Tournament_Name_7", "end": 1700600000, "rules": { "key": value... },
+/// { "id": 7, "name": "Tournament_Name", "end": 1700600000, "rules": { "key": value... },
 ///   "partitions": [ { "id": 1, "tiers": [ { "min_rank": 1, "max_rank": 1, "reward": { "PremiumCurrency": 100... } } ] } ] }
 /// where a tier's reward may also be the same JSON as a string.
 /// </summary>

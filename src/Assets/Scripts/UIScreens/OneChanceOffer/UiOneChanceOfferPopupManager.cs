@@ -77,7 +77,7 @@ public class UiOneChanceOfferPopupManager : MonoBehaviour
         CFStoreManager.OnPurchaseVerified -= OnOfferPurchaseVerified;
         CFStoreManager.OnPurchaseVerificationFailed -= OnOfferPurchaseFailed;
 
-        AppManager.OffersManager.OnCurrentTimedActiveOfferPurchased();
+        AppManager.OffersManager.OnCurrentOnceChanceOfferPurchased();
         BackAnimation.OnBackButtonPressed();
     }
 

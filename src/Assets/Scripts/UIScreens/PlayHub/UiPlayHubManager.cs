@@ -56,6 +56,9 @@ public class UiPlayHubManager : MonoBehaviour, IAndroidBackButtonListener
             AppManager.TrackingManager.LogNufFunnelEvent(NufFunnelStep.PlayMenuForSecondBracketMatch);
         }
 
+        // What the user missed while away (a recruit whose answer never reached the app) is told on the hub
+        AppManager.GenericAlertManager.ShowPendingAlerts();
+
         if (AppManager.CurrentMatchMeta != null)
         {
             switch (AppManager.CurrentMatchMeta.MatchType)

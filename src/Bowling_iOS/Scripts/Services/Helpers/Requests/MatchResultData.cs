@@ -4,7 +4,7 @@ namespace CF.Online
 {
     /// <summary>
     /// The part of a match result request that every kind of match sends: the scores, who won, the
-    /// opponent, how long the match took and how many plays and attempts it had.
+    /// opponent, how long the match took and how many plays and attempts it had, and the user's records.
     /// </summary>
     public static class MatchResultData
     {
@@ -19,6 +19,9 @@ namespace CF.Online
             result["num_moves"] = match.NumMoves;
             result["num_attempts"] = match.NumAttempts;
             result["is_retry"] = match.IsRetry;
+            // The user's records, with this match in them, kept by the server for the next start
+            result["stats"] = AppManager.User.AllTimeStats.Serialize();
+            result["monthly_stats"] = AppManager.User.MonthlyStats.Serialize();
             return result;
         }
     }

@@ -25,6 +25,13 @@ namespace CF.Online
             m_request = tournamentService.SubmitMatchResult(result);
             yield return m_request.Wait();
             IsSuccessful = m_request.IsSuccessful;
+
+            // The user's score and rank among the entrants moved, and a game was used: both are fetched again
+            if (IsSuccessful)
+            {
+                yield return new RefreshLeaderboardsRequest().Run(AppManager.MultiplayerManager.CurrentTournament.ID);
+                yield return new RefreshGamesLimitRequest().Run(AppManager.MultiplayerManager.CurrentTournament.ID);
+            }
         }
     }
 }
