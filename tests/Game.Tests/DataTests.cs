@@ -187,6 +187,9 @@ public class DataTests
     {
         var app = App.OnTitle();
         CFUser user = AppManager.User;
+        // The records start empty here (the server keeps those of the other tests' matches)
+        user.AllTimeStats.Deserialize("{}");
+        user.MonthlyStats.Deserialize("{}");
         user.NufStep = -1;
         PlayMatch(21, 14, 120);
         PlayMatch(3, 10, 40);
@@ -219,6 +222,9 @@ public class DataTests
     {
         App.OnTitle();
         CFUser user = AppManager.User;
+        // The records start empty here (the server keeps those of the other tests' matches)
+        user.AllTimeStats.Deserialize("{}");
+        user.MonthlyStats.Deserialize("{}");
         user.NufStep = 3;
         PlayMatch(21, 14, 120);
         Assert.Equal(0, user.AllTimeStats.GetValue(StatsSpecialField.MatchesWon));

@@ -310,8 +310,6 @@ public class NufTests
         try
         {
             var multiplayer = AppManager.MultiplayerManager;
-            // The boot's own refresh of the games limit comes first
-            Assert.True(App.RunUntil(() => multiplayer.GamesLimit >= 0), "the games limit came at boot");
             AppManager.User.ContextNUF[ContextNUF.Match_AtLeastOneSkillAffectingPlay] = true;
             App.Complete(new PushContextualNufAndResetSlotsRequest().Run());
             Assert.Equal(0, multiplayer.GamesPlayed);

@@ -124,7 +124,7 @@ public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 	}
 
 	/// <summary>
-	/// Loads the leaderboard of the user's division in the current tournament again, and the games limit.
+	/// Loads the leaderboard of the user's division in the current tournament again.
 	/// </summary>
 	private IEnumerator RefreshLeaderboard()
 	{
@@ -142,7 +142,6 @@ public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 		{
 			RefreshLeaderboardsRequest request = new RefreshLeaderboardsRequest();
 			yield return request.Run(m_currentTournament.ID);
-			yield return new RefreshGamesLimitRequest().Run(m_currentTournament.ID);
 		}
 
 		m_refreshingLeaderboard = false;
