@@ -149,8 +149,7 @@ namespace Player
 
         private static object Instance(Type type)
         {
-            // A plain object (a request that a screen sends) is made new, as the screen makes it
-            if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
             // A button may be bound to an object that is not active yet (a hidden menu)
             var found = UnityEngine.Object.FindObjectOfType(type) ?? (typeof(Component).IsAssignableFrom(type) ? Live(type).FirstOrDefault() : null);
             if (found == null) throw new ArgumentException("no live " + type.Name);
@@ -194,11 +193,7 @@ namespace Player
         {
             foreach (Component holder in Live(holderType))
             {
-                if (holder.GetComponent(type) != null) continue;
-                bool active = holder.gameObject.activeSelf;
-                holder.gameObject.SetActive(false);
-                FillFields(holder.gameObject.AddComponent(type), holder.gameObject, string.Empty, 0, 0);
-                holder.gameObject.SetActive(active);
+                if (holder.GetComponent(type) == null) EngineLoop.AddFilled(holder.gameObject, type, added => FillFields(added, holder.gameObject, string.Empty, 0, 0));
             }
         }
 
@@ -350,8 +345,15 @@ namespace Player
             object target = null;
             for (int i = 0; i < members.Length - 1; i++)
             {
-                if (target == null) target = Instance(type);
-                target = GetMember(target, members[i]);
+                if (target == null)
+                {
+                    // A static member is read on its type, an instance member on the live object
+                    MemberInfo first = FindMember(type, members[i]);
+                    bool isStatic = first is FieldInfo ? ((FieldInfo)first).IsStatic : ((PropertyInfo)first).GetGetMethod(true).IsStatic;
+                    target = isStatic ? (first is FieldInfo ? ((FieldInfo)first).GetValue(null) : ((PropertyInfo)first).GetValue(null)) : GetMember(Instance(type), members[i]);
+                    if (target == null) throw new ArgumentException(members[i] + " is null");
+                }
+                else target = GetMember(target, members[i]);
             }
             string methodName = members[members.Length - 1];
             string[] args = words.Skip(1).ToArray();
@@ -361,7 +363,11 @@ namespace Player
                 .ToList();
             if (methods.Count == 0) throw new ArgumentException("no method " + methodName + " with " + args.Length + " arguments on " + targetType.Name);
             MethodInfo method = methods.OrderBy(m => m.GetParameters().Length).First();
-            if (!method.IsStatic && target == null) target = Instance(type);
+            if (!method.IsStatic && target == null)
+            {
+                // A plain object (a request that a screen sends) is made new, as the screen makes it
+                target = typeof(UnityEngine.Object).IsAssignableFrom(type) ? Instance(type) : Activator.CreateInstance(type);
+            }
             ParameterInfo[] ps = method.GetParameters();
             var values = new object[ps.Length];
             for (int i = 0; i < ps.Length; i++)

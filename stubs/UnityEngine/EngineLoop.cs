@@ -127,6 +127,29 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>For the host: adds a component to a live object as a prefab holds it, its references filled before its Awake.</summary>
+        public static Component AddFilled(GameObject go, Type type, Action<Component> fill)
+        {
+            GameObject.s_waitingForFill = new List<Component>();
+            Component added;
+            List<Component> waiting;
+            try
+            {
+                added = go.AddComponent(type);
+                fill(added);
+            }
+            finally
+            {
+                waiting = GameObject.s_waitingForFill;
+                GameObject.s_waitingForFill = null;
+            }
+            foreach (Component c in waiting)
+            {
+                if (!c.m_destroyed && c.gameObject.activeInHierarchy) Awaken(c);
+            }
+            return added;
+        }
+
         internal static void Activate(GameObject go)
         {
             if (!go.activeInHierarchy) return;

@@ -93,6 +93,9 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
+        // Components that the host adds as a prefab holds them: their Awake waits until their references are filled
+        internal static List<Component> s_waitingForFill;
+
         public Component AddComponent(Type componentType)
         {
             if (componentType == typeof(RectTransform) || componentType == typeof(Transform))
@@ -119,7 +122,8 @@ namespace UnityEngine
             component.m_gameObject = this;
             FillSerializedDefaults(component, 0);
             m_components.Add(component);
-            if (activeInHierarchy) EngineLoop.Awaken(component);
+            if (s_waitingForFill != null) s_waitingForFill.Add(component);
+            else if (activeInHierarchy) EngineLoop.Awaken(component);
             return component;
         }
 
