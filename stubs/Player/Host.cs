@@ -383,9 +383,15 @@ namespace Player
         {
             string[] words = rest.Split(new[] { ' ' }, 2);
             SplitPath(words[0], out Type type, out string[] members);
-            object target = Instance(type);
-            for (int i = 0; i < members.Length - 1; i++) target = GetMember(target, members[i]);
+            object target = Instance(type), parent = null;
+            for (int i = 0; i < members.Length - 1; i++)
+            {
+                parent = target;
+                target = GetMember(target, members[i]);
+            }
             SetMember(target, members[members.Length - 1], words.Length > 1 ? words[1] : string.Empty);
+            // A struct entry of a list is a copy: it goes back into its list
+            if (target.GetType().IsValueType && parent is IList) ((IList)parent)[int.Parse(members[members.Length - 2])] = target;
         }
 
         private static string[] SplitArgs(string text)

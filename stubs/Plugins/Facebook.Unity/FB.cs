@@ -119,8 +119,10 @@ namespace Facebook.Unity
             {
                 if (!IsLoggedIn)
                 {
-                    string userId = "10" + Math.Abs(Guid.NewGuid().GetHashCode()).ToString("D10");
-                    string token = "EAA" + Guid.NewGuid().ToString("N");
+                    // FACEBOOK_TEST_USER names the test user, the same one on every install; else each run has its own
+                    string named = Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER");
+                    string userId = string.IsNullOrEmpty(named) ? "10" + Math.Abs(Guid.NewGuid().GetHashCode()).ToString("D10") : named;
+                    string token = "EAA" + (string.IsNullOrEmpty(named) ? Guid.NewGuid().ToString("N") : named);
                     AccessToken.CurrentAccessToken = new AccessToken(token, userId, DateTime.UtcNow + s_tokenLifetime, permissions);
                 }
 
