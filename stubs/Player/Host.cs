@@ -359,7 +359,7 @@ namespace Player
             string[] args = words.Skip(1).ToArray();
             Type targetType = target != null ? target.GetType() : type;
             var methods = targetType.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)
-                .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional && !IsParams(p)) <= args.Length && m.GetParameters().Length >= args.Length)
+                .Where(m => m.Name == methodName && !m.ContainsGenericParameters && m.GetParameters().Count(p => !p.IsOptional && !IsParams(p)) <= args.Length && m.GetParameters().Length >= args.Length)
                 .ToList();
             if (methods.Count == 0) throw new ArgumentException("no method " + methodName + " with " + args.Length + " arguments on " + targetType.Name);
             MethodInfo method = methods.OrderBy(m => m.GetParameters().Length).First();
