@@ -87,9 +87,6 @@ namespace GameServerStub
             return count > 0 && player.Trophies[count - 1] <= 0 ? count - 1 : count;
         }
 
-        // {season, level, level_index, playoff, won, user_score, opponent_score, ...} -> {campaign, wallet, user,
-        // season_complete_reward?, campaign_reward?}: trophies by the margin of a win (the best one kept); the
-        // bowl game needs the season's cups, and its first win pays the season's rewards
         // The user's records as the client keeps them after the match, serialised: {stats, monthly_stats}
         private static void KeepStats(Player player, IDictionary<string, object> args)
         {
@@ -97,6 +94,9 @@ namespace GameServerStub
             player.MonthlyStats = Args.GetString(args, "monthly_stats", player.MonthlyStats);
         }
 
+        // {season, level, level_index, playoff, won, user_score, opponent_score, ...} -> {campaign, wallet, user,
+        // season_complete_reward?, campaign_reward?}: trophies by the margin of a win (the best one kept); the
+        // bowl game needs the season's cups, and its first win pays the season's rewards
         private void CampaignResult(Call call)
         {
             Player player = PlayerOf(call);

@@ -203,12 +203,8 @@ namespace Player
             SplitPath(path, out Type type, out string[] members);
             foreach (Component live in Live(type))
             {
-                object holder = live, parent = null;
-                for (int m = 0; m < members.Length - 1; m++)
-                {
-                    parent = holder;
-                    holder = GetMember(holder, members[m]);
-                }
+                object parent;
+                object holder = Walk(live, members, out parent);
                 var field = (FieldInfo)FindMember(holder.GetType(), members[members.Length - 1]);
                 GameObject go = holder is Component ? ((Component)holder).gameObject : live.gameObject;
                 Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
@@ -226,8 +222,7 @@ namespace Player
                     else list.Add(entry);
                 }
                 field.SetValue(holder, list);
-                // A struct entry of a list is a copy: it goes back into its list
-                if (holder.GetType().IsValueType && parent is IList) ((IList)parent)[int.Parse(members[members.Length - 2])] = holder;
+                PutBack(parent, members, holder);
             }
         }
 
@@ -350,7 +345,7 @@ namespace Player
                     // A static member is read on its type, an instance member on the live object
                     MemberInfo first = FindMember(type, members[i]);
                     bool isStatic = first is FieldInfo ? ((FieldInfo)first).IsStatic : ((PropertyInfo)first).GetGetMethod(true).IsStatic;
-                    target = isStatic ? (first is FieldInfo ? ((FieldInfo)first).GetValue(null) : ((PropertyInfo)first).GetValue(null)) : GetMember(Instance(type), members[i]);
+                    target = isStatic ? ReadValue(first, null) : GetMember(Instance(type), members[i]);
                     if (target == null) throw new ArgumentException(members[i] + " is null");
                 }
                 else target = GetMember(target, members[i]);
@@ -383,15 +378,28 @@ namespace Player
         {
             string[] words = rest.Split(new[] { ' ' }, 2);
             SplitPath(words[0], out Type type, out string[] members);
-            object target = Instance(type), parent = null;
+            object parent;
+            object target = Walk(Instance(type), members, out parent);
+            SetMember(target, members[members.Length - 1], words.Length > 1 ? words[1] : string.Empty);
+            PutBack(parent, members, target);
+        }
+
+        /// <summary>Follows the path's members but the last from the object; parent is the one before the result.</summary>
+        private static object Walk(object target, string[] members, out object parent)
+        {
+            parent = null;
             for (int i = 0; i < members.Length - 1; i++)
             {
                 parent = target;
                 target = GetMember(target, members[i]);
             }
-            SetMember(target, members[members.Length - 1], words.Length > 1 ? words[1] : string.Empty);
-            // A struct entry of a list is a copy: it goes back into its list
-            if (target.GetType().IsValueType && parent is IList) ((IList)parent)[int.Parse(members[members.Length - 2])] = target;
+            return target;
+        }
+
+        /// <summary>A struct entry of a list is a copy: once changed, it goes back into its list.</summary>
+        private static void PutBack(object parent, string[] members, object entry)
+        {
+            if (entry.GetType().IsValueType && parent is IList) ((IList)parent)[int.Parse(members[members.Length - 2])] = entry;
         }
 
         private static string[] SplitArgs(string text)
@@ -435,10 +443,14 @@ namespace Player
         {
             int index;
             if (target is IList && int.TryParse(name, out index)) return ((IList)target)[index];
-            var m = FindMember(target.GetType(), name);
-            object value = m is PropertyInfo ? ((PropertyInfo)m).GetValue(target) : ((FieldInfo)m).GetValue(target);
+            object value = ReadValue(FindMember(target.GetType(), name), target);
             if (value == null) throw new ArgumentException(name + " is null");
             return value;
+        }
+
+        private static object ReadValue(MemberInfo member, object target)
+        {
+            return member is PropertyInfo ? ((PropertyInfo)member).GetValue(target) : ((FieldInfo)member).GetValue(target);
         }
 
         private static void SetMember(object target, string name, string text)
@@ -490,7 +502,7 @@ namespace Player
                 object value = Activator.CreateInstance(type);
                 if (text.Contains(":"))
                 {
-                    foreach (string pair in text.Split('/')) SetMember(value, pair.Split(':')[0], pair.Split(':')[1]);
+                    foreach (string[] pair in text.Split('/').Select(p => p.Split(':'))) SetMember(value, pair[0], pair[1]);
                 }
                 else
                 {

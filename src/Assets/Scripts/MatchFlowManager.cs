@@ -1798,10 +1798,10 @@ public class MatchFlowManager : MonoBehaviour
 
 	private System.Collections.IEnumerator SendDreamProgressRequests()
 	{
-		for( int i = 0; i < 10; i++ )
+		MatchAthlete athlete;
+		for( int i = 0; ( athlete = this.TheTeams[ 0 ].GetMatchAthlete( i ) ) != null; i++ )
 		{
-			MatchAthlete athlete = this.TheTeams[ 0 ].GetMatchAthlete( i );
-			if( athlete != null && athlete.DreamProgressionToPush > 0 )
+			if( athlete.DreamProgressionToPush > 0 )
 			{
 				CF.Online.AthleteUpdateDreamRequest request = new CF.Online.AthleteUpdateDreamRequest();
 				yield return StartCoroutine( request.Run( new object[]{ athlete.MyAthleteInstance.Definition.Id, athlete.MyAthleteInstance.DreamProgressProportion } ) );
