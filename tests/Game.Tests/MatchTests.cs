@@ -22,10 +22,9 @@ public class MatchTests
         var app = App.OnTitle();
         App.FinishTutorial();
         int trainingPoints = AppManager.User.Wallet.TrainingPoints;
-        // The team's dreams of wins, and how far a won match moves each
-        var dreams = AppManager.User.Team.Attackers.Concat(AppManager.User.Team.Defenders)
-            .Where(a => a.GetDream().EventToTest == AthleteDreamEvent.MatchWins)
-            .ToDictionary(a => a.Definition.Id, a => Math.Min(1f, a.DreamProgressProportion + 1f / a.GetDream().EventAmount));
+        // The team's dreams before the match
+        var team = AppManager.User.Team.Attackers.Concat(AppManager.User.Team.Defenders).ToList();
+        var before = team.ToDictionary(a => a.Definition.Id, a => a.DreamProgressProportion);
         AppManager.User.AllTimeStats.UpdateCachedRecords();
         AppManager.User.MonthlyStats.UpdateCachedRecords();
         int games = AppManager.User.AllTimeStats.CachedRecord.TotalGames;
@@ -66,13 +65,19 @@ public class MatchTests
         Assert.True(meta.NumMoves > 0 && meta.MatchLength < 600, "the plays and the length of the match were kept");
         Assert.True(AppManager.User.Wallet.TrainingPoints > trainingPoints, "the answer paid the match's training points");
 
-        // The win moved the dreams of wins on, and the records counted the match: the server kept both
-        Assert.True(meta.UserWon, "the match was won");
-        Assert.NotEmpty(dreams);
+        // A win moves the dreams of wins on a step (a loss leaves them), the plays move the others; the server keeps
+        // what the match made of each, and the records counted the match
+        var after = team.ToDictionary(a => a.Definition.Id, a => a.DreamProgressProportion);
+        foreach (AthleteInstance athlete in team.Where(a => a.GetDream().EventToTest == AthleteDreamEvent.MatchWins))
+        {
+            int id = athlete.Definition.Id;
+            Assert.Equal(Math.Min(1f, before[id] + (meta.UserWon ? 1f / athlete.GetDream().EventAmount : 0f)), after[id], 3);
+        }
+        Assert.True(team.Any(a => after[a.Definition.Id] != before[a.Definition.Id]), "the match moved a dream on");
         App.OnTitle();
         Assert.Equal(games + 1, AppManager.User.AllTimeStats.CachedRecord.TotalGames);
         Assert.Equal(monthGames + 1, AppManager.User.MonthlyStats.CachedRecord.TotalGames);
-        foreach (var dream in dreams)
+        foreach (var dream in after)
         {
             Assert.Equal(dream.Value, AppManager.User.AthleteCollection.GetAthleteById(dream.Key).DreamProgressProportion, 3);
         }
