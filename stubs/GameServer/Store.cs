@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace GameServerStub
 {
@@ -23,6 +25,8 @@ namespace GameServerStub
         private const int NumOfferSlots = 3;
         private const long SubscriptionLength = 30 * SecondsPerDay;
         private const int SubscriptionDailyPremium = 20;
+        // The billing stand-in's key (PlayBilling.SigningKey): a paid purchase's receipt carries its signature
+        private const string BillingSigningKey = "google-play-billing-stand-in";
 
         // What each store product credits, by its asset name; recruiter offers give the athlete the client names
         private static readonly Dictionary<string, Dictionary<string, long>> s_productContents = new Dictionary<string, Dictionary<string, long>>
@@ -78,17 +82,11 @@ namespace GameServerStub
         private void ClaimPurchase(Call call)
         {
             Player player = PlayerOf(call);
-            GameData.Product product = m_data.FindProduct(Args.GetString(call.Args, "store_product_id", null),
-                Args.GetString(call.Args, "product", null), Args.GetString(call.Args, "bundle", null));
+            string transaction;
+            GameData.Product product = PaidProduct(call, out transaction);
             if (product == null)
             {
                 throw Invalid("no such product");
-            }
-
-            string transaction = Args.GetString(call.Args, "transaction_id", string.Empty);
-            if (!string.IsNullOrEmpty(transaction) && m_claimedTransactions.Contains(transaction))
-            {
-                throw BadState("transaction " + transaction + " was already claimed");
             }
 
             Dictionary<string, long> contents;
@@ -116,11 +114,30 @@ namespace GameServerStub
                 throw Invalid("product " + product.Name + " credits nothing");
             }
 
-            if (!string.IsNullOrEmpty(transaction))
-            {
-                m_claimedTransactions.Add(transaction);
-            }
+            m_claimedTransactions.Add(transaction);
             AddWallet(call, player);
+        }
+
+        // The product of a receipt that carries the billing stand-in's signature of a paid purchase (as the client's
+        // AndroidStore.Verify checks it), and its order, not claimed yet; otherwise the claim is refused
+        private GameData.Product PaidProduct(Call call, out string order)
+        {
+            string receipt = Args.GetString(call.Args, "receipt", string.Empty);
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(BillingSigningKey)))
+            {
+                if (Args.GetString(call.Args, "signature", string.Empty) != Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(receipt))))
+                {
+                    throw Invalid("the receipt does not carry the signature of a paid purchase");
+                }
+            }
+
+            var purchase = (Dictionary<string, object>)Json.Parse(receipt);
+            order = Args.GetString(purchase, "orderId", string.Empty);
+            if (m_claimedTransactions.Contains(order))
+            {
+                throw BadState("order " + order + " was already claimed");
+            }
+            return m_data.FindProduct(Args.GetString(purchase, "productId", null));
         }
         #endregion Store
 
@@ -441,20 +458,18 @@ namespace GameServerStub
             };
         }
 
-        // {os, receipt} -> {details}
+        // {os, receipt, signature} -> {details}
         private void ClaimSubscription(Call call)
         {
             Player player = PlayerOf(call);
-            string receipt = Args.GetString(call.Args, "receipt", string.Empty);
-            if (!string.IsNullOrEmpty(receipt) && m_claimedTransactions.Contains("subs:" + receipt))
+            string order;
+            GameData.Product product = PaidProduct(call, out order);
+            if (product == null || !Args.GetBool(product.Definition, "subscription", false))
             {
-                throw BadState("this subscription receipt was already claimed");
+                throw Invalid("the receipt is not a subscription's");
             }
             ExtendSubscription(player);
-            if (!string.IsNullOrEmpty(receipt))
-            {
-                m_claimedTransactions.Add("subs:" + receipt);
-            }
+            m_claimedTransactions.Add(order);
             call.Answer["details"] = SubscriptionDetails(player);
         }
 

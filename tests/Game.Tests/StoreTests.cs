@@ -146,6 +146,7 @@ public class StoreTests
                 // Paid: the receipt is claimed on the server, the wallet grows, and the purchase is consumed
                 PlayBilling.MarkPaid(GoldPackSmallSku);
                 small.OnPurchasePressed();
+                PlayPurchase paid = PlayBilling.Owned.Single();
                 Assert.True(App.RunUntil(() => verified == 1), "the server verified the purchase");
                 Assert.True(App.RunUntil(() => PlayBilling.Owned.Count == 0 && AppManager.StoreManager.PendingTransactions.Count == 0), "the purchase was consumed and finished");
                 Assert.Equal(gold + 100, AppManager.User.Wallet.PremiumCurrency);
@@ -158,6 +159,20 @@ public class StoreTests
                 Assert.Equal(1, Claims(received, "/cf/store/claim_purchase"));
                 Assert.Equal(gold + 100, AppManager.User.Wallet.PremiumCurrency);
                 Assert.Equal(1, failures);
+
+                // A second device, another user: its own paid order is claimed once, and the first device's order not again
+                MelriLor.Core.Storage.KeyValueStorage.Remove("cf:fenbelio_user");
+                MelriLor.Core.Storage.KeyValueStorage.Flush();
+                Launch();
+                gold = AppManager.User.Wallet.PremiumCurrency;
+                PlayBilling.MarkPaid(GoldPackSmallSku);
+                AppManager.StoreManager.PurchaseProduct(AppManager.StoreManager.Catalogue[GoldPackSmall], -1, false);
+                Assert.True(App.RunUntil(() => verified == 2 && AppManager.StoreManager.PendingTransactions.Count == 0), "the second device's purchase was verified and finished");
+                Assert.Equal(2, Claims(received, "/cf/store/claim_purchase"));
+                var replay = new CF.Online.ClaimPurchaseRequest();
+                App.Complete(replay.Run(Receipt(GoldPackSmallSku, paid.Json, paid.Signature), -1));
+                Assert.False(replay.IsSuccessful);
+                Assert.Equal(gold + 100, AppManager.User.Wallet.PremiumCurrency);
             }
             finally
             {
@@ -166,6 +181,23 @@ public class StoreTests
                 app.Server.Received = null;
             }
         }
+    }
+
+    /// <summary>A Google Play purchase's transaction, with no order id, as a claim may be sent.</summary>
+    private static Transaction Receipt(string productId, string purchaseData, string signature)
+    {
+        return new AndroidTransaction.AndroidBuilder().SetSignature(signature).SetPurchaseData(purchaseData).SetProductIdentifier(productId).Build();
+    }
+
+    [Fact]
+    public void AClaimWithoutAPaidReceiptIsRefusedAndTheWalletStays()
+    {
+        Launch();
+        int gold = AppManager.User.Wallet.PremiumCurrency;
+        var claim = new CF.Online.ClaimPurchaseRequest();
+        App.Complete(claim.Run(Receipt(GoldPackSmallSku, "{\"orderId\":\"GPA.1234-5678-9012-34567\",\"productId\":\"" + GoldPackSmallSku + "\"}", "made-up"), -1));
+        Assert.False(claim.IsSuccessful);
+        Assert.Equal(gold, AppManager.User.Wallet.PremiumCurrency);
     }
 
     /// <summary>The device as new to the offers: none made yet, with these matches played and purchases made.</summary>

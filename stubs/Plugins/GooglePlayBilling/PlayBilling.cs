@@ -1,9 +1,13 @@
 // Stand-in for Google Play Billing: the account's side of the store (what is on sale, what was paid and is
 // owned). It answers that nothing was paid: a purchase is paid only when a test has called MarkPaid for
-// that product first. A paid purchase is owned until it is consumed, and carries a signature that
-// AndroidStore.Verify accepts. The game reaches it through its Java plugin, com.melrilor.AndroidStore.
+// that product first (internal: the tests reach it through InternalsVisibleTo, the Player's call does not).
+// A paid purchase is owned until it is consumed, has its own order id (unique across devices, as Google
+// Play's are), and carries a signature that AndroidStore.Verify accepts. The game reaches it through its
+// Java plugin, com.melrilor.AndroidStore.
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -26,10 +30,10 @@ namespace GooglePlayBilling
     {
         private const string SigningKey = "google-play-billing-stand-in";
 
-        private static readonly Dictionary<string, int> s_paidMarks = new Dictionary<string, int>();
+        // Immutable, so that no caller but MarkPaid (a test) can add a mark to it
+        private static ImmutableDictionary<string, int> s_paidMarks = ImmutableDictionary<string, int>.Empty;
         private static readonly Dictionary<string, KeyValuePair<string, long>> s_prices = new Dictionary<string, KeyValuePair<string, long>>();
         private static readonly List<PlayPurchase> s_owned = new List<PlayPurchase>();
-        private static int s_nextOrder = 1;
 
         /// <summary>Whether the device's Play Store supports in-app products and subscriptions.</summary>
         public static bool BillingSupported = true;
@@ -42,11 +46,11 @@ namespace GooglePlayBilling
         /// The test's own call: the next purchase of this product is paid (each call pays for one purchase).
         /// Without it, every purchase answers that nothing was paid.
         /// </summary>
-        public static void MarkPaid(string productId)
+        internal static void MarkPaid(string productId)
         {
             int count;
             s_paidMarks.TryGetValue(productId, out count);
-            s_paidMarks[productId] = count + 1;
+            s_paidMarks = s_paidMarks.SetItem(productId, count + 1);
         }
 
         /// <summary>Sets the price that the product details show (price in micros, e.g. 990000 for 0.99).</summary>
@@ -64,7 +68,7 @@ namespace GooglePlayBilling
         /// <summary>Forgets every mark, price and purchase.</summary>
         public static void Reset()
         {
-            s_paidMarks.Clear();
+            s_paidMarks = s_paidMarks.Clear();
             s_prices.Clear();
             s_owned.Clear();
             BillingSupported = true;
@@ -106,21 +110,20 @@ namespace GooglePlayBilling
 
             if (count == 1)
             {
-                s_paidMarks.Remove(productId);
+                s_paidMarks = s_paidMarks.Remove(productId);
             }
             else
             {
-                s_paidMarks[productId] = count - 1;
+                s_paidMarks = s_paidMarks.SetItem(productId, count - 1);
             }
 
             var purchase = new PlayPurchase
             {
                 ProductId = productId,
                 Subscription = subscription,
-                OrderId = string.Format("GPA.{0:D4}-{1:D4}-{2:D4}-{3:D5}", 3300 + s_nextOrder / 10000, s_nextOrder % 10000, 1000 + s_nextOrder % 9000, s_nextOrder),
+                OrderId = Random.Shared.NextInt64(100000000000000000L).ToString("'GPA.'0000-0000-0000-00000", CultureInfo.InvariantCulture),
                 PurchaseToken = Guid.NewGuid().ToString("N")
             };
-            s_nextOrder++;
 
             var data = new Dictionary<string, object>
             {

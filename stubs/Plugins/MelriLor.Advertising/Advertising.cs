@@ -2,8 +2,8 @@
 // ready once cached while the ad network has fill (VideosAvailable), and showing it plays for
 // ShowSeconds of real time and ends as NextOutcome says: watched to the end (closed, user awarded),
 // skipped (closed, no award) or failed (invalid). By default the network has no video to give, so no
-// ad is ever watched; only a test's own call (VideosAvailable = true) brings one, watched to the end
-// unless the test sets NextOutcome.
+// ad is ever watched; only a test's own call (VideosAvailable = true, internal: only the tests reach it)
+// brings one, watched to the end unless the test sets NextOutcome.
 using System.Collections.Generic;
 
 namespace MelriLor.Advertising
@@ -21,7 +21,7 @@ namespace MelriLor.Advertising
         private static readonly Dictionary<string, Video> s_videos = new Dictionary<string, Video>();
 
         /// <summary>Whether the ad network has a video to give (fill): none unless a test says so.</summary>
-        public static bool VideosAvailable = false;
+        internal static bool VideosAvailable = false;
 
         /// <summary>How long a video plays, in real seconds.</summary>
         public static float ShowSeconds = 0f;
