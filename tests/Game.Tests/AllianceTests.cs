@@ -76,6 +76,22 @@ public class AllianceTests
     }
 
     [Fact]
+    public void CreationTypeButtonGoesRoundTheRealTypesOnly()
+    {
+        var app = OnTitleOutOfAlliances();
+        var creation = app.GoTo<UiAllianceCreationManager>("AllianceCreation");
+        TestScene.Frames(1);
+        creation.ValidateNameChange(NewName());
+
+        // Past the last type the button comes back to the first, and the alliance is made with the type shown
+        creation.TypeNextOnClick();
+        creation.TypeNextOnClick();
+        Assert.Equal("Alliances_Public", creation.AllianceTypeText.Key);
+        App.Complete(new CreateAllianceRequest().Run());
+        Assert.Equal(AllianceType.Open, AppManager.AllianceManager.Alliance.AllianceType);
+    }
+
+    [Fact]
     public void ServerRefusesAnAllianceWithoutANameOrWithATakenOne()
     {
         var app = OnTitleOutOfAlliances();

@@ -237,7 +237,7 @@ public class AllianceManager
         SelectedRegion = AllianceRegions[0];
     }
 
-    public static void TypeNextOnClick(ref AllianceType allianceType, bool showClosed = false)
+    public static void TypeNextOnClick(ref AllianceType allianceType, bool showClosed = false, bool showAll = false)
     {
         allianceType = (AllianceType)((int)allianceType + 1);
         
@@ -245,7 +245,7 @@ public class AllianceManager
 
         if (allianceType >= maxType + 1)
         {
-            allianceType = AllianceType.None;
+            allianceType = showAll ? AllianceType.None : AllianceType.None + 1;
         }
     }
 

@@ -32,7 +32,7 @@ public class UiAllianceSearchOptionsManager : MonoBehaviour
 
     public void TypeNextOnClick()
     {
-        AllianceManager.TypeNextOnClick(ref m_allianceManager.PendingAllianceType, false);
+        AllianceManager.TypeNextOnClick(ref m_allianceManager.PendingAllianceType, false, true);
         m_allianceManager.SearchNeedsRefresh = true;
         SetAllianceTypeText();
     }
