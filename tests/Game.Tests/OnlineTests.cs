@@ -118,6 +118,23 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AfterTheServerDropsTheSessionTheNextRefreshLogsInAgain()
+    {
+        App.OnTitle();
+        // The server no longer knows the session: the refresh is refused and the session dropped
+        FenbeLioUsers.CurrentUser.SessionID = "stale";
+        AllianceTests.Refresh();
+        Assert.False(FenbeLioUsers.IsCurrentUserAuthenticated);
+
+        // The next refresh (the next change of screen) logs in first, and the game's requests go through again
+        AllianceTests.Refresh();
+        Assert.True(FenbeLioUsers.IsCurrentUserAuthenticated);
+        var request = new GetUserAllianceMessageRequest();
+        App.Complete(request.Run());
+        Assert.True(request.IsSuccessful);
+    }
+
+    [Fact]
     public void WithNoServerTheBootShowsItsRetryWhichLogsInOnceTheServerIsUp()
     {
         var app = App.Launched();

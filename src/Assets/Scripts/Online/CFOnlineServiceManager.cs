@@ -222,6 +222,12 @@ namespace CF.Online
             IsRefreshing = true;
             m_lastRefreshTime = Time.realtimeSinceStartup;
 
+            // A session that the server dropped is opened again by logging in
+            if (!GetFenbeLioService<UserService>().IsCurrentUserAuthenticated)
+            {
+                yield return new FenbeLioLoginRequest().Run();
+            }
+
             TimeService timeService = GetFenbeLioService<TimeService>();
             if (timeService != null)
             {

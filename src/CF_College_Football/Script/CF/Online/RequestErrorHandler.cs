@@ -18,11 +18,6 @@ namespace CF.Online
         public event Action<Request> RequestFailed;
 
         /// <summary>
-        /// Raised when the server says the session has expired; logging in again opens a new one.
-        /// </summary>
-        public event Action<Request> SessionExpired;
-
-        /// <summary>
         /// What to show when the server asks for a newer version of the game.
         /// </summary>
         public ForceUpgradeHandler ForceUpgradeHandler { get; set; }
@@ -62,10 +57,6 @@ namespace CF.Online
                     if (request.User != null)
                     {
                         request.User.SessionID = string.Empty;
-                    }
-                    if (SessionExpired != null)
-                    {
-                        SessionExpired(request);
                     }
                     break;
             }
