@@ -2,6 +2,7 @@ using System.Collections;
 using CF.Online;
 using MelriLor.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The program's start. It lives on the boot scene AppStart, keeps itself across scene loads, holds every
@@ -255,10 +256,12 @@ public class AppManager : MonoBehaviour
         m_appState.LastAppLoadTime = System.DateTime.UtcNow;
         m_settingsManager.Load();
         m_initialisation = StartCoroutine(Initialise());
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private void OnDestroy()
     {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         if (s_instance == this)
         {
             s_instance = null;
@@ -280,6 +283,15 @@ public class AppManager : MonoBehaviour
         }
 
         m_initialisation = StartCoroutine(Initialise());
+    }
+
+    // Loading the boot scene again (the QA customer support login does) starts the game again
+    private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name == "AppStart")
+        {
+            ResetInitialisation();
+        }
     }
 
     private void SetLoadingStage(int stage)

@@ -231,6 +231,7 @@ public class UiTransitionManager : MonoBehaviour
 
     public void ChangeToScreenAfterAppLoad()
     {
+        CurrentScreenName = SceneManager.GetActiveScene().name;// The boot may have run again on a newly loaded AppStart (the QA customer support login), which is the screen now
         if (string.IsNullOrEmpty(m_queuedChangeScreen)) {
             ChangeToScreen("Title");
         } else {

@@ -67,7 +67,7 @@ namespace GameServerStub
             call.Answer["user"] = UserData(account, false);
         }
 
-        // {auth_type, token, client_version} -> {user: {id, alias, session_id, auth}}
+        // {auth_type, token, client_version} -> {user: {id, alias, session_id, auth}}; a customer_support token is the user's ID
         private void Login(Call call)
         {
             CheckClientVersion(call);
@@ -76,7 +76,8 @@ namespace GameServerStub
             string token = Args.GetString(call.Args, "token", string.Empty);
             CheckToken(type, token);
 
-            Account account = FindAccountByAuth(type, token);
+            // QA's customer support login names the user by its ID, the one the game shows for support
+            Account account = type == "customer_support" ? (long.TryParse(token, out long id) ? FindAccount(id) : null) : FindAccountByAuth(type, token);
             if (account == null)
             {
                 throw new ServerError(ServerError.UserNotFound, "no user logs in with this " + type);

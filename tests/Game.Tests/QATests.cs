@@ -322,4 +322,27 @@ public class QATests
         App.Complete(noAlliance.Run(-5));
         Assert.False(noAlliance.IsSuccessful);
     }
+
+    [Fact]
+    public void TheCustomerSupportLoginStartsTheGameAgainAsTheUserWithTheTypedId()
+    {
+        var app = App.OnTitle();
+        long own = AppManager.User.ID;
+        var other = new AllianceTests.OtherTeam(app, "SUPPORTED");
+        other.Post("/cf/qa/update_user", new Dictionary<string, object> { { "user_id", other.Id }, { "data", new Dictionary<string, object> { { "wallet", new Dictionary<string, object> { { "tp", 4321L } } } } } });
+        var login = (QACustomerSupportLogin)app.Host.Add(typeof(QACustomerSupportLogin));
+        try
+        {
+            login.UserIdInput.text = other.Id.ToString();
+            login.OnLoginPressed();
+            Assert.True(App.RunUntil(() => AppManager.User.ID == other.Id && SceneManager.GetActiveScene().name == "Title" && app.Screen == "Title"), "the game starts again as that user");
+            Assert.Equal("SUPPORTED", AppManager.User.Name);
+            Assert.Equal(4321, AppManager.User.Wallet.TrainingPoints);
+            Assert.Equal(own, CFOnlineServiceManager.LoadFenbeLioUserFromDisk().FenbeLioID);
+        }
+        finally
+        {
+            QACustomerSupportLogin.AuthId = null;
+        }
+    }
 }

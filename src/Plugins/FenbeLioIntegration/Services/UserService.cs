@@ -14,6 +14,9 @@ namespace MelriLor.FenbeLio.Services
     {
         public const string GuidAuthType = "guid";
 
+        // QA's customer support login: its token is the ID of the user to log in as
+        public const string CustomerSupportAuthType = "customer_support";
+
         private const string UserKey = "user";
         private const string AuthKey = "auth";
         private const string AuthTypeKey = "auth_type";

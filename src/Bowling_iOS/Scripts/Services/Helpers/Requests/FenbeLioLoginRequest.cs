@@ -27,7 +27,14 @@ namespace CF.Online
             }
             s_busy = true;
             MelriLor.FenbeLio.Services.UserService userService = AppManager.OnlineServiceManager.GetFenbeLioService<MelriLor.FenbeLio.Services.UserService>();
-            if(userService.CurrentUser != null
+            if (!string.IsNullOrEmpty(QACustomerSupportLogin.AuthId))
+            {
+                // QA's customer support login: the user with the ID that support sees, instead of this device's user
+                var supportLogin = userService.Login(null, MelriLor.FenbeLio.Services.UserService.CustomerSupportAuthType, QACustomerSupportLogin.AuthId);
+                yield return supportLogin.Wait();
+                User = supportLogin.Data.User;
+            }
+            else if(userService.CurrentUser != null
                 && userService.IsCurrentUserAuthenticated)
             {
                 User = userService.CurrentUser;                
@@ -124,7 +131,8 @@ namespace CF.Online
                 }
             }
 
-            if(User != null)
+            // The device keeps its own user's credentials and cloud save through a customer support login
+            if(User != null && string.IsNullOrEmpty(QACustomerSupportLogin.AuthId))
             {
                 CFOnlineServiceManager.SaveFenbeLioUserToDisk(User, false, true);
                 AppManager.CloudSaveManager.OnFenbeLioLogin();

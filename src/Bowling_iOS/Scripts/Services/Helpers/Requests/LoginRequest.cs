@@ -20,7 +20,8 @@ namespace CF.Online
 
             }
             CFLoginRequest cfLoginRequest = new CFLoginRequest();
-            yield return cfLoginRequest.Run();
+            // After a customer support login the game server's user is another one: log in to it again
+            yield return cfLoginRequest.Run(!string.IsNullOrEmpty(QACustomerSupportLogin.AuthId));
             if (!cfLoginRequest.IsSuccessful)
             {
 
