@@ -322,7 +322,7 @@ namespace Player
             child.SetActive(false);
             UnityEngine.Object value;
             if (t == typeof(GameObject)) value = child;
-            else if (t == typeof(Transform) || t == typeof(RectTransform)) value = t == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.transform;
+            else if (t == typeof(Transform) || t == typeof(RectTransform)) value = t == typeof(RectTransform) ? child.AddComponent<RectTransform>() ?? child.transform : child.transform;
             else value = child.AddComponent(t);
             Fill(child, depth + 1);
             child.SetActive(true);

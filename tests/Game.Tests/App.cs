@@ -133,7 +133,7 @@ public sealed class App
         return popup;
     }
 
-    /// <summary>Carries out the Player's lines of a file beside the tests (a scene's layout), as the Player does.</summary>
+    /// <summary>Carries out the Player's lines of one of its scene files (stubs/Player/Scenes, copied beside the tests), as the Player does.</summary>
     public void Run(string file)
     {
         foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, file)))

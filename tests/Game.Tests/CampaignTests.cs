@@ -30,6 +30,7 @@ public class CampaignTests
     {
         AppManager.AppState.PlayHubTab = AppState.PlayHubTabs.Campaign;
         UiPlayHubManager hub = app.GoTo<UiPlayHubManager>("PlayHub");
+        app.Run("Scenes/Campaign.txt");
         hub.ShowCampaignContent();
         TestScene.Frames(2);
         return hub;
@@ -47,10 +48,10 @@ public class CampaignTests
         return match.GetComponentsInChildren<T>().FirstOrDefault();
     }
 
-    // Whether the map shows an object of that pool on the match
-    private static bool Shows(Component match, string pool)
+    // Whether the map shows the completed mark on the match: the plain object of its pool
+    private static bool ShowsCompleted(Component match)
     {
-        return match.transform.Cast<Transform>().Any(child => child.name == pool + "(Clone)" && child.gameObject.activeSelf);
+        return match.transform.Cast<Transform>().Any(child => child.gameObject.activeSelf && child.GetComponents<Component>().Length == 1);
     }
 
     // A campaign match as the match screen ends it: its scores sent with the level played
@@ -123,7 +124,7 @@ public class CampaignTests
         int match = CampaignModeManager.GetMatchNumberForLevel(level);
 
         var hub = CampaignTab(app);
-        SeasonView(hub, season).matchPopulators[match].Button.onClick.Invoke();
+        SeasonView(hub, season).matchPopulators[match].OnMatchClicked();
         Assert.True(App.RunUntil(() => app.Screen == "Prematch"), "the match goes to Prematch");
         Assert.Equal(level, Campaign.CurrentMatchLevelIndex);
         Assert.True(AppManager.CurrentMatchMeta.IsCampaignOpponent);
@@ -135,16 +136,18 @@ public class CampaignTests
         hub = CampaignTab(app);
         var matches = SeasonView(hub, season).matchPopulators;
         Assert.Equal(3, matches[match].Trophies);
-        Assert.True(Shows(matches[match], "MatchCompleted"));
-        Assert.False(Shows(matches[match], "MatchAnimated"));
-        Assert.True(Shows(matches[match + 1], "MatchAnimated"));
+        Assert.True(ShowsCompleted(matches[match]));
+        Assert.Null(Shown<UiCampaignAnimatedMatchPopulator>(matches[match]));
+        Assert.NotNull(Shown<UiCampaignAnimatedMatchPopulator>(matches[match + 1]));
         Assert.True(matches[match + 1].Button.interactable);
 
+        matches[match + 1].OnMatchClicked();
+        Assert.True(App.RunUntil(() => app.Screen == "Prematch"), "the next match goes to Prematch");
         Play(level + 1, 3, 10);
         Assert.Equal(level + 1, Campaign.ProgressMatchLevelToComplete);
         hub = CampaignTab(app);
         matches = SeasonView(hub, season).matchPopulators;
-        Assert.True(Shows(matches[match + 1], "MatchAnimated"));
+        Assert.NotNull(Shown<UiCampaignAnimatedMatchPopulator>(matches[match + 1]));
         Assert.True(matches[match + 1].Button.interactable);
         Assert.True(matches[match + 2].Locked);
     }
@@ -160,10 +163,10 @@ public class CampaignTests
 
         var hub = CampaignTab(app);
         var bowl = SeasonView(hub, season).bowlMatchPopulator;
-        Assert.True(Shows(bowl, "BowlMatchAnimated"));
+        Assert.NotNull(Shown<UiCampaignAnimatedMatchPopulator>(bowl));
         Assert.True(bowl.Button.interactable);
         Assert.Equal("Qualified!", bowl.bowlWidget.QualifyText.text);
-        bowl.Button.onClick.Invoke();
+        bowl.OnMatchClicked();
         Assert.True(App.RunUntil(() => app.Screen == "Prematch"), "the bowl goes to Prematch");
         Assert.True(Campaign.IsPlayoffMatch);
 
@@ -180,9 +183,9 @@ public class CampaignTests
         Assert.Contains(reward.PremiumCurrency.ToString(), popup.RewardText.text);
 
         var view = SeasonView(hub, season);
-        Assert.True(Shows(view.bowlMatchPopulator.matchNumberText, "BowlMatchVictory"));
+        Assert.NotNull(Shown<UiCampaignBowlMatchVictoryPopulator>(view.bowlMatchPopulator.matchNumberText));
         Assert.True(view.bowlMatchPopulator.bowlWidget.CompleteText.gameObject.activeSelf);
-        Assert.All(view.matchPopulators, match => Assert.True(Shows(match, "MatchCompleted")));
+        Assert.All(view.matchPopulators, match => Assert.True(ShowsCompleted(match)));
 
         var back = popup.gameObject.AddComponent<UiBackAfterAnimation>();
         popup.OnCollectPressed();

@@ -17,8 +17,4 @@ public class CampaignPoolProvider : MonoBehaviour {
 	public MonoBehaviour GetPool(PoolType poolType) {
 		return m_pools[(int)poolType];
 	}
-
-	public void SetPools(MonoBehaviour[] pools) {
-		m_pools = pools;
-	}
 }

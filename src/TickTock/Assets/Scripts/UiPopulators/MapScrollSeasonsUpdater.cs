@@ -33,12 +33,6 @@ public class MapScrollSeasonsUpdater : MonoBehaviour {
 
 
 	void Awake() {
-		if (seasonsRoots.Length == 0) {
-			// The scene holds no season views: one for each season of the database
-			nSeasons = AppManager.DatabaseManager.CampaignSeasonDatabase.Count;
-			seasonsRoots = CampaignSeasonViews.Create(transform, AppManager.DatabaseManager.CampaignSeasonDatabase);
-		}
-
         // Apply a bit of extra sensitivity to this scroll view so that its easier
         // to control
         float extraSensitivity = 0.75f;

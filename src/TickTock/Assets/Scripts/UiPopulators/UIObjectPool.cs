@@ -38,12 +38,6 @@ public class UIObjectPool<T> : MonoBehaviour where T : Component
 		this.gameObject.name = prefab.name + " - OBJECT POOL - ";
 	}
 
-	public void SetPrefab (GameObject prefabObject) {
-		prefab = prefabObject;
-		m_PrefabRect = prefabObject.GetComponent<RectTransform>();
-		m_PoolRoot = transform;
-	}
-
 	public T GetUIPrefabInstance (Transform parent, bool setAsFirstSibling = true) {
 
 		T clonedPrefab = null;
