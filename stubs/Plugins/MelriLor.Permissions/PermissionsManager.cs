@@ -1,12 +1,13 @@
+// Stand-in for MelriLor's permissions plugin (the maker's platform plugin for Android's runtime permissions):
+// the device grants every permission that is asked for, and remembers it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MelriLor.Core;
 
 /// <summary>
 /// The app's Android runtime permissions: asks the player for the permissions a feature needs and
 /// remembers which were granted; can send the player to the app's settings page to grant them by
-/// hand. The Android of this player grants what is asked for.
+/// hand.
 /// </summary>
 public class PermissionsManager : MonoBehaviour
 {
@@ -36,7 +37,7 @@ public class PermissionsManager : MonoBehaviour
             {
                 if (!m_granted.Contains(permissions[i]))
                 {
-                    Log.Debug("PermissionsManager: {0} granted", permissions[i]);
+                    Debug.Log("PermissionsManager: " + permissions[i] + " granted");
                     m_granted.Add(permissions[i]);
                 }
 
