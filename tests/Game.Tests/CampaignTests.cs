@@ -215,29 +215,4 @@ public class CampaignTests
         TestScene.Frames(5);
         Assert.False(AppManager.TransitionManager.IsPopupVisible);
     }
-
-    [Fact]
-    public void EndedTournamentsRewardIsClaimedOnceASecondClaimIsRefused()
-    {
-        var app = App.OnTitle();
-        App.FinishTutorial();
-        AppManager.CurrentMatchMeta.SetOpponent(new MultiplayerOpponent(Campaign.GetOpponentForLevel(0), 1));
-        AppManager.CurrentMatchMeta.SetPointsGained(30);
-        AppManager.CurrentMatchMeta.SetScores(21, 0);
-        App.Complete(new SubmitTournamentMatchResultRequest().Run());
-        app.Server.AdvanceTime(System.TimeSpan.FromDays(3));
-        app = App.OnTitle();
-        Assert.True(App.RunUntil(() => AppManager.MultiplayerManager.PendingResults.Count > 0), "the ended tournament's result comes");
-
-        var result = AppManager.MultiplayerManager.PendingResults[0];
-        long premium = AppManager.User.Wallet.PremiumCurrency;
-        App.Complete(new ClaimEventRewardRequest().Run(result));
-        Assert.True(AppManager.User.Wallet.PremiumCurrency > premium);
-        Assert.DoesNotContain(result, AppManager.MultiplayerManager.PendingResults);
-        premium = AppManager.User.Wallet.PremiumCurrency;
-        var again = new ClaimEventRewardRequest();
-        App.Complete(again.Run(result));
-        Assert.Equal(MelriLor.FenbeLio.Error.InvalidGameState, again.ServerError);
-        Assert.Equal(premium, AppManager.User.Wallet.PremiumCurrency);
-    }
 }

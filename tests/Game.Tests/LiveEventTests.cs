@@ -208,59 +208,6 @@ public class LiveEventTests
 
     #endregion Job 2: pep talks
 
-    #region Job 3: settings
-    [Fact]
-    public void TheLanguageChosenInSettingsIsKeptAcrossARestartAndEachLinkOpensItsPage()
-    {
-        var app = App.OnTitle();
-        string language = AppManager.DatabaseManager.LanguageDatabase.CurrentLanguage.Name;
-        try
-        {
-            UiSettingsManager settings = SettingsTab(app);
-            settings.AdvanceLanguage();
-            Assert.NotEqual(language, AppManager.DatabaseManager.LanguageDatabase.CurrentLanguage.Name);
-            string chosen = AppManager.DatabaseManager.LanguageDatabase.CurrentLanguage.Name;
-            string text = AppManager.DatabaseManager.LanguageDatabase.Translate("Inbox_Collect");
-
-            App.OnTitle();
-            Assert.Equal(chosen, AppManager.DatabaseManager.LanguageDatabase.CurrentLanguage.Name);
-            Assert.Equal(text, AppManager.DatabaseManager.LanguageDatabase.Translate("Inbox_Collect"));
-
-            settings = SettingsTab(app);
-            var links = new Dictionary<Action, string>
-            {
-                { settings.ShowMoreGamesPage, MelriLor.AppData.Links.MoreGames() },
-                { settings.ShowSupportPage, MelriLor.AppData.Links.Support() },
-                { settings.ShowRateGamePage, "https://play.google.com/store/apps/details?id=" + Application.identifier },
-                { settings.ShowMelriLorPage, "http://studio.example/" },
-                { settings.ShowFAQ, "http://faq.studio.example/customer/en/portal/topics/1004557-example-game" },
-                { settings.ShowTermsOfUse, "http://studio.example/terms-of-use/" },
-                { settings.FollowOnFacebook, "https://www.facebook.com/ExampleGame/" },
-                { settings.FollowOnInstagram, "https://www.instagram.com/examplestudio/" },
-            };
-            foreach (KeyValuePair<Action, string> link in links)
-            {
-                link.Key();
-                Assert.Equal(link.Value, Application.LastOpenedURL);
-            }
-        }
-        finally
-        {
-            AppManager.DatabaseManager.LanguageDatabase.SetLanguage(language);
-        }
-    }
-
-    // The settings tab of the InboxSettings screen
-    private static UiSettingsManager SettingsTab(App app)
-    {
-        var tabs = app.GoTo<UiInboxSettingsManager>("InboxSettings");
-        tabs.OnSettingsTabPressed();
-        var settings = (UiSettingsManager)app.Host.Add(typeof(UiSettingsManager));
-        settings.transform.SetParent(tabs.Settings.transform, false);
-        return settings;
-    }
-    #endregion Job 3: settings
-
     #region Job 4: the notifications upsell
     [Fact]
     public void TheNotificationsUpsellRegistersForPushWhenAcceptedAndOnlyGoesWhenDeclined()

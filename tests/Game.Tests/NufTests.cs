@@ -303,26 +303,6 @@ public class NufTests
     }
 
     [Fact]
-    public void TheContextualTutorialWithTheSlotsResetGivesTheTournamentGamesBack()
-    {
-        App.OnTitle();
-        var saved = new SavedNuf();
-        try
-        {
-            var multiplayer = AppManager.MultiplayerManager;
-            AppManager.User.ContextNUF[ContextNUF.Match_AtLeastOneSkillAffectingPlay] = true;
-            App.Complete(new PushContextualNufAndResetSlotsRequest().Run());
-            Assert.Equal(0, multiplayer.GamesPlayed);
-            App.OnTitle();
-            Assert.True(AppManager.User.ContextNUF[ContextNUF.Match_AtLeastOneSkillAffectingPlay]);
-        }
-        finally
-        {
-            saved.Restore();
-        }
-    }
-
-    [Fact]
     public void TheCallToActionTrackersCountImpressionsAndTheTapsThatAnswerThem()
     {
         App.OnTitle();

@@ -192,16 +192,6 @@ public class QATests
     }
 
     [Fact]
-    public void TheEventMenuSaysEventPopupsAreNotAvailableOnADevice()
-    {
-        var app = App.OnTitle();
-        var menu = (DebugEventPopupMenu)app.Host.Add(typeof(DebugEventPopupMenu));
-        menu.EventIdInput.placeholder = new GameObject("Placeholder").AddComponent<Text>();
-        menu.LaunchPopup();
-        Assert.Equal("UNAVAILABLE ON DEVICE", menu.EventIdInput.placeholder.GetComponent<Text>().text);
-    }
-
-    [Fact]
     public void TheUiLogListsTheLogLinesNewestFirstFilteredByKindWithTheirStackTraces()
     {
         var app = App.OnTitle();

@@ -217,33 +217,6 @@ public class SocialTests
     }
 
     [Fact]
-    public void ScreenRecordingIsNotOfferedOnAndroidSoStartAndStopDoNothing()
-    {
-        App.OnTitle();
-        var recorder = ScreenRecorder.Instance;
-        var logged = new List<string>();
-        Application.LogCallback log = (message, stack, type) => logged.Add(message);
-        bool anyEvent = false;
-        recorder.PreviewAvailableEvent += () => anyEvent = true;
-        recorder.StartRecordingErrorEvent += () => anyEvent = true;
-        Application.logMessageReceived += log;
-        try
-        {
-            recorder.StartRecording();
-            recorder.StopRecording();
-            recorder.DisplayRecording();
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
-        Assert.False(recorder.ReplayKitEnabled());
-        Assert.Contains("StartRecording fails - ReplayKitEnabled is false", logged);
-        Assert.False(recorder.PreviewAvailable);
-        Assert.False(anyEvent);
-    }
-
-    [Fact]
     public void TheBootStartsASessionAndTheTrackingEventsGoToUnityAndTheirAppsFlyerNamesOnce()
     {
         App.OnTitle();

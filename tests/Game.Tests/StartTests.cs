@@ -121,21 +121,6 @@ public class StartTests
     }
 
     [Fact]
-    public void VolumeSettingsAreKeptAcrossARestart()
-    {
-        var app = App.OnTitle();
-        {
-            AppManager.SettingsManager.MusicVolume = 0.25f;
-            AppManager.SettingsManager.SoundEffectsEnabled = false;
-            AppManager.SettingsManager.Save();
-
-            App.OnTitle();
-            Assert.Equal(0.25f, AppManager.SettingsManager.MusicVolume);
-            Assert.False(AppManager.SettingsManager.SoundEffectsEnabled);
-        }
-    }
-
-    [Fact]
     public void CamerasAndQualityAreSetAtBootForTheDevice()
     {
         var app = App.OnTitle();

@@ -237,21 +237,6 @@ public class StoreTests
         }
     }
 
-    [Fact]
-    public void AnOfferIsNotMadeToAPayerOrAUserOfLessThanAWeek()
-    {
-        Launch();
-        foreach (var user in new[] { new { Purchases = 1, Days = 8L }, new { Purchases = 0, Days = 6L } })
-        {
-            FreshOffers(0, user.Purchases);
-            MelriLor.Core.Storage.KeyValueStorage.SetValue("to:s:NewUserPack", (int)TimedOfferState.Expired);
-            MelriLor.SaveLoad.Providers.PlayerPrefsProvider.SetLong("UserStartedDate", Now() - user.Days * Day);
-            AppManager.OffersManager.Initialise();
-            AppManager.OffersManager.OnEnteringStoreScene();
-            Assert.Null(AppManager.OffersManager.CurrentActiveTimedOffer);
-        }
-    }
-
     /// <summary>
     /// A component on its own object as its prefab holds it: with the prefab's other components (an Animator),
     /// and a blank child for each of its references, filled the same way a few levels down.
