@@ -2,7 +2,8 @@
 // objects as a scene file would (serialized references get blank child objects, as a prefab's would, and
 // asset references blank assets, since no art exists),
 // and carries out the commands frames, wait, add, list, call, set, show and quit. What add, list and set put
-// in comes in before the next frame, as a scene file's objects and values do.
+// in comes in before the next frame, as a scene file's objects and values do: the objects that add put in wake
+// together, with those values, at the next other command.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +25,9 @@ namespace Player
 
         // The AppManager that the boot put in, which runs the coroutines of plain objects (a request)
         private MonoBehaviour m_app;
+
+        // What the lines since the last other command added: it wakes with the values that the lines set, as a scene's objects do
+        private readonly List<GameObject> m_added = new List<GameObject>();
 
         public Host(TextWriter output)
         {
@@ -70,6 +74,7 @@ namespace Player
             string[] words = rest.Split(' ');
             try
             {
+                if (parts[0] != "add" && parts[0] != "list" && parts[0] != "set") Wake();
                 switch (parts[0])
                 {
                     case "quit":
@@ -82,7 +87,7 @@ namespace Player
                         break;
                     case "add":
                         if (words.Length == 3 && words[1] == "on") AddBeside(RequireType(words[0]), RequireType(words[2]));
-                        else Add(RequireType(rest));
+                        else m_added.Add(Put(RequireType(rest)).gameObject);
                         break;
                     case "list":
                         List(words[0], int.Parse(words[1], CultureInfo.InvariantCulture));
@@ -179,13 +184,27 @@ namespace Player
         /// <summary>Adds a GameObject with the component to the active scene, its references filled as a prefab's.</summary>
         public Component Add(Type type)
         {
+            Component component = Put(type);
+            component.gameObject.SetActive(true);
+            return component;
+        }
+
+        // The object, filled and not awake yet
+        private Component Put(Type type)
+        {
             var go = new GameObject(type.Name);
             go.SetActive(false);
             if (IsUi(type)) go.AddComponent<RectTransform>();
             Component component = go.AddComponent(type);
             Fill(go, 0);
-            go.SetActive(true);
             return component;
+        }
+
+        // The objects that the lines added wake together, as a loaded scene's do
+        private void Wake()
+        {
+            foreach (var go in m_added.ToArray()) go.SetActive(true);
+            m_added.Clear();
         }
 
         /// <summary>Adds the component beside every object of the other type, active or not, as the prefab holds it there.</summary>

@@ -29,8 +29,10 @@ public class CampaignTests
     private static UiPlayHubManager CampaignTab(App app)
     {
         AppManager.AppState.PlayHubTab = AppState.PlayHubTabs.Campaign;
-        UiPlayHubManager hub = app.GoTo<UiPlayHubManager>("PlayHub");
+        AppManager.TransitionManager.ChangeToScreen("PlayHub");
+        Assert.True(App.RunUntil(() => app.Screen == "PlayHub" && !AppManager.TransitionManager.LoadInProgress), "reached PlayHub");
         app.Run("Scenes/Campaign.txt");
+        var hub = Object.FindObjectOfType<UiPlayHubManager>();
         hub.ShowCampaignContent();
         TestScene.Frames(2);
         return hub;
