@@ -353,6 +353,10 @@ public class UiTransitionManager : MonoBehaviour
 
         StartCoroutine(ChangeScene(sceneToLoad, false));
 
+        if (screenName == "RecruitScreen") {
+            AppManager.OffersManager.OnUiRecruitmentManagerStarts();// The recruit screen's manager looks for the one-chance offer as it starts
+        }
+
         // On target scene change update our music to be conducive to the situation
         if (screenName == "Match") {
             AppManager.AudioManager.StopMusic(true);

@@ -191,14 +191,16 @@ public class StoreTests
     {
         var app = Launch(() => PlayBilling.SetPrice(GoldPackMediumSku, "$4.99", 4990000L));
         {
+            App.FinishTutorial();
             FreshOffers(6, 0);
-            AppManager.OffersManager.OnEnteringStoreScene();
+            StorePopup();
             Assert.Null(AppManager.OffersManager.CurrentActiveTimedOffer);
 
-            // Seven matches played: the new user pack goes on sale for three days, against the medium pack's price
-            AppManager.TrackingManager.Storage.SetInt("a:nmf", 7);
-            AppManager.OffersManager.OnEnteringStoreScene();
+            // The seventh match ends: the new user pack goes on sale for three days, against the medium pack's price
+            MatchScene.Forfeit(app, MatchScene.Open(app, 0));
+            Assert.Equal(TimedOfferType.NewUserPack, AppManager.OffersManager.CurrentActiveTimedOffer.OfferType);
             OpenStore();
+            StorePopup();
             var offers = (UiOfferManager)app.Host.Add(typeof(UiOfferManager));
             TestScene.Frames(2);
             Assert.True(offers.OfferNewUserPack.activeSelf);
@@ -216,7 +218,7 @@ public class StoreTests
             MelriLor.Core.Storage.KeyValueStorage.SetValue("to:t:NewUserPack", Now() - 3 * Day);
             MelriLor.SaveLoad.Providers.PlayerPrefsProvider.SetLong("UserStartedDate", Now() - 8 * Day);
             AppManager.OffersManager.Initialise();
-            AppManager.OffersManager.OnEnteringStoreScene();
+            StorePopup();
             TimedOffer upsell = AppManager.OffersManager.CurrentActiveTimedOffer;
             Assert.Equal(TimedOfferType.NonSpenderUpsellPack, upsell.OfferType);
             Assert.InRange(upsell.GetSecondsRemaining(), Day - 5, Day);
@@ -232,7 +234,7 @@ public class StoreTests
             Assert.True(App.RunUntil(() => AppManager.StoreManager.PendingTransactions.Count == 0), "the purchase was finished");
             Assert.Equal(gold + 150, AppManager.User.Wallet.PremiumCurrency);
             Assert.True(upsell.IsInState(TimedOfferState.Purchased));
-            AppManager.OffersManager.OnEnteringStoreScene();
+            StorePopup();
             Assert.Null(AppManager.OffersManager.CurrentActiveTimedOffer);
         }
     }
@@ -247,7 +249,7 @@ public class StoreTests
             MelriLor.Core.Storage.KeyValueStorage.SetValue("to:s:NewUserPack", (int)TimedOfferState.Expired);
             MelriLor.SaveLoad.Providers.PlayerPrefsProvider.SetLong("UserStartedDate", Now() - user.Days * Day);
             AppManager.OffersManager.Initialise();
-            AppManager.OffersManager.OnEnteringStoreScene();
+            StorePopup();
             Assert.Null(AppManager.OffersManager.CurrentActiveTimedOffer);
         }
     }
@@ -327,7 +329,8 @@ public class StoreTests
             var recruit = new CF.Online.RecruitRequest();
             App.Complete(recruit.Run((int)RecruitmentType.ByRarity, (int)AthleteRarity.FourStar));
             Assert.True(recruit.IsSuccessful);
-            AppManager.OffersManager.OnUiRecruitmentManagerStarts();
+            AppManager.TransitionManager.ChangeToScreen("RecruitScreen");
+            Assert.True(App.RunUntil(() => app.Screen == "RecruitScreen" && !AppManager.TransitionManager.LoadInProgress), "reached the recruit screen");
             var offer = AppManager.OffersManager.CurrentOneChanceOffer as AthleteRecruiterOffer;
             Assert.NotNull(offer);
             Assert.Equal(AthleteRarity.FourStar, offer.athleteRarity);

@@ -1786,6 +1786,7 @@ public class MatchFlowManager : MonoBehaviour
 		AppManager.TrackingManager.Storage.IncrementInt( "a:le", 1 );
 		AppManager.TrackingManager.SendLevelEnd();
 		AppManager.InboxTipsManager.OnMatchEnded();
+		AppManager.OffersManager.PostMatchUpdate();
 		AppManager.AchievementManager.RecordEndMatch( m_quarterIndex >= 4, UserEverLosing );
 
 		if( !AppManager.Instance.DebugMode )

@@ -14,6 +14,7 @@ public class UiStorePopupManager : MonoBehaviour
 
 	void OnEnable ()
 	{
+		AppManager.OffersManager.OnEnteringStoreScene();
 		Refresh();
 	}
 
