@@ -200,8 +200,8 @@ namespace Player
             return component;
         }
 
-        // The objects that the lines added wake together, as a loaded scene's do
-        private void Wake()
+        /// <summary>The objects that the lines added wake together, as a loaded scene's do.</summary>
+        public void Wake()
         {
             foreach (var go in m_added.ToArray()) go.SetActive(true);
             m_added.Clear();

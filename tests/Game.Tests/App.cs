@@ -140,6 +140,8 @@ public sealed class App
         {
             Host.Execute(line);
         }
+        // The test's next step is the next other command, before which the scene's objects wake
+        Host.Wake();
     }
 
     /// <summary>Changes screen as a scene button does, and puts in the screen's own component, as its scene would.</summary>
