@@ -149,7 +149,7 @@ public class GameServer
     }
 
     /// <summary>
-    /// Moves the server's clock on (timers, daily resets, tournament and treasury ends), for tests.
+    /// Moves the server's clock on (timers, daily resets, tournament and treasury ends), for tests and the `advance` line of standard input.
     /// </summary>
     public void AdvanceTime(TimeSpan time)
     {

@@ -9,7 +9,8 @@ namespace GameServerStub
     /// <summary>
     /// dotnet run --project stubs/GameServer [-- --port 5080] [--resources DIR] [--min-version X.Y.Z]
     ///     [--live-event GUID[:SECONDS[:COSTROW]]]... [--message TYPE:TITLE[:DEEPLINK]]... [--gift PREMIUM:TITLE]...
-    /// Runs the server until the process is stopped (Ctrl+C or a signal); standard input is not read.
+    /// Runs the server until the process is stopped (Ctrl+C or a signal). A line `advance SECONDS` on standard input
+    /// moves the server's clock on, as the operators' time passing would; the end of standard input leaves it running.
     /// </summary>
     public static class Program
     {
@@ -102,6 +103,28 @@ namespace GameServerStub
                 string[] parts = gift.Split(':');
                 server.AddGlobalGift(new System.Collections.Generic.Dictionary<string, object> { { "title", parts[1] }, { "text", parts[1] }, { "pc", long.Parse(parts[0], CultureInfo.InvariantCulture) } });
             }
+
+            // Standard input, line by line: its end (a server started in the background) leaves the server running
+            Thread input = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null)
+                {
+                    string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    long seconds;
+                    if (words.Length == 2 && words[0] == "advance" && long.TryParse(words[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out seconds) && seconds >= 0)
+                    {
+                        server.AdvanceTime(TimeSpan.FromSeconds(seconds));
+                        Console.WriteLine("[GameServer] clock moved on {0} s", seconds);
+                    }
+                    else if (words.Length > 0)
+                    {
+                        Console.Error.WriteLine("Unknown command: " + line + " (advance SECONDS)");
+                    }
+                }
+            });
+            input.IsBackground = true;
+            input.Start();
 
             // Ctrl+C and a termination signal end the wait, and the server stops before the process ends
             ManualResetEvent stopped = new ManualResetEvent(false);
