@@ -337,19 +337,7 @@ namespace Player
         {
             string[] words = SplitArgs(rest);
             SplitPath(words[0], out Type type, out string[] members);
-            object target = null;
-            for (int i = 0; i < members.Length - 1; i++)
-            {
-                if (target == null)
-                {
-                    // A static member is read on its type, an instance member on the live object
-                    MemberInfo first = FindMember(type, members[i]);
-                    bool isStatic = first is FieldInfo ? ((FieldInfo)first).IsStatic : ((PropertyInfo)first).GetGetMethod(true).IsStatic;
-                    target = isStatic ? ReadValue(first, null) : GetMember(Instance(type), members[i]);
-                    if (target == null) throw new ArgumentException(members[i] + " is null");
-                }
-                else target = GetMember(target, members[i]);
-            }
+            object target = ReadPath(type, members, members.Length - 1);
             string methodName = members[members.Length - 1];
             string[] args = words.Skip(1).ToArray();
             Type targetType = target != null ? target.GetType() : type;
@@ -382,6 +370,25 @@ namespace Player
             object target = Walk(Instance(type), members, out parent);
             SetMember(target, members[members.Length - 1], words.Length > 1 ? words[1] : string.Empty);
             PutBack(parent, members, target);
+        }
+
+        /// <summary>Follows the first count members of a path from its type (null for none).</summary>
+        private static object ReadPath(Type type, string[] members, int count)
+        {
+            object target = null;
+            for (int i = 0; i < count; i++)
+            {
+                if (target == null)
+                {
+                    // A static member is read on its type, an instance member on the live object
+                    MemberInfo first = FindMember(type, members[i]);
+                    bool isStatic = first is FieldInfo ? ((FieldInfo)first).IsStatic : ((PropertyInfo)first).GetGetMethod(true).IsStatic;
+                    target = isStatic ? ReadValue(first, null) : GetMember(Instance(type), members[i]);
+                    if (target == null) throw new ArgumentException(members[i] + " is null");
+                }
+                else target = GetMember(target, members[i]);
+            }
+            return target;
         }
 
         /// <summary>Follows the path's members but the last from the object; parent is the one before the result.</summary>
@@ -511,6 +518,12 @@ namespace Player
                     for (int i = 0; i < items.Length; i++) fields[i].SetValue(value, Convert(items[i], fields[i].FieldType));
                 }
                 return value;
+            }
+            if (type.IsClass)
+            {
+                // An object that the program holds (a rival found for a match) is named by its path, as the screen that passes it holds it
+                SplitPath(text, out Type owner, out string[] members);
+                return ReadPath(owner, members, members.Length);
             }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }

@@ -33,6 +33,8 @@ public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 	private int m_gamesPlayed;
 	private int m_gamesLimit = -1;
 
+	private List<MultiplayerOpponent> m_matchups = new List<MultiplayerOpponent>();
+
 	#region Division
 
 	public int CurrentDivision
@@ -90,6 +92,16 @@ public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 	public bool HasGamesLeft
 	{
 		get { return m_gamesLimit < 0 || m_gamesPlayed < m_gamesLimit; }
+	}
+
+	#endregion
+
+	#region Matchups
+
+	// The rivals that the last find matchups answer offered for a tournament match
+	public List<MultiplayerOpponent> Matchups
+	{
+		get { return m_matchups; }
 	}
 
 	#endregion
@@ -309,6 +321,26 @@ public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 
 		Helpers.TryGetNumericValue<int>(data, "played", m_gamesPlayed, out m_gamesPlayed);
 		Helpers.TryGetNumericValue<int>(data, "limit", m_gamesLimit, out m_gamesLimit);
+	}
+
+	/// <summary>
+	/// The rivals found for tournament matches: [{opponent, as CFOpponent reads it, with its "rank"}...].
+	/// </summary>
+	public void LoadMatchupsData(IList<object> data)
+	{
+		m_matchups.Clear();
+		for (int i = 0; i < data.Count; i++)
+		{
+			IDictionary<string, object> entry = data[i] as IDictionary<string, object>;
+			if (entry != null)
+			{
+				CFOpponent opponent = new CFOpponent();
+				opponent.LoadFromDictionary(entry, false);
+				int rank;
+				Helpers.TryGetNumericValue<int>(entry, "rank", -1, out rank);
+				m_matchups.Add(new MultiplayerOpponent(opponent, rank));
+			}
+		}
 	}
 
 	protected override void ClearLeaderboard()

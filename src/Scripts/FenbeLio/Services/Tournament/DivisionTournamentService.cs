@@ -15,7 +15,8 @@ namespace CF.Online
 	///     "limited_time_events": [{ "id", "name", "start_time", "end_time", "data": { "live_event": { "guid", "costRow" } } }...] }.
 	/// The answers to this service's calls may also carry:
 	///   "tournament_leaderboard": { "division": 3, "user": {score}, "leaderboard": [score...] },
-	///   "games_limit": { "played": 4, "limit": 10 }
+	///   "games_limit": { "played": 4, "limit": 10 },
+	///   "matchups": [opponent...] (the rivals found, each with its "rank")
 	/// (see MultiplayerManager for the event, score and result shapes).
 	/// </summary>
 	public class DivisionTournamentService : CFOnlineService
@@ -114,6 +115,12 @@ namespace CF.Online
 			if (Helpers.TryGetTypedValue(data, "games_limit", out gamesLimit))
 			{
 				manager.LoadGamesLimitData(gamesLimit);
+			}
+
+			IList<object> matchups;
+			if (Helpers.TryGetTypedValue(data, "matchups", out matchups) && matchups != null)
+			{
+				manager.LoadMatchupsData(matchups);
 			}
 		}
 
