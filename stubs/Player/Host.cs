@@ -72,9 +72,11 @@ namespace Player
             string[] parts = line.Split(new[] { ' ' }, 2);
             string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
             string[] words = rest.Split(' ');
+            // add, list and set lay out what the next other command (and frame) finds awake
+            bool layout = parts[0] == "add" || parts[0] == "list" || parts[0] == "set";
             try
             {
-                if (parts[0] != "add" && parts[0] != "list" && parts[0] != "set") Wake();
+                if (!layout) Wake();
                 switch (parts[0])
                 {
                     case "quit":
@@ -111,7 +113,7 @@ namespace Player
                 if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
                 m_out.WriteLine("Player: " + e.GetType().Name + ": " + e.Message);
             }
-            if (parts[0] != "add" && parts[0] != "list" && parts[0] != "set") EngineLoop.Step();
+            if (!layout) EngineLoop.Step();
             return true;
         }
 
