@@ -327,6 +327,9 @@ public class AppManager : MonoBehaviour
             yield break;
         }
 
+        // A boot started again may have logged in as another user: the HUD shows this one
+        m_hud.TopFramePopulator.ImmediateRefresh();
+
         SetLoadingStage(3);
         yield return m_databaseManager.Load();
 

@@ -328,6 +328,8 @@ public class QATests
             Assert.True(App.RunUntil(() => AppManager.User.ID == other.Id && SceneManager.GetActiveScene().name == "Title" && app.Screen == "Title"), "the game starts again as that user");
             Assert.Equal("SUPPORTED", AppManager.User.Name);
             Assert.Equal(4321, AppManager.User.Wallet.TrainingPoints);
+            Assert.Equal("SUPPORTED", AppManager.HUD.TopFramePopulator.TeamNameText.text);
+            Assert.Equal("4,321", AppManager.HUD.TopFramePopulator.TrainingPointsText.text);
             Assert.Equal(own, CFOnlineServiceManager.LoadFenbeLioUserFromDisk().FenbeLioID);
         }
         finally
