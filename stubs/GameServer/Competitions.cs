@@ -714,8 +714,8 @@ namespace GameServerStub
                 throw BadState("no tournament games left");
             }
 
-            player.TournamentEventPlayed = eventId;
             player.TournamentGamesPlayed = GamesPlayed(player) + 1;
+            player.TournamentEventPlayed = eventId;
             long points = Math.Max(0, Args.GetLong(call.Args, "points", 0));
             if (!player.TournamentScores.ContainsKey(eventId))
             {

@@ -173,6 +173,11 @@ public class TournamentTests
         popup.NextPopup();
         popup.OutAnimationFinished();
         Assert.True(App.RunUntil(() => !AppManager.TransitionManager.IsPopupVisible), "the popup closes");
+
+        // The next tournament's games count from none (played in division 4, where the other tests start)
+        OnTitleInDivisionFour();
+        Play(1);
+        Assert.Equal(1, AppManager.MultiplayerManager.GamesPlayed);
     }
 
     [Fact]
