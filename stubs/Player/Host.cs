@@ -3,7 +3,7 @@
 // asset references blank assets, since no art exists),
 // and carries out the commands frames, wait, add, list, call, set, show and quit. What add, list and set put
 // in comes in before the next frame, as a scene file's objects and values do: the objects that add put in wake
-// together, with those values, at the next other command.
+// together, with those values, at the next other command, and set finds them before other objects of their type.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -154,13 +154,22 @@ namespace Player
             return t;
         }
 
-        private static object Instance(Type type)
+        private object Instance(Type type)
         {
             if (!typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
             // A button may be bound to an object that is not active yet (a hidden menu)
-            var found = UnityEngine.Object.FindObjectOfType(type) ?? (typeof(Component).IsAssignableFrom(type) ? Live(type).FirstOrDefault() : null);
+            var found = Added(type) ?? UnityEngine.Object.FindObjectOfType(type) ?? (typeof(Component).IsAssignableFrom(type) ? Live(type).FirstOrDefault() : null);
             if (found == null) throw new ArgumentException("no live " + type.Name);
             return found;
+        }
+
+        // What the lines since the last other command added, not awake yet: the last such object of the type, else a child of one
+        private Component Added(Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type)) return null;
+            List<GameObject> added = Enumerable.Reverse(m_added).ToList();
+            return added.Select(go => go.GetComponent(type)).FirstOrDefault(c => c != null)
+                ?? added.Select(go => go.GetComponentInChildren(type, true)).FirstOrDefault(c => c != null);
         }
 
         /// <summary>Splits "Type.member.member" at the longest type name that exists.</summary>
@@ -394,7 +403,7 @@ namespace Player
         }
 
         /// <summary>Follows the first count members of a path from its type (null for none).</summary>
-        private static object ReadPath(Type type, string[] members, int count)
+        private object ReadPath(Type type, string[] members, int count)
         {
             object target = null;
             for (int i = 0; i < count; i++)
@@ -481,14 +490,14 @@ namespace Player
             return member is PropertyInfo ? ((PropertyInfo)member).GetValue(target) : ((FieldInfo)member).GetValue(target);
         }
 
-        private static void SetMember(object target, string name, string text)
+        private void SetMember(object target, string name, string text)
         {
             var m = FindMember(target.GetType(), name);
             if (m is PropertyInfo) ((PropertyInfo)m).SetValue(target, Convert(text, ((PropertyInfo)m).PropertyType));
             else ((FieldInfo)m).SetValue(target, Convert(text, ((FieldInfo)m).FieldType));
         }
 
-        private static object Convert(string text, Type type)
+        private object Convert(string text, Type type)
         {
             if (type == typeof(string)) return text;
             if (type == typeof(Type)) return RequireType(text);
@@ -512,7 +521,7 @@ namespace Player
             if (typeof(UnityEngine.Object).IsAssignableFrom(type))
             {
                 // An object named by its component's type; a field of another type takes its object, or that object's component
-                UnityEngine.Object found = text == "null" ? null : UnityEngine.Object.FindObjectOfType(RequireType(text));
+                UnityEngine.Object found = text == "null" ? null : Added(RequireType(text)) ?? UnityEngine.Object.FindObjectOfType(RequireType(text));
                 if (!(found is Component) || type.IsInstanceOfType(found)) return found;
                 return type == typeof(GameObject) ? (UnityEngine.Object)((Component)found).gameObject : ((Component)found).GetComponent(type);
             }
