@@ -19,9 +19,11 @@ public class DailyTests
     private static UiPlayHubManager KnockoutTab(App app)
     {
         AppManager.AppState.PlayHubTab = AppState.PlayHubTabs.Knockout;
-        var hub = app.GoTo<UiPlayHubManager>("PlayHub");
+        AppManager.TransitionManager.ChangeToScreen("PlayHub");
+        Assert.True(App.RunUntil(() => app.Screen == "PlayHub" && !AppManager.TransitionManager.LoadInProgress), "reached PlayHub");
+        app.Run("Scenes/Campaign.txt");
         app.Run("Scenes/Knockout.txt");
-        return hub;
+        return UnityEngine.Object.FindObjectOfType<UiPlayHubManager>();
     }
 
     private static void StartBracket()
