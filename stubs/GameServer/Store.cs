@@ -25,7 +25,7 @@ namespace GameServerStub
         private const int NumOfferSlots = 3;
         private const long SubscriptionLength = 30 * SecondsPerDay;
         private const int SubscriptionDailyPremium = 20;
-        // The billing stand-in's key (PlayBilling.SigningKey): a paid purchase's receipt carries its signature
+        // The billing stand-in's key (PlayBilling.SigningKey): a paid purchase's token is its order signed with it
         private const string BillingSigningKey = "google-play-billing-stand-in";
 
         // What each store product credits, by its asset name; recruiter offers give the athlete the client names
@@ -118,21 +118,20 @@ namespace GameServerStub
             AddWallet(call, player);
         }
 
-        // The product of a receipt that carries the billing stand-in's signature of a paid purchase (as the client's
-        // AndroidStore.Verify checks it), and its order, not claimed yet; otherwise the claim is refused
+        // The product of a receipt whose purchase token is the one that the billing stand-in made for its order (as the
+        // store's server checks a purchase token), and that order, not claimed yet; otherwise the claim is refused
         private GameData.Product PaidProduct(Call call, out string order)
         {
-            string receipt = Args.GetString(call.Args, "receipt", string.Empty);
+            var purchase = (Dictionary<string, object>)Json.Parse(Args.GetString(call.Args, "receipt", string.Empty));
+            order = Args.GetString(purchase, "orderId", string.Empty);
             using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(BillingSigningKey)))
             {
-                if (Args.GetString(call.Args, "signature", string.Empty) != Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(receipt))))
+                if (Args.GetString(purchase, "purchaseToken", string.Empty) != Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(order))))
                 {
-                    throw Invalid("the receipt does not carry the signature of a paid purchase");
+                    throw Invalid("the receipt's purchase token is not that of a paid order");
                 }
             }
 
-            var purchase = (Dictionary<string, object>)Json.Parse(receipt);
-            order = Args.GetString(purchase, "orderId", string.Empty);
             if (m_claimedTransactions.Contains(order))
             {
                 throw BadState("order " + order + " was already claimed");
@@ -458,7 +457,7 @@ namespace GameServerStub
             };
         }
 
-        // {os, receipt, signature} -> {details}
+        // {os, receipt} -> {details}
         private void ClaimSubscription(Call call)
         {
             Player player = PlayerOf(call);

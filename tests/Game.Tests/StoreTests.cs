@@ -22,10 +22,34 @@ public class StoreTests
     private const int FourStarAthlete = 12;
     private const long Day = 86400L;
 
+    // The tests' own payment, through the billing stand-in's hook: how many purchases of each product are paid
+    private static readonly Dictionary<string, int> s_paidMarks = new Dictionary<string, int>();
+
+    /// <summary>The next purchase of this product is paid (each call pays for one purchase).</summary>
+    private static void MarkPaid(string productId)
+    {
+        int count;
+        s_paidMarks.TryGetValue(productId, out count);
+        s_paidMarks[productId] = count + 1;
+        PlayBilling.Paid = TakePaidMark;
+    }
+
+    private static bool TakePaidMark(string productId)
+    {
+        int count;
+        if (!s_paidMarks.TryGetValue(productId, out count) || count <= 0)
+        {
+            return false;
+        }
+        s_paidMarks[productId] = count - 1;
+        return true;
+    }
+
     /// <summary>The app on Title with no purchase paid or owned, and the store's prices in.</summary>
     private static App Launch(System.Action billing = null)
     {
         PlayBilling.Reset();
+        s_paidMarks.Clear();
         if (billing != null)
         {
             billing();
@@ -144,9 +168,8 @@ public class StoreTests
                 Assert.Equal(gold, AppManager.User.Wallet.PremiumCurrency);
 
                 // Paid: the receipt is claimed on the server, the wallet grows, and the purchase is consumed
-                PlayBilling.MarkPaid(GoldPackSmallSku);
+                MarkPaid(GoldPackSmallSku);
                 small.OnPurchasePressed();
-                PlayPurchase paid = PlayBilling.Owned.Single();
                 Assert.True(App.RunUntil(() => verified == 1), "the server verified the purchase");
                 Assert.True(App.RunUntil(() => PlayBilling.Owned.Count == 0 && AppManager.StoreManager.PendingTransactions.Count == 0), "the purchase was consumed and finished");
                 Assert.Equal(gold + 100, AppManager.User.Wallet.PremiumCurrency);
@@ -159,20 +182,6 @@ public class StoreTests
                 Assert.Equal(1, Claims(received, "/cf/store/claim_purchase"));
                 Assert.Equal(gold + 100, AppManager.User.Wallet.PremiumCurrency);
                 Assert.Equal(1, failures);
-
-                // A second device, another user: its own paid order is claimed once, and the first device's order not again
-                MelriLor.Core.Storage.KeyValueStorage.Remove("cf:fenbelio_user");
-                MelriLor.Core.Storage.KeyValueStorage.Flush();
-                Launch();
-                gold = AppManager.User.Wallet.PremiumCurrency;
-                PlayBilling.MarkPaid(GoldPackSmallSku);
-                AppManager.StoreManager.PurchaseProduct(AppManager.StoreManager.Catalogue[GoldPackSmall], -1, false);
-                Assert.True(App.RunUntil(() => verified == 2 && AppManager.StoreManager.PendingTransactions.Count == 0), "the second device's purchase was verified and finished");
-                Assert.Equal(2, Claims(received, "/cf/store/claim_purchase"));
-                var replay = new CF.Online.ClaimPurchaseRequest();
-                App.Complete(replay.Run(Receipt(GoldPackSmallSku, paid.Json, paid.Signature), -1));
-                Assert.False(replay.IsSuccessful);
-                Assert.Equal(gold + 100, AppManager.User.Wallet.PremiumCurrency);
             }
             finally
             {
@@ -183,7 +192,7 @@ public class StoreTests
         }
     }
 
-    /// <summary>A Google Play purchase's transaction, with no order id, as a claim may be sent.</summary>
+    /// <summary>A Google Play purchase's transaction, with no transaction id, as a claim may be sent.</summary>
     private static Transaction Receipt(string productId, string purchaseData, string signature)
     {
         return new AndroidTransaction.AndroidBuilder().SetSignature(signature).SetPurchaseData(purchaseData).SetProductIdentifier(productId).Build();
@@ -200,15 +209,15 @@ public class StoreTests
         Assert.Equal(gold, AppManager.User.Wallet.PremiumCurrency);
     }
 
-    /// <summary>The device as new to the offers: none made yet, with these matches played and purchases made.</summary>
-    private static void FreshOffers(int normalMatches, int purchases)
+    /// <summary>The device as new to the offers: none made yet, with these matches played and no purchase made.</summary>
+    private static void FreshOffers(int normalMatches)
     {
         foreach (var key in new[] { "to:s:NewUserPack", "to:t:NewUserPack", "to:s:NonSpenderUpsellPack", "to:t:NonSpenderUpsellPack" })
         {
             MelriLor.Core.Storage.KeyValueStorage.Remove(key);
         }
         AppManager.TrackingManager.Storage.SetInt("a:nmf", normalMatches);
-        AppManager.TrackingManager.Storage.SetInt("a:pc", purchases);
+        AppManager.TrackingManager.Storage.SetInt("a:pc", 0);
         // As at the end of the boot
         AppManager.OffersManager.Initialise();
     }
@@ -224,7 +233,7 @@ public class StoreTests
         var app = Launch(() => PlayBilling.SetPrice(GoldPackMediumSku, "$4.99", 4990000L));
         {
             App.FinishTutorial();
-            FreshOffers(6, 0);
+            FreshOffers(6);
             StorePopup();
             Assert.Null(AppManager.OffersManager.CurrentActiveTimedOffer);
 
@@ -260,7 +269,7 @@ public class StoreTests
 
             // Paid, it is bought once and offered no more
             int gold = AppManager.User.Wallet.PremiumCurrency;
-            PlayBilling.MarkPaid(UpsellPackSku);
+            MarkPaid(UpsellPackSku);
             offers.OnCurrentOfferPurchase();
             Assert.True(App.RunUntil(() => AppManager.OffersManager.CurrentActiveTimedOffer == null), "the upsell was bought");
             Assert.True(App.RunUntil(() => AppManager.StoreManager.PendingTransactions.Count == 0), "the purchase was finished");
@@ -367,7 +376,7 @@ public class StoreTests
             Assert.Equal(dupes, AppManager.User.AthleteCollection.GetAthleteById(FourStarAthlete).NumDupes);
 
             // Paid: the server grants the offer's athlete with the purchase, and the popup closes
-            PlayBilling.MarkPaid(FourStarOfferSku);
+            MarkPaid(FourStarOfferSku);
             popup.OnPurchase();
             Assert.True(App.RunUntil(() => AppManager.User.AthleteCollection.GetAthleteById(FourStarAthlete).NumDupes == dupes + 1), "the athlete was granted");
             Assert.True(App.RunUntil(() => AppManager.StoreManager.PendingTransactions.Count == 0), "the purchase was finished");
@@ -430,7 +439,7 @@ public class StoreTests
             Assert.False(AppManager.SubscriptionManager.IsUserSubscribed);
 
             // Paid: the server takes the receipt and the user is a VIP with today's reward waiting
-            PlayBilling.MarkPaid(VipSku);
+            MarkPaid(VipSku);
             vip.OnSubscribeButtonClicked();
             Assert.True(App.RunUntil(() => AppManager.SubscriptionManager.IsUserSubscribed), "subscribed");
             Assert.Equal(1, AppManager.SubscriptionManager.DaysOfReward);

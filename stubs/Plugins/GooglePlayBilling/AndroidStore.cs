@@ -1,7 +1,7 @@
 // Stand-in for the game's Java store plugin com.melrilor.AndroidStore over Google Play Billing (PlayBilling).
 // As the Java plugin does, it answers through UnitySendMessage to the GameObject named in Init, and keeps
 // each answer's data on its interface object (GetInterface) for the game to read. Nothing is ever paid
-// unless a test has called PlayBilling.MarkPaid for the product.
+// unless a test's own code has set PlayBilling.Paid.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,12 +1,12 @@
 // Stand-in for Google Play Billing: the account's side of the store (what is on sale, what was paid and is
-// owned). It answers that nothing was paid: a purchase is paid only when a test has called MarkPaid for
-// that product first (internal: the tests reach it through InternalsVisibleTo, the Player's call does not).
+// owned). It answers that nothing was paid: its hook Paid is null, that is unpaid, and only a test's own code
+// sets it (internal: the tests reach it through InternalsVisibleTo, the Player's call does not).
 // A paid purchase is owned until it is consumed, has its own order id (unique across devices, as Google
-// Play's are), and carries a signature that AndroidStore.Verify accepts. The game reaches it through its
-// Java plugin, com.melrilor.AndroidStore.
+// Play's are), a purchase token made from that order with the signing key (as the store's server checks it),
+// and carries a signature that AndroidStore.Verify accepts. The game reaches it through its Java plugin,
+// com.melrilor.AndroidStore.
 using System;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
@@ -30,8 +30,6 @@ namespace GooglePlayBilling
     {
         private const string SigningKey = "google-play-billing-stand-in";
 
-        // Immutable, so that no caller but MarkPaid (a test) can add a mark to it
-        private static ImmutableDictionary<string, int> s_paidMarks = ImmutableDictionary<string, int>.Empty;
         private static readonly Dictionary<string, KeyValuePair<string, long>> s_prices = new Dictionary<string, KeyValuePair<string, long>>();
         private static readonly List<PlayPurchase> s_owned = new List<PlayPurchase>();
 
@@ -43,15 +41,10 @@ namespace GooglePlayBilling
         public static string CurrencyCode = "USD";
 
         /// <summary>
-        /// The test's own call: the next purchase of this product is paid (each call pays for one purchase).
-        /// Without it, every purchase answers that nothing was paid.
+        /// Whether a purchase of the product is paid. Null, that is unpaid, unless a test sets it: without it,
+        /// every purchase answers that nothing was paid.
         /// </summary>
-        internal static void MarkPaid(string productId)
-        {
-            int count;
-            s_paidMarks.TryGetValue(productId, out count);
-            s_paidMarks = s_paidMarks.SetItem(productId, count + 1);
-        }
+        internal static Func<string, bool> Paid;
 
         /// <summary>Sets the price that the product details show (price in micros, e.g. 990000 for 0.99).</summary>
         public static void SetPrice(string productId, string formattedPrice, long priceAmountMicros)
@@ -65,10 +58,10 @@ namespace GooglePlayBilling
             get { return s_owned.AsReadOnly(); }
         }
 
-        /// <summary>Forgets every mark, price and purchase.</summary>
+        /// <summary>Forgets the test's hook, every price and purchase.</summary>
         public static void Reset()
         {
-            s_paidMarks = s_paidMarks.Clear();
+            Paid = null;
             s_prices.Clear();
             s_owned.Clear();
             BillingSupported = true;
@@ -99,31 +92,21 @@ namespace GooglePlayBilling
             return JsonSerializer.Serialize(details);
         }
 
-        /// <summary>Takes payment for a purchase: only a test's MarkPaid lets it through.</summary>
+        /// <summary>Takes payment for a purchase: only a test's hook lets it through.</summary>
         internal static PlayPurchase TryPay(string productId, bool subscription, string packageName)
         {
-            int count;
-            if (!s_paidMarks.TryGetValue(productId, out count) || count <= 0)
+            if (Paid == null || !Paid(productId))
             {
                 return null;
-            }
-
-            if (count == 1)
-            {
-                s_paidMarks = s_paidMarks.Remove(productId);
-            }
-            else
-            {
-                s_paidMarks = s_paidMarks.SetItem(productId, count - 1);
             }
 
             var purchase = new PlayPurchase
             {
                 ProductId = productId,
                 Subscription = subscription,
-                OrderId = Random.Shared.NextInt64(100000000000000000L).ToString("'GPA.'0000-0000-0000-00000", CultureInfo.InvariantCulture),
-                PurchaseToken = Guid.NewGuid().ToString("N")
+                OrderId = Random.Shared.NextInt64(100000000000000000L).ToString("'GPA.'0000-0000-0000-00000", CultureInfo.InvariantCulture)
             };
+            purchase.PurchaseToken = Sign(purchase.OrderId);
 
             var data = new Dictionary<string, object>
             {
@@ -156,11 +139,11 @@ namespace GooglePlayBilling
             return purchase;
         }
 
-        internal static string Sign(string json)
+        internal static string Sign(string text)
         {
             using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(SigningKey)))
             {
-                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(json ?? string.Empty)));
+                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty)));
             }
         }
 

@@ -23,7 +23,6 @@ namespace CF.Online {
 
 				request.SetArgument("os", platform);
 				request.SetArgument("receipt", token);
-				request.SetArgument("signature", ((AndroidTransaction)transaction).Signature);
 
 				//Used when a user claims a subscription
 				Debug.Log("SubscriptionService purchase sent to CF Server.");
