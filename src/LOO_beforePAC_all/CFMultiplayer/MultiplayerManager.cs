@@ -324,7 +324,7 @@ public class MultiplayerManager : TournamentManager<TeamTournamentResult>
 	}
 
 	/// <summary>
-	/// The rivals found for tournament matches: [{opponent, as CFOpponent reads it, with its "rank"}...].
+	/// The rivals found for tournament matches: each rival's record, as CFOpponent reads it, with its "rank" beside it.
 	/// </summary>
 	public void LoadMatchupsData(IList<object> data)
 	{

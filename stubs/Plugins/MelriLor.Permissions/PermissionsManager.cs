@@ -20,11 +20,6 @@ public class PermissionsManager : MonoBehaviour
 
     private readonly HashSet<Permission> m_granted = new HashSet<Permission>();
 
-    public bool HasPermission(Permission permission)
-    {
-        return m_granted.Contains(permission);
-    }
-
     /// <summary>
     /// Asks for the permissions; the callback gets true when all of them are granted.
     /// </summary>

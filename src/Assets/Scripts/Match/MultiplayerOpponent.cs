@@ -1,6 +1,6 @@
 /// <summary>
 /// An opponent found for a tournament match: the opponent's team and the opponent's rank in the
-/// tournament table. The field names follow the server's answer.
+/// tournament table. The server's answer is each rival's record, with its rank beside it.
 /// </summary>
 [System.Serializable]
 public class MultiplayerOpponent

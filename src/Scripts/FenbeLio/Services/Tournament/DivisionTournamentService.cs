@@ -118,7 +118,7 @@ namespace CF.Online
 			}
 
 			IList<object> matchups;
-			if (Helpers.TryGetTypedValue(data, "matchups", out matchups) && matchups != null)
+			if (Helpers.TryGetTypedValue(data, "matchups", out matchups))
 			{
 				manager.LoadMatchupsData(matchups);
 			}
