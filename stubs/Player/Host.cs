@@ -521,7 +521,8 @@ namespace Player
             if (typeof(UnityEngine.Object).IsAssignableFrom(type))
             {
                 // An object named by its component's type; a field of another type takes its object, or that object's component
-                UnityEngine.Object found = text == "null" ? null : Added(RequireType(text)) ?? UnityEngine.Object.FindObjectOfType(RequireType(text));
+                Type named = text == "null" ? null : RequireType(text);
+                UnityEngine.Object found = named == null ? null : Added(named) ?? UnityEngine.Object.FindObjectOfType(named);
                 if (!(found is Component) || type.IsInstanceOfType(found)) return found;
                 return type == typeof(GameObject) ? (UnityEngine.Object)((Component)found).gameObject : ((Component)found).GetComponent(type);
             }
