@@ -99,7 +99,7 @@ namespace MelriLor.Analytics
             }
 
             AnalyticsResult result = UnityEngine.Analytics.Analytics.Transaction(type, Convert.ToDecimal(price), currency_code, receipt, signature);
-            if (result == AnalyticsResult.TooManyItems && retries < UnityAnalyticsProvider.NUM_RETRIES_ON_FAILURE)
+            if (result == AnalyticsResult.TooManyRequests && retries < UnityAnalyticsProvider.NUM_RETRIES_ON_FAILURE)
             {
                 // Try again in a moment
                 Analytics.Instance.StartCoroutine(ResendTransaction(type, price, currency_code, formatted_price, quantity, transactionData, retries + 1));
@@ -122,7 +122,7 @@ namespace MelriLor.Analytics
         void SendEventInternal(string name, Dictionary<String, object> parameters, int retries)
         {
             AnalyticsResult result = UnityEngine.Analytics.Analytics.CustomEvent(name, parameters);
-            if (result == AnalyticsResult.TooManyItems && retries < UnityAnalyticsProvider.NUM_RETRIES_ON_FAILURE)
+            if (result == AnalyticsResult.TooManyRequests && retries < UnityAnalyticsProvider.NUM_RETRIES_ON_FAILURE)
             {
                 // Try again in a moment
                 Analytics.Instance.StartCoroutine(ResendEvent(name, parameters, retries + 1));
