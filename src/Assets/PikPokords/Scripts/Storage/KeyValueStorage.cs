@@ -141,7 +141,7 @@ namespace MelriLor.Core.Storage
 				}
 				else if (yl > xl)
 				{
-					return (int)y[index];
+					return -1;
 				}
 				return 0;
 			}
@@ -574,6 +574,7 @@ namespace MelriLor.Core.Storage
 				return m_collection[index];
 			}
 			set {
+				RemoveAt(index);
 				Insert(index, value);
 			}
 		}
