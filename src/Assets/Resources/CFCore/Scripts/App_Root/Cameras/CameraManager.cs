@@ -71,10 +71,11 @@ public class CameraManager : MonoBehaviour
                 }
                 else
                 {
-                    x = 0f;
-                    y = 0f;
-                    width = Screen.width;
-                    height = Screen.height;
+                    Rect area = Screen.safeArea;
+                    x = area.x;
+                    y = area.y;
+                    width = area.width;
+                    height = area.height;
                 }
 
                 if ( x != m_lastArea.x || y != m_lastArea.y || width != m_lastArea.width || height != m_lastArea.height )
