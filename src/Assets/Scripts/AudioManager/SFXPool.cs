@@ -155,6 +155,7 @@ public class SFXPool : MonoBehaviour {
 
 				if (source.volume == 0.0f)
 				{
+					source.Stop();
 					m_fadingSources.RemoveAt(i);
 				}
 			}
