@@ -43,7 +43,7 @@ public class SFXSource : MonoBehaviour
 
 	public void Play(AudioClip clip)
 	{
-		m_audioSource.clip = clip;
+		AudioSource.clip = clip;
 		Play();
 	}
 }
