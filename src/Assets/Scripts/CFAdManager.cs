@@ -33,7 +33,7 @@ public class CFAdManager : MonoBehaviour
 		var placementIndex = (int)placement;
 
 		var cached = m_cachedVideos[placementIndex];
-		if (cached == null)
+		if (cached == null || cached.State == Video.AdState.Invalid)
 		{
 			if (Advertising.IsVideoAvailable(s_placements[placementIndex]))
 			{
@@ -94,7 +94,7 @@ public class CFAdManager : MonoBehaviour
 
 		if (video.State == Video.AdState.Idle || timeout)
 		{
-			CompleteAdPlay(video.State != Video.AdState.Invalid, timeout);
+			CompleteAdPlay((timeout || video.AwardUser) && video.State != Video.AdState.Invalid, timeout);
 			yield break;
 		}
 
