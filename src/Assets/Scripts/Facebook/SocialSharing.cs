@@ -27,6 +27,7 @@ namespace MelriLor.Social
             var activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
             var intent = new AndroidJavaObject("android.content.Intent", new object[] { "android.intent.action.SEND" });
             intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.TEXT", twitter_message + " " + app_url);
+            intent.Call<AndroidJavaObject>("setType", "text/plain");
             activity.Call("startActivity", intent.CallStatic<AndroidJavaObject>("createChooser", intent, "Share"));
         }
 
