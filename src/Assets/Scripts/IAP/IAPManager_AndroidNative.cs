@@ -148,7 +148,7 @@ namespace MelriLor.Store.IAP
             if (androidTransaction != null)
             {
                 //Android doesn't have processing purchases, only consumed products. Hence we will consume here..
-                if (androidTransaction.Product.Consumable)
+                if (androidTransaction.Product != null && androidTransaction.Product.Consumable)
                 {
                     if (androidTransaction.Product.PurchaseInformation != null)
                     {
