@@ -126,7 +126,9 @@ namespace MelriLor.Store.IAP
             }
 
             string os = SystemInfo.operatingSystem;
-            os = os.Substring( 0, os.LastIndexOf( '.' ) );
+            os = os.Substring( os.LastIndexOf( ' ' ) + 1 );
+            string[] versionParts = os.Split( '.' );
+            os = versionParts.Length > 1 ? versionParts[0] + "." + versionParts[1] : versionParts[0];
             float iosVersion = 0.0f;
 
             if( float.TryParse( os, out iosVersion ) )
