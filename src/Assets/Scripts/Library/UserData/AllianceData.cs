@@ -209,7 +209,7 @@ public class AllianceData
 				for(int j = 0; j < m_members.Count; j ++)
 				{
 					if(m_members[j].CurrentContributionRank > 0)
-						m_members[j].UpdateContribution(i, m_members[j].CurrentContributionScore);
+						m_members[j].UpdateContribution(j + 1, m_members[j].CurrentContributionScore);
 				}
 				
 				return;				
