@@ -119,6 +119,10 @@ public class MatchFormationPopulator : MonoBehaviour
 			{
 				Athletes[i].Show();
 			}
+			else
+			{
+				Athletes[i].Hide();
+			}
 		}
 		for(int i = 0; i < Arrows.Length; i++)
 		{
@@ -132,6 +136,10 @@ public class MatchFormationPopulator : MonoBehaviour
 				{
 					Arrows[i].Hide();
 				}
+			}
+			else
+			{
+				Arrows[i].Hide();
 			}
 		}
 		if(UseAnimationsInMatch)
