@@ -161,7 +161,7 @@ public class MatchTests
         var app = App.OnTitle();
         App.FinishTutorial();
         var flow = MatchScene.Open(app, 0);
-        UnityEngine.Random.InitState(8);
+        UnityEngine.Random.InitState(2);
         var sounds = new HashSet<string>();
         var callouts = new HashSet<string>();
         var highlights = new List<string>();

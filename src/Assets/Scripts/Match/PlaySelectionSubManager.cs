@@ -1235,7 +1235,7 @@ public class PlaySelectionSubManager : VisuallyToggleableCanvasObject
         }
         else if ((theResult == PlayResult.Failure) && 
             TheMatchPlayInstance.MyPlayInstance.Definition.IsPassingPlay() &&
-            (UnityEngine.Random.value > MatchFlowManager.Instance.ChanceOfSackOnFailedPassingPlay))
+            (UnityEngine.Random.value < MatchFlowManager.Instance.ChanceOfSackOnFailedPassingPlay))
         {
             yardsGained = 0f;
             didSack = true;
