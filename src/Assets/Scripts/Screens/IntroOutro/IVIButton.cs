@@ -143,7 +143,10 @@ public class IVIButton : MonoBehaviour
         }
         else
         {
-            m_adManager.CacheVideos();
+            if (m_adManager)
+            {
+                m_adManager.CacheVideos();
+            }
 
             CurrentState = ButtonState.Loading;
         }
