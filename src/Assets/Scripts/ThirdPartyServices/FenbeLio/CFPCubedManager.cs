@@ -92,7 +92,7 @@ public class CFPCubedManager : MonoBehaviour
 
     public IEnumerator LoginToFenbeLio(System.Action<bool> connectionSuccessfulCallback)
     {
-        if (!CoreObjectManager.ServerConnection.IsReady)
+        if (CoreObjectManager.ServerConnection == null || !CoreObjectManager.ServerConnection.IsReady)
         {
             OnFenbeLioLoggedInEvent(false, connectionSuccessfulCallback);
         }
