@@ -520,6 +520,14 @@ public class TeamTests
 
         collect.CloseOnClick();
         Assert.True(App.RunUntil(() => app.Screen == "RecruitScreen"), "went on to recruiting");
+
+        // With nothing drafted, it offers its close at once
+        drafts.SetDraftedTalent(null, null);
+        ChangeScene(app, "Collect");
+        collect = (UiCollectManager)app.Host.Add(typeof(UiCollectManager));
+        TestScene.Frames(1);
+        Assert.True(collect.CloseButton.activeSelf);
+        Assert.False(collect.NextButton.activeSelf);
     }
 
     #endregion

@@ -79,8 +79,8 @@ public class UiCollectManager : MonoBehaviour
         }
             
 
-        CloseButton.SetActive(m_currentItem == m_numItems);
-        NextButton.SetActive(m_currentItem != m_numItems);
+        CloseButton.SetActive(m_currentItem >= m_numItems);
+        NextButton.SetActive(m_currentItem < m_numItems);
     }
 
     public void CloseOnClick()
