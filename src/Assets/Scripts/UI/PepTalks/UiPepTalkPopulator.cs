@@ -156,6 +156,7 @@ public class UiPepTalkPopulator : MonoBehaviour
                 if(numRemaining > 0 && availableForAttachment)
                 {
                 	this.UseButton.Show();
+                	this.DisabledButton.Hide();
                 	this.UseButton.SetInputEnabled(availableForAttachment);
                 }
     			else 
