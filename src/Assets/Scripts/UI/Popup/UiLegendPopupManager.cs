@@ -61,7 +61,7 @@ public class UiLegendPopupManager : MonoBehaviour
             Outline ring = Stars[i].gameObject.GetComponentInChildren<Outline>();
             if (ring)
             {
-                if(i == m_selectedCard.AthleteInstance.EvoLevel + 1)
+                if(i == m_selectedCard.AthleteInstance.EvoLevel)
                 {
                     ring.effectColor = NewStarOutline;
                 }else
