@@ -23,7 +23,7 @@ public class UiAllianceTournamentInfoRankingsPopulator : ScrollRectContentPopula
 
     private int m_autoScroll;
 
-    private void OnStart()
+    private void Start()
     {
         if (SpeechBubbleText != null)
         {
