@@ -140,6 +140,10 @@ public class UiAllianceTournamentResultsPopupManager : MonoBehaviour, IAndroidBa
         }
 
         ShowPopup(Popup2Show.AllianceResults);
+        if (m_previousPopup == Popup2Show.Any && m_allianceMultiplayer.ResultReady)
+        {
+            OutAnimationFinished();
+        }
     }
 
     public void NextPopup()
