@@ -49,7 +49,7 @@ public class TouchableRaycaster : GraphicRaycaster
 
     protected override void OnEnable()
     {
-        m_order = s_activeRaycasters.Count;
+        m_order = s_activeRaycasters.Count == 0 ? 0 : s_activeRaycasters[ s_activeRaycasters.Count - 1 ].m_order + 1;
         s_activeRaycasters.Add( this );
 
         if( s_topActiveLayer < m_raycastLayer )
