@@ -139,10 +139,18 @@ public class DailyBracketManager
         int[] oppTeamIds = new int[NumTeamsInTournamentExclUser];
         List<DailyBracketTeamDefinition> teams = new List<DailyBracketTeamDefinition>();
 
-        for (int i = 0; (teams.Count < NumTeamsInTournamentExclUser) && (i < teamDatabase.Count); ++i)
+        List<int> candidateIndices = new List<int>();
+        for (int c = 0; c < teamDatabase.Count; ++c)
+        {
+            candidateIndices.Add(c);
+        }
+
+        while ((teams.Count < NumTeamsInTournamentExclUser) && (candidateIndices.Count > 0))
         {
             // Select a random team
-            int randomIndex = UnityEngine.Random.Range(0, teamDatabase.Count);
+            int pick = UnityEngine.Random.Range(0, candidateIndices.Count);
+            int randomIndex = candidateIndices[pick];
+            candidateIndices.RemoveAt(pick);
             DailyBracketTeamDefinition newTeam = teamDatabase[randomIndex];
 
             // Can't have a team twice so check it's not already in there
