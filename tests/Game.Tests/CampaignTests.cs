@@ -131,6 +131,9 @@ public class CampaignTests
         Assert.Equal(level, Campaign.CurrentMatchLevelIndex);
         Assert.True(AppManager.CurrentMatchMeta.IsCampaignOpponent);
         Assert.Equal(CampaignMapActionType.FirstPlay, Campaign.LastMapActionType);
+        // An opponent's athletes are its team's levels raised by the match's level
+        DailyBracketTeamDatabase teams = AppManager.DatabaseManager.DailyBracketTeamDatabase;
+        Assert.Equal(teams.GenerateOpponent(0, 0).Team.Athletes.Select(a => a.Level + 5), teams.GenerateOpponent(0, 5).Team.Athletes.Select(a => a.Level));
 
         AppManager.CurrentMatchMeta.SetScores(24, 3);
         var result = new SubmitCampaignMatchResultRequest();

@@ -153,7 +153,7 @@ public class DailyBracketTeamDatabase : Database<DailyBracketTeamDefinition>
 
         for (int i = 0; i < levelOffsets.Length; i++)
         {
-            int level = levelOffsets[i];
+            int level = strength + levelOffsets[i];
             m_athleteLevels[i] = level >= 1 ? level : 1;
         }
     }
