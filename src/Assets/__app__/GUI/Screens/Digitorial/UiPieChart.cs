@@ -148,6 +148,7 @@ public class UiPieChart : MonoBehaviour
         {
             float proportion = Mathf.Lerp(m_lerpFromProportions[i], m_currentProportions[i], m_lerpValue);
             origin += proportion;
+            CirclesWorstToBest[i].gameObject.SetActive(proportion > 0);
  			CirclesWorstToBest[i].fillAmount = origin;
             
             if (i < GlowsWorstToBest.Length)
