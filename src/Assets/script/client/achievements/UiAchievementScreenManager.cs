@@ -60,6 +60,7 @@ public class UiAchievementScreenManager : MonoBehaviour
 		if (achievement.CurrentState != AchievementTierState.AwaitingCollection)
 		{
 			populator.Refresh();
+			return;
 		}
 
 		StartCoroutine(DoAchievementClaimReward(achievement.ID, populator));
