@@ -46,6 +46,7 @@ namespace CF.Online
                 m_request = tournService.ClaimReward(result.Tournament.ID, messageId);
             }
             yield return m_request.Wait();
+            IsSuccessful = m_request.IsSuccessful;
             if (m_request.IsSuccessful)
             {
                 if(message != null)
