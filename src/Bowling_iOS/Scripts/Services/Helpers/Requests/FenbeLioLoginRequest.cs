@@ -50,6 +50,12 @@ namespace CF.Online
                     {
                         User = anonRequest.Data.User;
                     }
+                    if (User == null)
+                    {
+                        IsSuccessful = false;
+                        s_busy = false;
+                        yield break;
+                    }
                 }
 
                 MelriLor.FenbeLio.AsyncFenbeLioOperation<MelriLor.FenbeLio.Services.UserService.UserOpCompleted> loginRequest = null;
