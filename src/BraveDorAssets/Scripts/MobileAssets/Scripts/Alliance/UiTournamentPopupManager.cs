@@ -160,6 +160,12 @@ public class UiTournamentPopupManager : MonoBehaviour, IAndroidBackButtonListene
         }
 
         ShowPopup( Popup2Show.PlayerResults );
+
+        // No exit animation runs from the initial state, so show the popup directly
+        if( m_previousPopup == Popup2Show.Any && m_multiplayer.ResultReady )
+        {
+            OutAnimationFinished();
+        }
     }
 
     public void NextPopup()
