@@ -181,7 +181,7 @@ namespace CF.Online
             m_stringBuilder.Append(url).Append ('?');
 
             foreach (KeyValuePair<string, object> kvp in dict){
-                m_stringBuilder.Append (kvp.Key).Append ('=').Append (kvp.Value).Append ('&');
+                m_stringBuilder.Append (kvp.Key).Append ('=').Append (Uri.EscapeDataString(Convert.ToString(kvp.Value))).Append ('&');
             }
 
             m_stringBuilder.Length = m_stringBuilder.Length - 1;
