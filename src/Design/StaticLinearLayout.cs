@@ -157,9 +157,17 @@ public class StaticLinearLayout : MonoBehaviour {
     }
 
     private void CheckInvisibleItems() {
+        Vector3[] corners = new Vector3[4];
+        (transform as RectTransform).GetWorldCorners(corners);
+        Rect bounds = new Rect(corners[0], corners[2] - corners[0]);
         for (int i = 0; i < transform.childCount; i++) {
-            bool activeState = (i == 0);
-            transform.GetChild(i).gameObject.SetActive(activeState);
+            RectTransform child = transform.GetChild(i) as RectTransform;
+            if (child == null) {
+                continue;
+            }
+            child.GetWorldCorners(corners);
+            bool activeState = bounds.Overlaps(new Rect(corners[0], corners[2] - corners[0]));
+            child.gameObject.SetActive(activeState);
         }
     }
 
