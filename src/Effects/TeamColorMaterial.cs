@@ -99,7 +99,7 @@ public class TeamColorMaterial : MonoBehaviour {
 
         if (Renderer != null) {
             Renderer.GetPropertyBlock(m_propBlock);
-            Color main = m_propBlock.GetVector(m_propertyId);
+            Color main = (m_propBlock.isEmpty && Renderer.sharedMaterial != null) ? Renderer.sharedMaterial.GetColor(m_propertyId) : m_propBlock.GetColor(m_propertyId);
             m_color.a = main.a;
             m_propBlock.SetColor(m_propertyId, m_color);
             Renderer.SetPropertyBlock(m_propBlock);

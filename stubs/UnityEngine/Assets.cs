@@ -237,6 +237,7 @@ namespace UnityEngine
         public Color GetColor(string name) { object v; return m_properties.TryGetValue(name, out v) && v is Color ? (Color)v : Color.clear; }
         public Color GetColor(int nameID) { return GetColor(Shader.NameOf(nameID)); }
         public float GetFloat(string name) { object v; return m_properties.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
+        public bool isEmpty { get { return m_properties.Count == 0; } }
         public void Clear() { m_properties.Clear(); }
     }
 
