@@ -76,7 +76,7 @@ public class UISkew : BaseMeshEffect {
         // on our edge direction (horizontal / vertical)
 
         var pivot = horizontal ? graphic.rectTransform.pivot.y : graphic.rectTransform.pivot.x;
-        var origin = (bottomLeft + topRight) * pivot;
+        var origin = Vector3.LerpUnclamped(bottomLeft, topRight, pivot);
 
         var dimension = horizontal ? origin.x : origin.y;
         var origin2 = horizontal ? origin.y : origin.x;
