@@ -343,8 +343,19 @@ public class AthleteCollection
         AthleteDatabase definitionDatabase = AppManager.DatabaseManager.AthleteDatabase;
         AthleteAppearanceDatabase apperanceDatabase = AppManager.DatabaseManager.AthleteAppearanceDatabase;
 
+        if(definitionDatabase == null || apperanceDatabase == null)
+        {
+            return null;
+        }
+
         AthleteDefinition definition = definitionDatabase[definitionId];
         AthleteAppearance appearance = apperanceDatabase[definitionId];
+
+        if(definition == null)
+        {
+            return null;
+        }
+
         AthleteInstance existingAthlete = GetAthleteById(definitionId);
 
         if(existingAthlete == null)
