@@ -17,7 +17,7 @@ public class MatchSoundRandomSet : MonoBehaviour
     public void PlayRandom() {
         int selectPool = m_previousChoice < 0 ? m_poolSize : m_poolSize - 1;
         int choice = Random.Range(0, selectPool);
-        if(m_previousChoice >= 0 && choice >= m_previousChoice) {
+        if(m_previousChoice >= 0 && m_poolSize > 1 && choice >= m_previousChoice) {
             choice++;
         }
         m_previousChoice = choice;
