@@ -29,6 +29,11 @@ public class UIBezierPathImage : RawImage
     m_rectTransform = GetComponent<RectTransform>();
   }
 
+  protected override void OnDisable() {
+    base.OnDisable();
+    m_isAnimating = false;
+  }
+
   protected override void OnPopulateMesh(VertexHelper vh) {
     if (m_path != null && m_rectTransform != null) {
       vh.Clear();
@@ -50,6 +55,7 @@ public class UIBezierPathImage : RawImage
 
     Vector2 initialPos = Vector2.zero;
     Vector2 normal = Vector2.zero;
+    bool hasInitialPos = false;
 
     bool drawFinalPoint = true;
 
@@ -82,12 +88,13 @@ public class UIBezierPathImage : RawImage
                                  finalT)
                               );
 
-      if (t != 0f) {
+      if (hasInitialPos) {
         normal = GetNormal(initialPos, drawPos); 
         AddMeshPoint(ref verts, ref tris, initialPos, normal);
       }
 
       initialPos = drawPos;
+      hasInitialPos = true;
     }
 
     if (drawFinalPoint) {
@@ -104,6 +111,7 @@ public class UIBezierPathImage : RawImage
     List<int> tris = new List<int>();
 
     Vector2 initialPos = Vector2.zero;
+    bool hasInitialPos = false;
 
     bool drawFinalPoint = true;
 
@@ -135,7 +143,7 @@ public class UIBezierPathImage : RawImage
                                  m_path.points[i + 1].GetPointAtIndex(2), 
                                  finalT)
                               );
-      if (t != 0f) {
+      if (hasInitialPos) {
         Vector2 delta = drawPos - initialPos;
         float magnitude = delta.magnitude;
         if (magnitude < m_quadLegnth) {
@@ -157,6 +165,7 @@ public class UIBezierPathImage : RawImage
       }
 
       initialPos = drawPos;
+      hasInitialPos = true;
     }
 
     if (drawFinalPoint) {
