@@ -71,7 +71,10 @@ public class AthleteFactory : MonoBehaviour
 
         //Set up runtime state
         m_preloadedTextures = new List<Texture2D>();
-        m_pendingImages = new Queue<AthleteImageConfig>();
+        if (m_pendingImages == null)
+            m_pendingImages = new Queue<AthleteImageConfig>();
+        if (m_currentImage != null)
+            m_currentImageCoroutine = StartCoroutine(TakeAthleteImageCoroutine());
 
         //First time, create our athlete resources
         if (m_athletePrefab == null)
@@ -371,7 +374,7 @@ public class AthleteFactory : MonoBehaviour
             var scaledOffset = m_poseHeadOffset;
             scaledOffset.Scale(scale);
             scaledOffset -= m_poseHeadOffset;
-            m_poseAthlete.transform.localPosition = scaledOffset;
+            model.transform.localPosition = scaledOffset;
         }
 
         amc.Initialise(definition, m_layerValues);
