@@ -130,7 +130,7 @@ public class GenericAlertManager : MonoBehaviour
   /// </summary>
   public void Initialise( AssetBundle bundle )
   {
-    m_pendingAlerts.Clear( );
+    m_pendingAlerts.RemoveAll( a => a.AlertType == GenericAlertType.Remote );
     m_loadedAlerts.Clear( );
 
     RemoteGenericAlert[] alerts = bundle.LoadAllAssets<RemoteGenericAlert>( );
@@ -168,6 +168,12 @@ public class GenericAlertManager : MonoBehaviour
             SeenAlert seenAlert = seenAlertsObject[i] as string;
             if(seenAlert == null)
               continue;
+
+            if ( m_loadedAlerts.Count == 0 )
+            {
+              m_seenAlerts.Add( seenAlert );
+              continue;
+            }
 
             for ( int j = 0; j < m_loadedAlerts.Count; ++j )
             {
