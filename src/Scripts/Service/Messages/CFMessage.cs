@@ -78,6 +78,7 @@ public class CFMessage
 	{
 		get
 		{
+			if(Message == null){ return false; }
 			return Message.RecipientType == Message.MessageRecipientType.User
 						&& (Message.Type == (int)CFInboxMessageType.AllianceRankChange 
 							|| Message.Type == (int)CFInboxMessageType.AllianceRoleChange
