@@ -60,6 +60,8 @@ public class UiBetterUnequippedAthleteNufStep : UiNufStepController {
 
         PushContextualNufRequest request = new PushContextualNufRequest();
         StartCoroutine(request.Run());
+        SwipeDetector.OnSwipeDetected -= OnSwipeDetected;
+        m_uiAthleteSelectionManager.OnAthleteSwapped -= AthleteSwapped;
         FreeHooks();
     }
 
@@ -106,8 +108,10 @@ public class UiBetterUnequippedAthleteNufStep : UiNufStepController {
 
     private IEnumerator InitAfterOneFrame() {
         yield return null;
+        m_uiAthleteSelectionManager.OnAthleteSwapped -= AthleteSwapped;
         m_uiAthleteSelectionManager.OnAthleteSwapped += AthleteSwapped;
         m_athleteScroll = m_uiAthleteSelectionManager.AthleteListParent.GetComponentInParent<ScrollRect>();
+        m_hudCoverButton.GetComponent<Button>().onClick.RemoveListener(StartNuf);
         m_hudCoverButton.GetComponent<Button>().onClick.AddListener(StartNuf);
 
         m_hudCoverButton.enabled = false;
