@@ -76,6 +76,7 @@ public class MatchAthleteSkill : System.IComparable<MatchAthleteSkill>
         // For passive skills, we may adjust the condition check due
         // to the targets of the skill (which opposes the logic for user activated skills).
         m_conditionCheckAdjusted = theSkill.ConditionCheck;
+        UserActivatedSkillDurationType = theSkill.DurationType;
 
         if (m_conditionCheckAdjusted == AthleteSkillConditionCheck.Passive )
         {
