@@ -11,7 +11,7 @@ public class Poser : MonoBehaviour {
 
 		if (Animation != null)
 		{
-        	GetComponent<Animator>().Play( Animation.name, 0 );
+        	GetComponent<Animator>().Play( Animation.name, 0, Time );
 		}
     }
 }
