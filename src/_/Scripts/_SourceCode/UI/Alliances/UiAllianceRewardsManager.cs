@@ -122,6 +122,8 @@ public class UiAllianceRewardsManager : MonoBehaviour
     
     IEnumerator PopulateState()
     {
+        yield return null;
+
         if(m_allianceMultiplayerManager.TournamentAvailable == false)
         {
             m_noTournament = true;
