@@ -91,7 +91,7 @@ public class FieldObject : MonoBehaviour {
 
 	public virtual void SetScrimmageLine(float fieldPosition)
 	{
-		if (m_fieldPosition == fieldPosition) {
+		if (ScrimmageLine.transform.localPosition.z == fieldPosition * m_worldSpacePerYard) {
 			return; 
 		}
 		ScrimmageLine.transform.localPosition = new Vector3 (0, 0, fieldPosition * m_worldSpacePerYard);
