@@ -162,6 +162,7 @@ public class UiAthleteSelectionManager : ScrollRectContentPopulator
     {
         //set parameters
         m_position = (AthletePosition)(int)Enum.Parse(typeof(AthletePosition), position);
+        m_currentAthleteList = new List<AthleteInstance>();
 
         //populate
         this.Populate();
