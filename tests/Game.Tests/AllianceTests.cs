@@ -6,13 +6,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issues 11 and 12: alliances (create, search, join, members, roles, requests, settings, leaving) and their
+/// Alliances (create, search, join, members, roles, requests, settings, leaving) and their
 /// chat, treasury, tournaments, leaderboard, rewards and promotion. The other teams are other devices: they
 /// call the server stand-in directly, as their apps would.
 /// </summary>
 public class AllianceTests
 {
-    #region Issue 11: membership
+    #region Membership
 
     [Fact]
     public void CreateAllianceWithNameIconLocationAndType()
@@ -425,7 +425,7 @@ public class AllianceTests
 
     #endregion
 
-    #region Issue 12: chat, treasury, tournaments, leaderboard, rewards, promotion
+    #region Chat, treasury, tournaments, leaderboard, rewards, promotion
 
     [Fact]
     public void ChatSendsTheUsersMessagesAndShowsTheOtherMembers()

@@ -7,7 +7,7 @@ using Xunit.Abstractions;
 using Xunit.Sdk;
 
 /// <summary>
-/// Issue 9: campaign mode: the season map on the PlayHub, its matches, the bowl, trophies and the season's rewards.
+/// Campaign mode: the season map on the PlayHub, its matches, the bowl, trophies and the season's rewards.
 /// The user's progress is the server's and goes on from test to test: each test starts from where it stands,
 /// and they run in the order written, as the next season waits for a prestige level that the campaign alone
 /// does not give.

@@ -7,7 +7,7 @@ using MelriLor.FenbeLio.Services;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 4: MelriLor.Core and the shared helpers: languages, key-value storage, settings and JSON.</summary>
+/// <summary>MelriLor.Core and the shared helpers: languages, key-value storage, settings and JSON.</summary>
 public class CoreTests
 {
     #region Change language

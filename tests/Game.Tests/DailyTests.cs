@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 10: the daily knockout bracket on the PlayHub, its news headlines, and the daily and global gifts.
+/// The daily knockout bracket on the PlayHub, its news headlines, and the daily and global gifts.
 /// The bracket and the gifts are the server's and go on from test to test: each test resets or moves the day on first.
 /// </summary>
 public class DailyTests

@@ -8,7 +8,7 @@ using MelriLor.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the game data and the user (databases, CFUser, the athlete factory, the team rating, the records).</summary>
+/// <summary>The game data and the user (databases, CFUser, the athlete factory, the team rating, the records).</summary>
 public class DataTests
 {
     #region Job 1: the databases

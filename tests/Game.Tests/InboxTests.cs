@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 16: the inbox, tips, polls, achievements, records and level up.</summary>
+/// <summary>The inbox, tips, polls, achievements, records and level up.</summary>
 public class InboxTests
 {
     #region Job 1: the inbox

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using UnityAnalytics = UnityEngine.Analytics.Analytics;
 
-/// <summary>Issue 17: live events, pep talks, settings, the notifications upsell and the credits.</summary>
+/// <summary>Live events, pep talks, settings, the notifications upsell and the credits.</summary>
 public class LiveEventTests
 {
     // The live event that ships in Resources/Data/LiveEvents

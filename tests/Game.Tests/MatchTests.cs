@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Xunit.Abstractions;
 
-/// <summary>Issue 8: the match, from Prematch to PostMatch.</summary>
+/// <summary>The match, from Prematch to PostMatch.</summary>
 public class MatchTests
 {
     private readonly ITestOutputHelper m_output;

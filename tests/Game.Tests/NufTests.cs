@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using UnityAnalytics = UnityEngine.Analytics.Analytics;
 
-/// <summary>Issue 19: the tutorial (NUF) in the match and on the menus, its steps kept on the server, and the
+/// <summary>The tutorial (NUF) in the match and on the menus, its steps kept on the server, and the
 /// call-to-action trackers.</summary>
 public class NufTests
 {

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 5: the FenbeLio and CF logins, the signed requests, no server, the forced upgrade, the cloud
+/// <summary>The FenbeLio and CF logins, the signed requests, no server, the forced upgrade, the cloud
 /// save and its conflict, the error popups and retries, the FenbeLio user's restore and upgrade, the games limit.</summary>
 public class OnlineTests
 {

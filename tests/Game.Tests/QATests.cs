@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 20: the QA and debug menus and the QA requests.</summary>
+/// <summary>The QA and debug menus and the QA requests.</summary>
 public class QATests
 {
     private static QADebugService QAService

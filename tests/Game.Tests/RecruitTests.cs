@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 15: recruiting (the gacha), matchups and missed recruits.</summary>
+/// <summary>Recruiting (the gacha), matchups and missed recruits.</summary>
 public class RecruitTests
 {
     private static bool Recruit(RecruitmentType type, AthleteRarity rarity = AthleteRarity.OneStar)

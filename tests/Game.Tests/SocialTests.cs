@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 using UnityAnalytics = UnityEngine.Analytics.Analytics;
 
-/// <summary>Issue 18: Facebook, sharing, screen recording, permissions, analytics and tracking, rate the game.</summary>
+/// <summary>Facebook, sharing, screen recording, permissions, analytics and tracking, rate the game.</summary>
 public class SocialTests
 {
     // A tap on the popup's first button, then the events that end its exit animation

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 3: the program's start, navigation, the HUD, sound, cameras and the Title screen.</summary>
+/// <summary>The program's start, navigation, the HUD, sound, cameras and the Title screen.</summary>
 public class StartTests
 {
     [Fact]

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 14: the store: catalogue, in-app purchases, offers, subscriptions and ads.</summary>
+/// <summary>The store: catalogue, in-app purchases, offers, subscriptions and ads.</summary>
 public class StoreTests
 {
     // The catalogue identifiers and Google Play ids of the products the tests buy (src/Resources/Store/Products)

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 7: team management: the manage screen, decks, athletes, legends, evolutions, campus, design, name, stats.</summary>
+/// <summary>Team management: the manage screen, decks, athletes, legends, evolutions, campus, design, name, stats.</summary>
 public class TeamTests
 {
     private const int QB = 1;          // Morrison, the starting quarterback

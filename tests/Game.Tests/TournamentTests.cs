@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 13: division tournaments and their leaderboards. The user's rivals are other teams of the same
+/// Division tournaments and their leaderboards. The user's rivals are other teams of the same
 /// division, on other devices (AllianceTests.OtherTeam).
 /// </summary>
 public class TournamentTests
