@@ -87,8 +87,6 @@ public class MatchAthleteSkill : System.IComparable<MatchAthleteSkill>
             m_conditionCheckAdjusted = DoesTargetPlays() ?
                   AthleteSkillConditionCheck.AfterPlay       // planning_results against athletes in play
                 : AthleteSkillConditionCheck.MatchStart;
-
-            UserActivatedSkillDurationType = theSkill.DurationType;
         }
         else if( (int)m_conditionCheckAdjusted >= (int)AthleteSkillConditionCheck.MAX )
         {
