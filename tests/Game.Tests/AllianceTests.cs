@@ -158,6 +158,16 @@ public class AllianceTests
         Assert.True(App.RunUntil(() => AppManager.TransitionManager.CurrentPopUpName == "AllianceProfilePopup" && !AppManager.TransitionManager.LoadInProgress));
         var profile = (UiAllianceProfileManager)app.Host.Add(typeof(UiAllianceProfileManager));
         profile.MemberTemplate = Prefab<UiAllianceMemberPopulator>(app).gameObject;
+        // Hidden while its members load, the profile asks for them again when its screen regains focus
+        var received = new List<string>();
+        app.Server.Received = (path, query) => { lock (received) received.Add(path); };
+        TestScene.Frames(1);
+        profile.gameObject.SetActive(false);
+        App.RunUntil(() => false, 0.5f);
+        profile.gameObject.SetActive(true);
+        profile.OnSceneRegainedFocus();
+        Assert.True(App.RunUntil(() => received.Count(path => path == "/cf/alliance/members") == 2 && !profile.LoadingNode.activeSelf), "the members are loaded again");
+        app.Server.Received = null;
         Assert.True(App.RunUntil(() => profile.Content.GetComponentsInChildren<UiAllianceMemberPopulator>().Length == 1), "the profile lists the members");
         Assert.Equal("ASKERS", profile.Content.GetComponentInChildren<UiAllianceMemberPopulator>().TeamNameText.text);
         Assert.Equal(tag + "ASK", profile.AllianceNameText.text);
@@ -434,11 +444,16 @@ public class AllianceTests
         var leader = new OtherTeam(app, "TALKERS");
         int id = leader.CreateAlliance(NewName(), AllianceType.Open);
         var talker = new OtherChat(leader, id);
+        // The other member spoke before the user came in: the channel's history shows it
+        Assert.True(App.RunUntil(() => { talker.Service(); return talker.Subscribed; }), "the other member is in the alliance's chat");
+        talker.Say("Before you came", -60);
         App.JoinAlliance(id);
 
         app.GoTo<UiAllianceOverviewManager>("AllianceOverview");
         var chat = Chat(app);
         Assert.True(App.RunUntil(() => { talker.Service(); return AppManager.ChatManager.IsInAllianceChat && talker.Subscribed; }), "both are in the alliance's chat");
+        Assert.True(App.RunUntil(() => chat.ChatLayout.GetComponentsInChildren<UiChatMessagePopulator>().Any(p => p.MessageText.text == "Before you came")), "the history shows");
+        Assert.True(App.RunUntil(() => ((string)MelriLor.Core.Storage.KeyValueStorage.GetValue(ChatManager.ChatHistoryStorageKey, string.Empty)).Contains("Before you came")), "the device keeps the history");
 
         // Nothing is sent for an empty line
         chat.ChatInput.text = "   ";
@@ -460,6 +475,15 @@ public class AllianceTests
         Assert.Equal("TALKERS", lines.Last().TeamNameText.text);
         Assert.False(chat.NoMessages.activeSelf);
         Assert.False(AppManager.ChatManager.HasNewMessage, "the chat tab has seen its messages");
+
+        // A dropped connection comes back into the alliance's channel; leaving on purpose stays off
+        AppManager.ChatManager.OnDisconnected();
+        Assert.True(App.RunUntil(() => AppManager.ChatManager.IsInAllianceChat), "back in the chat");
+        talker.Say("Still here");
+        Assert.True(App.RunUntil(() => AppManager.ChatManager.Messages.Any(m => m.Text == "Still here")), "the channel is joined again");
+        AppManager.ChatManager.Disconnect();
+        App.RunUntil(() => false, 0.5f);
+        Assert.False(AppManager.ChatManager.IsConnected, "a disconnect on purpose does not connect again");
     }
 
     [Fact]
@@ -710,14 +734,14 @@ public class AllianceTests
             m_client.Service();
         }
 
-        // A message written now, on the server's clock as every device keeps it
-        public void Say(string text)
+        // A message written now (or that many seconds from now), on the server's clock as every device keeps it
+        public void Say(string text, long seconds = 1)
         {
             var message = ChatMessage.DeserialiseData(new Dictionary<string, object>
             {
                 { "id", Guid.NewGuid().ToString("N") }, { "type", (int)AllianceMessageType.User }, { "user_id", m_team.Id },
                 { "team_name", m_team.Name }, { "alliance_id", int.Parse(m_channel) }, { "text", text },
-                { "timestamp", AppManager.OnlineServiceManager.GetFenbeLioService<MelriLor.FenbeLio.Services.TimeService>().ComputedCurrentServerTimeRaw + 1 }
+                { "timestamp", AppManager.OnlineServiceManager.GetFenbeLioService<MelriLor.FenbeLio.Services.TimeService>().ComputedCurrentServerTimeRaw + seconds }
             });
             m_client.PublishMessage(m_channel, message.Serialize());
         }

@@ -60,6 +60,13 @@ public class DailyTests
         var opponents = Bracket.BracketTeams.Skip(1).ToList();
         Assert.Equal(15, opponents.Count);
         Assert.Equal(15, opponents.Select(o => o.Name).Distinct().Count());
+        // A bracket team's legend bonuses reach its athletes
+        var legends = new CFOpponent();
+        legends.LoadFromDictionary(new Dictionary<string, object>
+        {
+            { "bracket_team_id", 0L }, { "strength", 0L }, { "legend_bonuses", Enumerable.Repeat((object)4L, (int)AthletePosition.Count).ToList() }
+        }, false);
+        Assert.All(legends.Team.Athletes, a => Assert.Equal(4, a.PercentageBoostFromLegendBonus));
         Assert.True(round.gameObject.activeSelf);
         Assert.Equal(AppManager.User.Name, round.Teams[0].NameText.text);
         Assert.False(ui.RoundParents[1].gameObject.activeSelf);

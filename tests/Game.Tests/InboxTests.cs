@@ -64,6 +64,13 @@ public class InboxTests
             Assert.DoesNotContain("inbox1617 gift", titles);
             Assert.DoesNotContain("inbox1617 from a mate", titles);
             Assert.DoesNotContain("inbox1617 alliance news", titles);
+
+            // A message sent to last a day is still there hours later
+            var messaging = AppManager.OnlineServiceManager.GetFenbeLioService<MelriLor.FenbeLio.Services.Deprecated.V1_1.MessagingService>();
+            App.Complete(messaging.SendUserMessage(AppManager.User.ID, Content("inbox1617 for a day"), 0, 1).Wait());
+            app.Server.AdvanceTime(System.TimeSpan.FromHours(2));
+            RefreshInbox();
+            Assert.Contains(AppManager.InboxManager.GetInboxMessages(), m => m.Data.ContainsKey("title") && (string)m.Data["title"] == "inbox1617 for a day");
         }
         finally
         {
@@ -159,7 +166,13 @@ public class InboxTests
         Assert.Empty(Run(again));
         Assert.False(again.IsSuccessful, "a poll is answered once");
 
-        List<QuestionAndResult> results = Run(polls.GetResult(eventId));
+        // Two polls' results asked for at once each come back alone
+        int otherId = app.Server.StartPoll("inbox1617 other poll", 3600, new[] { new KeyValuePair<string, IEnumerable<string>>("Mascot", new[] { "Bear", "Hawk" }) });
+        var first = polls.GetResult(eventId);
+        List<QuestionAndResult> other = Run(polls.GetResult(otherId));
+        List<QuestionAndResult> results = Run(first);
+        Assert.Single(other);
+        Assert.Equal(2, results.Count);
         Assert.Equal(new[] { 0, 2 }, results[0].Results);
         Assert.Equal(new[] { 1, 0, 1 }, results[1].Results);
         List<QuestionAndResult> mine = Run(polls.GetUserResponse(eventId));

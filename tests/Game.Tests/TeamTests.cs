@@ -158,6 +158,15 @@ public class TeamTests
         AppManager.TransitionManager.BackPressed();
         Assert.True(App.RunUntil(() => !AppManager.TransitionManager.IsPopupVisible), "closed the popup");
 
+        // Another card's own details button shows that card's athlete
+        AthleteInstance second = cards[1].AthleteInstance;
+        Assert.NotEqual(quarterback.Definition.Id, second.Definition.Id);
+        cards[1].OnShowDetailPressed();
+        details = Popup<UiAthleteDetailsPopupManager>(app, "FullAthletePopup");
+        Assert.Equal(second.Definition.FullName.ToUpper(), details.BioPopulator.FullNameText.text);
+        AppManager.TransitionManager.BackPressed();
+        Assert.True(App.RunUntil(() => !AppManager.TransitionManager.IsPopupVisible), "closed the popup");
+
         // The middle linebacker, from the defense tab: its selection, then its details from the selection
         manage.ToggleDefensiveAthletes();
         AthleteInstance linebacker = user.Team.GetAthlete(AthletePosition.MLB);

@@ -92,6 +92,17 @@ public class TouchTests
             // The detector names a swipe by where the content goes: a finger moving right is Left
             Assert.Equal(SwipeDetector.SwipeDirection.Left, seen);
 
+            // A slow drag, a little each frame, counts from where the finger went down
+            seen = null;
+            for (int x = 100; x <= 300; x += 40)
+            {
+                Input.SetTouches(new Touch { position = new Vector2(x, 500), deltaPosition = new Vector2(40, 0) });
+                TestScene.Frames(1);
+            }
+            Input.SetTouches();
+            TestScene.Frames(1);
+            Assert.Equal(SwipeDetector.SwipeDirection.Left, seen);
+
             seen = null;
             Input.SetTouches(new Touch { position = new Vector2(100, 500), deltaPosition = new Vector2(0, 1) });
             TestScene.Frames(1);

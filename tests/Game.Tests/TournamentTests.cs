@@ -221,11 +221,19 @@ public class TournamentTests
 
         var prizes = (UiTierPrizesManager)app.Host.Add(typeof(UiTierPrizesManager));
         prizes.Template = AllianceTests.Prefab<UiTierRewardPopulator>(app).gameObject;
+        List<TournamentTier> tiers = AppManager.MultiplayerManager.CurrentTournament.GetPartition(4).Tiers;
+        // The scene's rows, one more than the tiers, their populators on a child of each: the one left over goes whole
+        for (int i = 0; i <= tiers.Count; i++)
+        {
+            var row = new GameObject("Row", typeof(RectTransform));
+            row.transform.SetParent(prizes.Content.transform, false);
+            AllianceTests.Prefab<UiTierRewardPopulator>(app).transform.SetParent(row.transform, false);
+        }
         TestScene.Frames(1);
         Assert.Equal("Division 4 PRIZES", prizes.DivisionText.text);
-        List<TournamentTier> tiers = AppManager.MultiplayerManager.CurrentTournament.GetPartition(4).Tiers;
         var rows = prizes.Content.GetComponentsInChildren<UiTierRewardPopulator>().ToList();
         Assert.Equal(tiers.Count, rows.Count);
+        Assert.Equal(tiers.Count, prizes.Content.transform.childCount);
         Assert.Equal(tiers.Select(t => string.Format("#{0} - #{1}", t.MinRank, t.MaxRank)), rows.Select(r => r.RankRangeText.text));
         Assert.Equal(tiers.Select(t => t.Reward.PremiumCurrency.ToString("N0")), rows.Select(r => r.PremiumCurrencyAmount.text));
         Assert.Equal(tiers.Select(t => t.Reward.SoftCurrency.ToString("N0")), rows.Select(r => r.SoftCurrencyAmount.text));

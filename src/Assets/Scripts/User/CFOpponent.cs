@@ -96,6 +96,7 @@ public class CFOpponent : CFPlayer
                 bonuses[i] = Convert.ToInt32(legendBonuses[i]);
             }
             SetLegendBonuses(bonuses);
+            RefreshAthleteLegendBonuses();
         }
 
         List<object> athletes;

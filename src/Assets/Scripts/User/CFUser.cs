@@ -164,6 +164,14 @@ public class CFUser : CFPlayer
         {
             ReadIds(list, m_vipDesigns);
         }
+        // The subscribers' designs stay unlocked while the subscription runs
+        for (int i = 0; m_vipUniformsEnabled && i < m_vipDesigns.Count; i++)
+        {
+            if (!m_unlockedDesigns.Contains(m_vipDesigns[i]))
+            {
+                m_unlockedDesigns.Add(m_vipDesigns[i]);
+            }
+        }
 
         IDictionary<string, object> walletData;
         if (Helpers.TryGetTypedValue(data, "wallet", out walletData))

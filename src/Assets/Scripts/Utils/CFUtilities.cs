@@ -565,7 +565,13 @@ public static class CFUtilities
         {
             for (int i = populators.Count - 1; i >= count; i--)
             {
-                UnityEngine.Object.Destroy(populators[i].gameObject);
+                // The entry made from the template goes, whose child the populator may be
+                Transform entry = populators[i].transform;
+                while (entry.parent != null && entry.parent != parent)
+                {
+                    entry = entry.parent;
+                }
+                UnityEngine.Object.Destroy(entry.parent == parent ? entry.gameObject : populators[i].gameObject);
                 populators.RemoveAt(i);
             }
         }

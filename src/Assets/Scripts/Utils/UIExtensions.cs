@@ -72,6 +72,13 @@ public static class UIExtensions
         if (label != null)
         {
             label.text = text;
+            return;
+        }
+
+        InputField field = gameObject.GetComponent<InputField>();
+        if (field != null)
+        {
+            field.text = text;
         }
     }
 

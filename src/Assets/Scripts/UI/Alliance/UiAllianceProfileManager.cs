@@ -55,6 +55,8 @@ public class UiAllianceProfileManager : MonoBehaviour
 
     private void OnDisable()
     {
+        // A load in progress stops with the object's coroutines
+        m_loadingMembers = false;
         if (AppManager.AllianceManager != null)
         {
             AppManager.AllianceManager.AllianceMembersUpdatedEvent -= OnMembersUpdated;

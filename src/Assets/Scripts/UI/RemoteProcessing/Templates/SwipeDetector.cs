@@ -77,6 +77,7 @@ public class SwipeDetector : MonoBehaviour
                 lastSwipeDirection = SwipeDirection.Invalid;
             }
 
+            swiping = false;
             return;
         }
 
@@ -96,8 +97,6 @@ public class SwipeDetector : MonoBehaviour
 
         if (!oneEventPerSwipe)
             lastSwipeDirection = SwipeDirection.Invalid;
-
-        swiping = false;
     }
 
     private void DoSwipeDetectionLogic(Vector2 position)

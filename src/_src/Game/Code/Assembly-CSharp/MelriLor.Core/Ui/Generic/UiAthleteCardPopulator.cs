@@ -110,6 +110,7 @@ public class UiAthleteCardPopulator : MonoBehaviour
         {
             return;
         }
+        AppManager.AppState.SelectedAthlete = m_athlete;
         AppManager.TransitionManager.ShowPopup("FullAthletePopup");
     }
 
